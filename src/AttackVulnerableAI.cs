@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// Blade1 charges blade2 while blade2 is exposed; it ends on the first collision.
+/// </summary>
+public class AttackVulnerableAI : BaseAI 
+{
+  bool mAttackExecuted;
+  float mETime;
+
+  public override void Start(SelroTor blade1, SelroTor blade2)
+  {
+    mAttackExecuted = false;
+    mBlade1 = blade1;
+    mBlade1.ActiveActionState = SelroTor.ActionState.ATTACK;
+    mBlade2 = blade2;
+    mBlade2.ActiveActionState = SelroTor.ActionState.VULNERABLE;
+    mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(mBlade2.MoveComponent.Position());
+    // This vulnerable movement holds only until the first update, which switches both blades to
+    // charging a shared attack location.
+    mBlade2.MoveComponent.SetMovmement(BaseMovement.MovementType.VULNERABLE);
+    mETime = 0;
+  }
+
+  public override void Stop(bool earlyStop)
+  {
+    mBlade1.ActiveActionState = SelroTor.ActionState.NONE;
+    mBlade2.ActiveActionState = SelroTor.ActionState.NONE;
+    mBlade1 = null;
+    mBlade2 = null;
+  }
+
+  public override bool Update(float dTime)
+  {
+    mETime += dTime;
+
+    if (mAttackExecuted == false)
+    {
+      var attackLocation = AIBrain.Instance.GetAttackLocationBetweenBlades();
+      mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(attackLocation);
+      mBlade2.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(attackLocation);
+    }
+
+    // True while no collision has happened, so the action keeps running.
+    return mAttackExecuted == false;
+  }
+
+  public override void HandleBladeCollision(Vector3 pos)
+  {
+    mAttackExecuted = true;
+  }
+}

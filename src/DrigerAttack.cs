@@ -1,0 +1,107 @@
+using UnityEngine;
+
+/// <summary>
+/// Same timed sequence as the Dranzer attack, differing only in the effect played.
+/// </summary>
+public class DrigerAttack : BaseAI
+{
+	private bool mAttackExecuted;
+	private Effect mAttack;
+	private float mETime;
+	private int mState;
+
+	public override bool IsCombatAI()
+	{
+		return true;
+	}
+
+	public override void Start(SelroTor blade1, SelroTor blade2)
+	{
+		mAttackExecuted = false;
+		mBlade1 = blade1;
+		mBlade1.ActiveActionState = SelroTor.ActionState.ATTACK;
+		mBlade2 = blade2;
+		mBlade2.ActiveActionState = SelroTor.ActionState.VULNERABLE;
+		mETime = 0.0f;
+		mState = 0;
+	}
+	public override void Stop(bool earlyStop)
+	{
+		mBlade1.ActiveActionState = SelroTor.ActionState.NONE;
+		mBlade2.ActiveActionState = SelroTor.ActionState.NONE;
+		mBlade1.RenderEffectComponent.ActivateRotation(false, 0.0f);
+		mBlade1.MoveComponent.OverrideDrivingForce(false, 0.0f);
+		this.KillSpiritEffects(false);
+		mBlade1 = null;
+		mBlade2 = null;
+	}
+
+	public override bool Update(float dTime)
+	{
+		mETime += dTime;
+
+		if (mState == 0 && mETime > 0.01f)
+		{
+			Quaternion rotation;
+			rotation = new Quaternion();
+			rotation.eulerAngles = new Vector3(0.0f, 180.0f, 0.0f);
+
+			mAttack = EffectManager.Instance.PlayEffect("VFX/BladeAttacks/FX_Driger_BladeAttack", new Vector3(0, 0, 0), Quaternion.identity, null);
+
+			mState = 2;
+		}
+		// Charge target is the opponent position sampled once, with driving force 30.
+		if (mState == 2 && mETime > 3.0f)
+		{
+			CameraManager.Instance.PlayCameraImpact(true);
+			mBlade1.EffectComponent.SetContactSparksActive(true);
+			mBlade2.EffectComponent.SetContactSparksActive(true);
+			Vector3 enemyPosition = mBlade2.MoveComponent.Position();
+			mBlade1.MoveComponent.OverrideDrivingForce(true, 30);
+			mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(enemyPosition);
+
+			mState = 3;
+		}
+
+		// Camera impact repeats each frame until 0.5 seconds after the collision, then state 5
+		// ends the routine.
+		if (mState == 4)
+		{
+			CameraManager.Instance.PlayCameraImpact(true);
+			if (mETime > 0.5f)
+			{
+				mState = 5;
+			}
+		}
+
+		return mState < 5;
+	}
+
+	public override void HandleBladeCollision(Vector3 pos)
+	{
+		// The flag is never set here, so each collision restarts the separation and the
+		// half-second clock.
+		if (!mAttackExecuted)
+		{
+			Vector3 posBlade1 = new Vector3(0, 0, 0.25f);	// just a test
+			var moveMovement1 = (MaintainPositionMovement)mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION);
+			moveMovement1.SetTargetPos(posBlade1);
+			Vector3 posBlade2 = posBlade1;
+			posBlade2.z = -2.75f;
+			var moveMovement2 = (MaintainPositionMovement)mBlade2.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION);
+			moveMovement2.SetTargetPos(posBlade2);
+
+			// supposed to be blue lightning yo
+			CameraManager.Instance.PlayLightFlash(new Color(0.137f, 0.278f, 0.514f), 2f * 4f, 0.5f);
+			UIManager.Instance.PlayScreenFlash(new Color(0.15f, 0f, 0.7f), 0.35f);
+			mETime = 0.0f;
+			// The clock is reset so the half-second wait is measured from this collision.
+			mState = 4;
+		}
+	}
+
+	public override bool ProximitySlowMotionActive()
+	{
+		return true;
+	}
+}

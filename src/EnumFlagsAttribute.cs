@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// custom attribute for enum flags
+public class EnumFlagsAttribute : PropertyAttribute 
+{}

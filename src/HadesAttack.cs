@@ -1,0 +1,130 @@
+using UnityEngine;
+
+/// <summary>
+/// Combat sequence driven by mState: 0 spawns the effect, 1 shakes the camera, 2 starts the charge
+/// at the opponent, 3 waits for the collision.
+/// </summary>
+public class HadesAttack : BaseAI
+{
+	private bool mAttackExecuted;
+	private Effect mAttack;
+	private float   mETime;
+	private float   mShakeTime;
+	private int     mState;
+	
+	public HadesAttack(){
+	}
+
+	public override bool IsCombatAI()
+	{
+		return true;
+	}
+	
+	public override void Start(SelroTor blade1,SelroTor blade2){
+		mAttackExecuted = false;
+		mBlade1 = blade1;
+		mBlade1.ActiveActionState = SelroTor.ActionState.ATTACK;
+		mBlade2 = blade2;
+		mBlade2.ActiveActionState = SelroTor.ActionState.VULNERABLE;
+
+		mETime = 0;
+		mState = 0;
+	}
+	
+	public override void Stop(bool earlyStop){
+		mBlade1.ActiveActionState = SelroTor.ActionState.NONE;
+		mBlade2.ActiveActionState = SelroTor.ActionState.NONE;
+		mBlade1.RenderEffectComponent.ActivateRotation(false, 0);
+		mBlade1.MoveComponent.OverrideDrivingForce(false,0);
+		
+		KillSpiritEffects (false);
+		mBlade1 = null;
+		mBlade2 = null;
+		if(mAttack != null){
+			mAttack.Stop(true);
+			mAttack = null;
+		}
+		
+	}
+	
+	public override bool Update(float dTime){
+		mETime += dTime;
+		if(mState == 0){
+			// The null check keeps the effect from spawning again on each frame between 0.5 and
+			// 0.75 seconds.
+			if(mETime > 0.5f && mAttack == null){
+				mAttack = EffectManager.Instance.PlayEffect("VFX/BladeAttacks/FX_Hades_Attack", Vector3.zero, new Quaternion());
+			}
+			if(mETime > 0.75f){
+				mState = 1;
+			}
+		}
+		if(mState == 1){
+			if(mETime > 2.5f){
+				mState = 2;
+			}
+			
+			// Shakes about every quarter second from 0.75 to 2.5 seconds of elapsed time, which is
+			// roughly seven impacts.
+			if(mShakeTime > 0.25f){
+				CameraManager.Instance.PlayCameraImpact();
+				
+				mShakeTime = 0;
+			}
+			else{
+				mShakeTime += dTime;
+			}
+		
+		}
+		// Keeps a one second pause after shaking ends, since state 2 starts at 2.5 and the charge
+		// only begins after 3.5.
+		if(mState == 2 && mETime > 3.5f){
+			mBlade1.EffectComponent.SetContactSparksActive(true);
+			mBlade2.EffectComponent.SetContactSparksActive(true);
+			
+			// The charge aims at where the opponent is now; it is not updated if the opponent
+			// moves later.
+			Vector3 pos = mBlade2.MoveComponent.Position();
+
+
+			mBlade1.MoveComponent.OverrideDrivingForce(true,30f);
+			(mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE) as ChargeMovement).SetTargetPos(pos);
+			
+			CameraManager.Instance.SetCamera(BaseCamera.CameraType.FIRSTPERSON,mBlade1.transform,mBlade2.transform,.5f,new Vector3(1,.5f,0),new Vector3(2,1,0));
+			mState = 3;
+		
+		}
+		
+
+
+		// Only a blade collision ends the sequence, so state 3 waits with no timeout.
+		return !mAttackExecuted;
+	}
+	
+	
+	
+	public override void HandleBladeCollision(Vector3 pos){
+		// Later collisions are ignored, so the push apart and the flash happen once.
+		if(!mAttackExecuted){
+			// The attacker holds at z = 0.25 and the opponent at z = -2.75, three units apart.
+			Vector3 pos1 = new Vector3(0, 0,.5f * 0.5f);
+			// ATTACK here
+			MaintainPositionMovement moveMent = mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION) as MaintainPositionMovement;
+			moveMent.SetTargetPos(pos1);
+			
+			
+			pos1.z = -.5f * 5.5f;
+			moveMent = mBlade2.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION) as MaintainPositionMovement;
+			moveMent.SetTargetPos(pos1);
+			// The timer restarts here but no state after 3 reads it.
+			mETime = 0;
+			
+			CameraManager.Instance.PlayLightFlash(new Color(16/255.0f,107/255.0f,0),5,.5f);
+			mAttackExecuted = true;
+		}
+	}
+	
+	public override bool ProximitySlowMotionActive(){
+		return true;
+	}
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class HomeUINavButton : MonoBehaviour
+{
+    public RectTransform TextRect;
+    public RectTransform IconRect;
+    public RectTransform HitRect;
+    public RectTransform ContainerRect;
+    protected float _containerWidth;
+    protected float spacing = 10f;
+
+    public HomeUINavButton ()
+    {
+    }
+
+    /// <summary>
+    /// Centres icon plus text as one group. Example: icon 40, text 100, spacing 10 gives total 150,
+    /// icon x -55, text x 25.
+    /// </summary>
+    public void Update ()
+    {
+        var num = this.IconRect.rect.width;
+        var num2 = this.TextRect.rect.width;
+        var num3 = num + num2 + this.spacing;
+        this.IconRect.anchoredPosition = new Vector2(-num3 / 2f + num / 2f, 5f);
+        this.TextRect.anchoredPosition = new Vector2(this.IconRect.anchoredPosition.x + num / 2f + this.spacing + num2 / 2f, 0f);
+        // The hit area spans the whole group at a fixed height of 80.
+        this.HitRect.sizeDelta = new Vector2(num3, 80f);
+        this._containerWidth = num3;
+        return;
+    }
+
+    public virtual float Width { get {
+            return this._containerWidth;
+        }
+    }
+
+    public virtual float XPosition { get {
+            return this.ContainerRect.anchoredPosition.x;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class KineticSatombSetup : BaseAI
+{
+    override public void Start(SelroTor blade1, SelroTor blade2)
+    {
+        mBlade1 = blade1;
+        mBlade2 = blade2;
+
+        // Deactivate the contact spark effects while we don't want them playing
+        mBlade1.EffectComponent.SetContactSparksActive(false);
+        mBlade2.EffectComponent.SetContactSparksActive(false);
+
+        // Teleport Blade 1 into position ahead of blade 2
+        Vector3 bTeleportPos = new Vector3(0.0f, 0.0f, 7.0f);
+        blade1.MoveComponent.Teleport(bTeleportPos, Vector3.zero, true);
+        MaintainPositionMovement pos1 = (MaintainPositionMovement)mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION);
+        pos1.SetTargetPos(bTeleportPos);
+        blade1.ModelComponent.SetMaterialBrightness(3f, 2f);
+
+        // Teleport blade 2 into position at origin
+        blade2.MoveComponent.Teleport(Vector3.zero, Vector3.zero, true);
+        PlaySpiritEffects();
+        MaintainPositionMovement pos2 = (MaintainPositionMovement)mBlade2.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION);
+        pos2.SetTargetPos(Vector3.zero);
+
+        // Set an introduction camera for the battle
+        CameraManager.Instance.SetCamera(BaseCamera.CameraType.LOOKAT, null, null, 0.0f, new Vector3(0.0f, 1.0f, 3.0f), Vector3.zero);
+
+        FinishSpiritAnim();
+    }
+
+    override public bool Update(float dTime)
+    {
+        return false;
+    }
+
+    override public void Stop(bool earlyStop)
+    {
+        if (earlyStop)
+        {
+            KillSpiritEffects(false);
+        }
+    }
+}
