@@ -81,8 +81,8 @@ public class CameraManager
         }
 
         // One pool head per camera type, linked through mNext. Every pool starts empty.
-        mCameraLists = new BaseCamera[(int) BaseCamera.CameraType.TOTAL];
-		for (int i = 0; i < (int) BaseCamera.CameraType.TOTAL; i++)
+        mCameraLists = new BaseCamera[(int) BaseCamera.CameraType.NUMTYPES];
+		for (int i = 0; i < (int) BaseCamera.CameraType.NUMTYPES; i++)
 		{
 			mCameraLists[i] = null;
 		}

@@ -41,6 +41,14 @@ public class FriendDetailsPanel : MonoBehaviour
 	private BasicTween panelTween;
 	private bool initialized;
 
+	// How FriendsListDialog is opened, passed as the dialog's parameter.
+	public enum OpenMode
+	{
+		DEFAULT = 0,
+		ADD_FRIEND = 1,
+		PREVENT_BATTLE = 2,
+	}
+
 	public bool PreventBattle { get; set; }
 
 	public event EditFriendPanelCloseDelegate OnEditFriendPanelClose;

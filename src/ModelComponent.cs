@@ -259,6 +259,25 @@ public class ModelComponent
         mRadius = 0.25f;
     }
 
+    /// <summary>
+    /// Stacks loose parts the way PositionGeometry stacks a blade's pieces, for displays that show
+    /// parts without a blade: each lower bound rests on the previous top bound, at unit scale.
+    /// </summary>
+    public static void GetPositions(Transform top, Transform middle, Transform bottom, ref Vector3 topPos, ref Vector3 middlePos, ref Vector3 bottomPos)
+    {
+        BladePart topPart = top.GetComponent<BladePart>();
+        BladePart middlePart = middle.GetComponent<BladePart>();
+        BladePart bottomPart = bottom.GetComponent<BladePart>();
+
+        float curYHeight = 0.0f;
+
+        bottomPos = new Vector3(0.0f, curYHeight - bottomPart.BottomBound, 0);
+        curYHeight += (bottomPart.TopBound - bottomPart.BottomBound);
+        middlePos = new Vector3(0.0f, curYHeight - middlePart.BottomBound, 0);
+        curYHeight += (middlePart.TopBound - middlePart.BottomBound);
+        topPos = new Vector3(0.0f, curYHeight - topPart.BottomBound, 0);
+    }
+
     public void SetMaterialBrightness(float value, float duration)
     {
         mBrightness.PushControlValue(UserControlVariable.ValueEaseType.QUICK, value, duration);

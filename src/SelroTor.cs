@@ -751,7 +751,7 @@ public class SelroTor : MonoBehaviour
 
     public bool IsSpiritInitializing()
     {
-        return (mSpiritAbility != null && (mSpiritAbility.state != SpiritAbility.State.None) && mSpiritAbility.state != SpiritAbility.State.WaitingForScenario);
+        return (mSpiritAbility != null && (mSpiritAbility.state != SpiritAbility.State.NotActive) && mSpiritAbility.state != SpiritAbility.State.WaitingForScenario);
     }
 
     public SpiritAbility GetSpiritAbility()

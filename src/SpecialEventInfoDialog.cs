@@ -190,7 +190,7 @@ public class SpecialEventInfoDialog : DialogController
         var displayName = prizeName;
         var reward = UniversalReward.CreateRewardFromId(prizeId);
         if (reward != null 
-            && reward.RewardType != UniversalRewardType.NONE
+            && reward.RewardType != UniversalRewardType.UNKNOWN
             && reward.UnlockIdList != null 
             && reward.UnlockIdList.Count > 0)
         {

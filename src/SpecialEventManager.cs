@@ -674,7 +674,7 @@ public class SpecialEventManager
 
             // A reward id that yields no reward object, or one of type None, reports false to the
             // callback instead of opening an empty dialog.
-            if (reward != null && reward.RewardType != UniversalReward.PrizeType.None)
+            if (reward != null && reward.RewardType != UniversalRewardType.UNKNOWN)
             {
                 // Show the reward dialog.
                 UniversalRewardDialog rewardDialog = DialogManager.Instance.Show("UniversalRewardDialog", null, -1) as UniversalRewardDialog;

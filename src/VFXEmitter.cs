@@ -2,8 +2,6 @@ using UnityEngine;
 
 /*! \cond PRIVATE */
 
-// The delegate used to denote the end of the life time of a VFX emitter
-public delegate void VFXFinishedDelegate( System.Object arg );
 
 /// <summary>
 /// One emitter instance. Its particle data lives in a container supplied by VFXEffectManager, and
