@@ -16,6 +16,7 @@ public abstract class BaseAchievement {
     protected bool collected;
     protected DateTime startDate;
     protected bool isWeekly;
+    protected AchievementEvent.AcievementEventType mEventType;
 
     protected AchievementCompletedData completedData;
 

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using DialogsBlog;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
-using Ext;
 
 //------------------------------------------------------------------------------
 public static class BattleHistoryType

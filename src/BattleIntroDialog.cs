@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Linq;
-using DialogsBlog;
 using UnityEngine.UI;
-using Ext;
-using I2.Loc;
 
 
 /// <summary>

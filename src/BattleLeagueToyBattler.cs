@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using WelbeLia;
 
 /// <summary>
 /// Drives one head-to-head match or a whole bracket: versus intro, round counting, winner

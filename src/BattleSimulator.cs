@@ -33,6 +33,16 @@ public class BattleSimulator
         public float mAveTime;
     }
 
+    /// <summary>
+    /// A blade built for a simulation (BladeCustomizer.BuildBlade); it stands in for its SelroTor.
+    /// </summary>
+    public class SimulationBlade
+    {
+        public SelroTor mBlade;
+        public SimulationBlade(SelroTor blade) { mBlade = blade; }
+        public static implicit operator SelroTor(SimulationBlade blade) { return blade == null ? null : blade.mBlade; }
+    }
+
     public delegate void SimulationDoneDelegate(SimulationResults results);
     SimulationDoneDelegate mDoneDelegate;
 

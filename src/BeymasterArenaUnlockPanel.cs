@@ -47,7 +47,7 @@ public class BeymasterArenaUnlockPanel : MonoBehaviour
 	private void LoadArena(int id)
 	{
 		// Load arena descriptor list
-		List<ArenaDesc> arenaDescs = ArenaManager.Instance.GetArenaDescs();
+		ArenaDesc[] arenaDescs = ArenaManager.Instance.GetArenaDescs();
 
 		// Find the correct arena
 		foreach(ArenaDesc arenaDesc in arenaDescs)

@@ -1,4 +1,3 @@
-using Assets.Scripts.App;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -192,11 +192,11 @@ public class BladeSelectPanel : MonoBehaviour
         bool value = false;
         // The switch-strike icon shows when either the layer or the driver has a switch-strike
         // ability or a BladePartSwitch component.
-        if (layerPart.SwitchStrikeAbility != BladeAbility.SwitchStrikeType.NONE || layerPart.GetComponents<BladePartSwitch>().Length > 0)
+        if (layerPart.SwitchStrikeAbility != global::BladeAbility.SwitchStrikeType.NONE || layerPart.GetComponents<BladePartSwitch>().Length > 0)
         {
             value = true;
         }
-        if (driverPart.SwitchStrikeAbility != BladeAbility.SwitchStrikeType.NONE || driverPart.GetComponents<BladePartSwitch>().Length > 0)
+        if (driverPart.SwitchStrikeAbility != global::BladeAbility.SwitchStrikeType.NONE || driverPart.GetComponents<BladePartSwitch>().Length > 0)
         {
             value = true;
         }

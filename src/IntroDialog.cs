@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.External;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using Spine;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 

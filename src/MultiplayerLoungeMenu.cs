@@ -1,6 +1,4 @@
 using UnityEngine;
-using XMLReader;
-using XMLMessageBuilder;
 
 // For lounge-based matchups where both players select the blades to use
 public class MultiplayerLoungeMenu : BattleMenu

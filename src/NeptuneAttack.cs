@@ -1,5 +1,4 @@
 using System;
-using BeyMatchConfig;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using BeyMatchConfig;
 using UnityEngine;
 
 public class NeptuneSetup : BaseAI

@@ -1,4 +1,3 @@
-using BeyMatchConfig;
 using UnityEngine;
 
 /// <summary>

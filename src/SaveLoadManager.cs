@@ -25,12 +25,21 @@ public class SaveLoadManager
     /// <summary>
     /// Identifies a record or field by a name plus an int hash. Two ids are equal only when both
     /// the hash and the string match, so a loaded id matches a lookup only if its stored hash
-    /// equals what GetHashCode gives for the name now.
+    /// equals what HashName gives for the name now. The hash must not change between runs, which
+    /// string.GetHashCode does not promise.
     /// </summary>
     public class SaveId
     {
         public SaveId(int hashedId, string stringId){ mIdHash = hashedId; mIdString = stringId; }
-        public SaveId(string stringId) { mIdHash = stringId.GetHashCode(); mIdString = stringId; }
+        public SaveId(string stringId) { mIdHash = HashName(stringId); mIdString = stringId; }
+
+        private static int HashName(string name)
+        {
+            uint hash = 2166136261;
+            foreach (char c in name)
+                hash = (hash ^ c) * 16777619;
+            return (int)hash;
+        }
         public SaveId(BinaryReader reader){ Load(reader); }
 
         /// <summary>

@@ -137,16 +137,16 @@ public class ScanBladeDialog : DialogController
         // The lookup tables are rebuilt on every Enter. If two entries share an id, the later one
         // overwrites the earlier.
         configurations = new Dictionary<int, BladeConfiguration>();
-        List<BladeConfiguration> bladeConfigs = BladeManager.Instance.GetBladeConfigurations();
+        BladeConfiguration[] bladeConfigs = BladeManager.Instance.GetBladeConfigurations();
         foreach (BladeConfiguration c in bladeConfigs ) { configurations[c.Id] = c; }
         arenas = new Dictionary<int, ArenaDesc>();
-        List<ArenaDesc> arenaDescs = ArenaManager.Instance.GetArenaDescs();
+        ArenaDesc[] arenaDescs = ArenaManager.Instance.GetArenaDescs();
         foreach (ArenaDesc a in arenaDescs) { arenas[a.Id] = a; }
         launchers = new Dictionary<int, Launcher>();
         List<Launcher> launchDescs = LauncherManager.Instance.GetLaunchers();
         foreach (Launcher l in launchDescs) { launchers[l.Id] = l; }
         accessories = new Dictionary<int, AccessoryDesc>();
-        List<AccessoryDesc> accessoryDescs = AccessoryManager.Instance.GetAccessoryDescs();
+        AccessoryDesc[] accessoryDescs = AccessoryManager.Instance.GetAccessoryDescs();
         foreach (AccessoryDesc n in accessoryDescs) { accessories[n.Id] = n; }
         idBuilder = string.Empty;
 

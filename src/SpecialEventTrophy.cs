@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using WelbeLia;
 
 /// <summary>
 /// Shows the local player's trophy for a league slot, using the player's position in the slot's

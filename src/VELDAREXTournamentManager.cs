@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Boomlagoon.JSON;
 using UnityEngine;
 
 /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
-using EnumExtension;
-using ProfileData;
 using UnityEngine.UI;
-using NavigationStateMachine;
 
 /// <summary>
 /// Base panel for tournament summaries; subclasses fill the rank, count and state fields and may

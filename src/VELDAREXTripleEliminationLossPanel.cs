@@ -1,5 +1,4 @@
 using System.Collections;
-using AnimationExtension;
 using UnityEngine;
 using UnityEngine.UI;
 

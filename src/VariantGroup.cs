@@ -1,4 +1,3 @@
-using BBU.Battle.Factions;
 using UnityEngine;
 using UnityEngine.UI;
 

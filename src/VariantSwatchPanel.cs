@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using BBU.UI.Events;
-using Animation;
 
 /// <summary>
 /// One colour swatch; Ultimate and Premium variants add their own sprite effects tinted to the

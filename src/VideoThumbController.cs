@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using Coroutine = System.Collections.IEnumerator;
-using UnityEngine.Networking;
 using System;
 
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using OpenCVForUnity;
 using UnityEngine;
 using UnityEngine.UI;
-using ArUco;
 
 /// <summary>
 /// WebCamTextureToMat Example

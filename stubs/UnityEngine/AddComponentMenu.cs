@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.AddComponentMenu: an editor menu entry for a script; no effect here.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute
+    {
+        public AddComponentMenu(string menuName)
+        {
+            componentMenu = menuName;
+        }
+
+        public AddComponentMenu(string menuName, int order)
+        {
+            componentMenu = menuName;
+            componentOrder = order;
+        }
+
+        public string componentMenu { get; private set; }
+
+        public int componentOrder { get; private set; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.AudioListener: the ears of the scene (global volume and pause kept).
+namespace UnityEngine
+{
+    public sealed class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+}

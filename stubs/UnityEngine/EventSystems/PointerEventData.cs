@@ -1,0 +1,59 @@
+// Stand-in for UnityEngine.EventSystems.PointerEventData: where and how a pointer (touch or mouse) acted.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton
+        {
+            Left = 0,
+            Right = 1,
+            Middle = 2,
+        }
+
+        public enum FramePressState
+        {
+            Pressed,
+            Released,
+            PressedAndReleased,
+            NotChanged,
+        }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public GameObject pointerEnter { get; set; }
+        public GameObject lastPress { get; private set; }
+        public GameObject rawPointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public GameObject pointerPress { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerPressRaycast { get; set; }
+        public List<GameObject> hovered = new List<GameObject>();
+        public bool eligibleForClick { get; set; }
+        public int pointerId { get; set; } = -1;
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public float clickTime { get; set; }
+        public int clickCount { get; set; }
+        public Vector2 scrollDelta { get; set; }
+        public bool useDragThreshold { get; set; } = true;
+        public bool dragging { get; set; }
+        public InputButton button { get; set; }
+
+        public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
+        public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
+
+        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
+        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
+
+        public override string ToString()
+        {
+            return "<b>Position</b>: " + position + "\n<b>delta</b>: " + delta + "\n<b>eligibleForClick</b>: " + eligibleForClick +
+                   "\n<b>pointerEnter</b>: " + pointerEnter + "\n<b>pointerPress</b>: " + pointerPress + "\n<b>button</b>: " + button;
+        }
+    }
+}

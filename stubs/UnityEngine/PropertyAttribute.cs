@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.PropertyAttribute: the base of the editor field hints.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+    public abstract class PropertyAttribute : Attribute
+    {
+        public int order { get; set; }
+    }
+}
