@@ -1,4 +1,5 @@
-// The start: does the engine's part of starting the game. It creates the first scene's root object
+// The start: does the engine's part of starting the game. It starts the game-server stand-in on this
+// machine (unless GAME_SERVER_URL already names a server), creates the first scene's root object
 // holding Main, drives the engine stand-in's frame loop for the frames asked on the command line and
 // prints the game state each time it changes.
 using System;
@@ -16,6 +17,15 @@ public static class Program
         }
         const float frameTime = 1.0f / 30.0f;
 
+        GameServer.GameServerHost server = null;
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+        {
+            server = GameServer.GameServerHost.Start(0);
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_VIDEO_URL")))
+                Environment.SetEnvironmentVariable("GAME_VIDEO_URL", server.Url);
+        }
+
         GameObject root = new GameObject("Main");
         root.AddComponent<global::Main>();
 
@@ -31,6 +41,8 @@ public static class Program
                 lastState = state;
             }
         }
+        if (server != null)
+            server.Stop();
         return 0;
     }
 }

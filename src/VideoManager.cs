@@ -22,7 +22,7 @@ public class VideoManager : MonoBehaviour
 
     public static string ADSLIST = string.Empty;
 
-    public const string YOUTUBE_API = "https://www.googleapis.com/youtube/v3";
+    public static readonly string YOUTUBE_API = System.Environment.GetEnvironmentVariable("GAME_VIDEO_URL") ?? "https://www.googleapis.com/youtube/v3";
 
     public const string YOUTUBE_WATCH_URL = "https://youtube.com/watch?v=";
 

@@ -128,15 +128,46 @@ namespace UnityEngine
             return copy;
         }
 
+        // A new object through its parameterless constructor; a class without one (Texture2D) gets its
+        // shortest constructor of plain values, numbers given as 1 (a 1x1 texture).
         internal static object NewInstance(Type type)
         {
+            if (type.IsValueType) return Activator.CreateInstance(type);
             object o = RuntimeHelpers.GetUninitializedObject(type);
-            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            const BindingFlags kCtors = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            ConstructorInfo ctor = type.GetConstructor(kCtors, null, Type.EmptyTypes, null);
+            object[] args = null;
+            if (ctor == null)
+            {
+                foreach (ConstructorInfo c in type.GetConstructors(kCtors))
+                {
+                    ParameterInfo[] ps = c.GetParameters();
+                    if (ctor != null && ps.Length >= ctor.GetParameters().Length) continue;
+                    bool plain = true;
+                    foreach (ParameterInfo p in ps)
+                    {
+                        if (!p.ParameterType.IsPrimitive && !p.ParameterType.IsEnum) plain = false;
+                    }
+                    if (plain) ctor = c;
+                }
+                if (ctor != null)
+                {
+                    ParameterInfo[] ps = ctor.GetParameters();
+                    args = new object[ps.Length];
+                    for (int i = 0; i < ps.Length; i++)
+                    {
+                        Type pt = ps[i].ParameterType;
+                        if (pt == typeof(bool)) args[i] = false;
+                        else if (pt.IsEnum) args[i] = Enum.ToObject(pt, 0);
+                        else args[i] = System.Convert.ChangeType(1, pt);
+                    }
+                }
+            }
             if (ctor != null)
             {
                 try
                 {
-                    ctor.Invoke(o, null);
+                    ctor.Invoke(o, args);
                 }
                 catch (TargetInvocationException e)
                 {
