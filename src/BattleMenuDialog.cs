@@ -190,11 +190,11 @@ public class BattleMenuDialog : DialogController
             // other; the camera is left untouched when the active camera is not a FlyByCamera.
             if (menuType.Equals(BattleMenuModel.MenuType.MENU_MAIN) || menuType.Equals(BattleMenuModel.MenuType.MENU_QUICK_BATTLE))
             {
-                camera.ModifyParams(camera.GetCurrentParams(), new Vector3(-0.02f, 30, 20), 0.2f);
+                camera.ModifyParams(camera.GetCurrentParams(), new Vector3(-0.02f, 30, 20), 0.2f, 0f);
             }
             else
             {
-                camera.ModifyParams(camera.GetCurrentParams(), new Vector3(-0.04f, 10, 5), 0.2f);
+                camera.ModifyParams(camera.GetCurrentParams(), new Vector3(-0.04f, 10, 5), 0.2f, 0f);
             }
         }
         currentMenu = GetBattleMenu(menuType);

@@ -235,7 +235,8 @@ namespace OpenCVForUnity
 
         public override string ToString()
         {
-            return "Mat [ " + m_Rows + "*" + m_Cols + "*CV_" + CvType.depth(m_Type) + "C" + channels() + " ]";
+            string[] depths = { "8U", "8S", "16U", "16S", "32S", "32F", "64F", "16F" };
+            return "Mat [ " + m_Rows + "*" + m_Cols + "*CV_" + depths[CvType.depth(m_Type)] + "C" + channels() + " ]";
         }
     }
 }

@@ -40,6 +40,7 @@ namespace UnityEngine
                 foreach (KeyValuePair<Component, Component> pair in pairs)
                 {
                     CopyFields(pair.Key, pair.Value, map, 0);
+                    if (source.m_IsAsset) CopyAssetExtras(pair.Key, pair.Value, map);
                     Behaviour from = pair.Key as Behaviour;
                     if (from != null) ((Behaviour)pair.Value).m_Enabled = from.m_Enabled;
                 }
@@ -185,6 +186,27 @@ namespace UnityEngine
             {
                 object value = f.GetValue(source);
                 f.SetValue(target, CopyValue(value, map, depth));
+            }
+        }
+
+        // A prefab loaded by Resources never ran, so its other fields hold only what its constructor or
+        // its JSON gave them: those holding plain values, engine objects, arrays or lists are copied too
+        // (other objects stay the copy's own, never shared).
+        private static void CopyAssetExtras(object source, object target, Dictionary<object, object> map)
+        {
+            for (Type t = source.GetType(); t != null && !IsCoreType(t); t = t.BaseType)
+            {
+                if (t.Assembly == s_EngineAssembly) continue;
+                foreach (FieldInfo f in t.GetFields(kFields))
+                {
+                    if (f.IsLiteral || f.IsInitOnly || IsSerialized(f) || IsDelegateLike(f.FieldType)) continue;
+                    object value = f.GetValue(source);
+                    if (value == null) continue;
+                    Type vt = value.GetType();
+                    bool plain = vt.IsValueType || vt == typeof(string) || value is Object || vt.IsArray
+                        || (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>));
+                    if (plain) f.SetValue(target, CopyValue(value, map, 1));
+                }
             }
         }
 

@@ -82,6 +82,7 @@ public class iTween : MonoBehaviour
     /// <summary>Stops (without completing) every running tween with the given name.</summary>
     public static void StopByName(string name)
     {
+        s_Tweens.RemoveAll(t => t == null);
         foreach (iTween tween in s_Tweens.ToArray())
         {
             if (tween == null || tween.mDone || tween.mName != name)
