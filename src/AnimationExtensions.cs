@@ -10,7 +10,7 @@ using UnityEngine.UI;
 public static class AnimationExtensions
 {
     #region Transform
-    public static void AnimateScaleTo(this GameObject target, Vector3 endValue, float time, EaseMode easeMode, EaseType easeType, Vector3? initialValue = null, float delay = 0f, System.Action onComplete = null)
+    public static void AnimateScaleTo(this GameObject target, Vector3 endValue, float time, EaseMode easeMode = EaseMode.Out, EaseType easeType = EaseType.Quadratic, Vector3? initialValue = null, float delay = 0f, System.Action onComplete = null)
     {
         var pos = target.AddComponent<AnimateScale>();
         // Without initialValue, initializeToStart stays false. The transform is then left
@@ -164,7 +164,7 @@ public static class AnimationExtensions
     #endregion
 
     #region Color Tween
-    public static void AnimateAlphaTo(this GameObject target, float endValue, float time, EaseMode easeMode, EaseType easeType, float? initialValue = null, float delay = 0f)
+    public static void AnimateAlphaTo(this GameObject target, float endValue, float time, EaseMode easeMode = EaseMode.Out, EaseType easeType = EaseType.Quadratic, float? initialValue = null, float delay = 0f)
     {
         var alpha = target.AddComponent<AnimateAlpha>();
         

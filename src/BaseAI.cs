@@ -235,7 +235,7 @@ public class BaseAI
         }
     }
 
-    public void KillSpiritEffects(bool immediateStop)
+    public void KillSpiritEffects(bool immediateStop = false)
     {
         if( mBlade1.GetSpiritAbility() )
         {

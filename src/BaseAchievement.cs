@@ -105,7 +105,7 @@ public abstract class BaseAchievement {
         this.isWeekly = isWeekly;
     }
 
-    public void AddProgress(int value)
+    public void AddProgress(int value = 1)
     {
         // A completed achievement ignores further progress, so completion is reported only once.
         if (complete)

@@ -31,6 +31,12 @@ public class BattleState : BaseState
     public override void SimulateStartState(int parameter)
     {
         Begin(parameter);
+
+        // RESULTS reads the active camera; a finished simulation batch may have killed it.
+        if (CameraManager.Instance.GetActiveCamera() == null)
+        {
+            CameraManager.Instance.SetCamera(BaseCamera.CameraType.FIRSTPERSON, BladeManager.Instance.GetLocalBlade().transform, BladeManager.Instance.GetRemoteBlade().transform, 0.0f, new Vector3(3.0f, 1.2f, 0.0f), new Vector3(9.0f, 4.5f, 0.0f));
+        }
     }
 
     public override void EndState()

@@ -3,9 +3,10 @@ using UnityEngine;
 /// <summary>
 /// The blade-against-blade collision step, run once a frame after the blades have moved. When
 /// the two blades' collision circles overlap they bounce apart (an impulse weighted by each
-/// blade's weight), each takes a hit from the other (attack, closing speed, action states and
-/// level difference against its defence and stability), and the hit is handed to both blades'
-/// buffs and spirits and to the AI.
+/// blade's weight, eased by impact resistance), each takes a hit from the other
+/// (EncounterComponent's damage from attack, defence, action states and level difference, scaled
+/// by the closing speed; a strong enough run of spirit damage bursts a blade) and has its
+/// stability shaken, and the hit is handed to both blades' buffs and spirits and to the AI.
 /// </summary>
 public class BladeCollider
 {
@@ -30,6 +31,15 @@ public class BladeCollider
     /// Sideways kick the spinning blades give each other on contact.
     /// </summary>
     private const float k_spinKick = 0.75f;
+    /// <summary>
+    /// Damage scale of the slowest and the fastest hits.
+    /// </summary>
+    private const float k_minSpeedFactor = 0.5f;
+    /// <summary>
+    /// Lifetime of the clash sparks at a hit.
+    /// </summary>
+    private const float k_sparksDuration = 1.0f;
+    private const float k_maxSpeedFactor = 1.5f;
 
     private bool mInContact;
     private float mHitCooldown;
@@ -105,13 +115,28 @@ public class BladeCollider
 
         float speed = Mathf.Max(Mathf.Abs(closingSpeed), (velA - velB).magnitude * 0.5f) / k_referenceSpeed;
 
-        // Only the server (or a game on one device) decides damage; the other peer gets the
-        // positions through the networked variables.
+        // Only the server (or a game on one device) decides damage; in a networked match it goes
+        // to both peers as a damage message.
         if (!NetworkConnectionManager.Instance.IsMultiplayer() || NetworkConnectionManager.Instance.IsServer())
         {
-            ApplyHit(bladeA, bladeB, speed);
-            ApplyHit(bladeB, bladeA, speed);
+            float damageA, spiritDamageA, damageB, spiritDamageB;
+            GetHitDamage(bladeB, bladeA, speed, out damageA, out spiritDamageA);
+            GetHitDamage(bladeA, bladeB, speed, out damageB, out spiritDamageB);
+
+            if (NetworkConnectionManager.Instance.IsMultiplayer())
+            {
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageType.BladeDamage,
+                    new BladeDamageMessage(bladeA.Id, damageA, spiritDamageA, bladeB.Id, damageB, spiritDamageB, hitPos), true);
+            }
+            else
+            {
+                ApplyDamage(bladeA, damageA, spiritDamageA);
+                ApplyDamage(bladeB, damageB, spiritDamageB);
+            }
         }
+
+        ShakeStability(bladeB, bladeA, speed);
+        ShakeStability(bladeA, bladeB, speed);
 
         bladeA.HandleImpact(hitPos);
         bladeB.HandleImpact(hitPos);
@@ -122,7 +147,11 @@ public class BladeCollider
 
         if (!BattleSimulator.Instance.IsActive())
         {
-            EffectManager.Instance.PlayEffect("VFX/Emitters/ClashSystem", hitPos, Quaternion.identity);
+            Effect sparks = EffectManager.Instance.PlayEffect("VFX/Emitters/ClashSystem", hitPos, Quaternion.identity);
+            if (sparks.Duration <= 0.0f)
+            {
+                sparks.Duration = k_sparksDuration;
+            }
             CameraManager.Instance.PlayCameraImpact(speed >= 1.0f);
         }
     }
@@ -177,22 +206,64 @@ public class BladeCollider
     }
 
     /// <summary>
-    /// The defender takes the attacker's hit. An attacking blade hits harder; a defending or
-    /// evading blade takes less, a vulnerable one more. The hit also shakes the defender's
-    /// stability by the attacker's weight.
+    /// The damage the defender takes from the attacker's hit (EncounterComponent's formula: the
+    /// attacker's attack against the defender's defence, scaled by the level difference). A blade
+    /// attacking lands a full hit, or a partial one on a defending blade; an evading blade, or a
+    /// bump with no attack, takes an incidental hit. Faster hits do more, slower ones less.
     /// </summary>
-    private static void ApplyHit(SelroTor attacker, SelroTor defender, float speed)
+    private static void GetHitDamage(SelroTor attacker, SelroTor defender, float speed, out float damage, out float spiritDamage)
     {
-        // The attract battle behind the title screen is never decided.
-        if (defender.GetState() != SelroTor.SelroTorState.ACTIVE || GameStateManager.Instance.GetCurrentState() is IntroState)
+        damage = 0.0f;
+        spiritDamage = 0.0f;
+        if (defender.GetState() != SelroTor.SelroTorState.ACTIVE)
         {
             return;
         }
 
-        float hitPower = attacker.Attributes.Attack.GetValue() * GetActionFactor(attacker, defender) * AIBrain.Instance.GetLevelDiffDamageModifier(attacker);
-        defender.Attributes.HandleHit(hitPower, speed);
+        EncounterComponent.CalculateDamage(attacker, defender, GetDamageType(attacker, defender), out damage, out spiritDamage);
 
-        float strength = Mathf.Clamp01(speed * 0.5f * (0.5f + attacker.Attributes.Weight.GetValue()));
+        float speedFactor = Mathf.Clamp(speed, k_minSpeedFactor, k_maxSpeedFactor);
+        damage *= speedFactor;
+        spiritDamage *= speedFactor;
+    }
+
+    private static EncounterComponent.DamageType GetDamageType(SelroTor attacker, SelroTor defender)
+    {
+        if (attacker.ActiveActionState != SelroTor.ActionState.ATTACK)
+        {
+            return EncounterComponent.DamageType.Incidental;
+        }
+        switch (defender.ActiveActionState)
+        {
+            case SelroTor.ActionState.DEFEND:
+                return EncounterComponent.DamageType.Partial;
+            case SelroTor.ActionState.EVADE:
+                return EncounterComponent.DamageType.Incidental;
+            default:
+                return EncounterComponent.DamageType.Full;
+        }
+    }
+
+    private static void ApplyDamage(SelroTor blade, float damage, float spiritDamage)
+    {
+        if (damage > 0.0f || spiritDamage > 0.0f)
+        {
+            blade.Attributes.HandleDamage(damage, spiritDamage);
+        }
+    }
+
+    /// <summary>
+    /// A hit shakes the defender's stability by the closing speed and the attacker's weight; an
+    /// attacking blade shakes harder, a defending one is shaken less.
+    /// </summary>
+    private static void ShakeStability(SelroTor attacker, SelroTor defender, float speed)
+    {
+        if (defender.GetState() != SelroTor.SelroTorState.ACTIVE)
+        {
+            return;
+        }
+
+        float strength = Mathf.Clamp01(speed * 0.25f * (0.5f + attacker.Attributes.Weight.GetValue()) * GetActionFactor(attacker, defender));
         defender.StabilityComponent.HandleImpact(strength);
     }
 

@@ -38,6 +38,25 @@ public class BladeManager
         public float GetAgility() { return Agility; }
         public float GetBurst() { return Burst; }
 
+        // The same parts at other levels, as the opponent level pickers show them.
+        public float GetAttack(int topLevel, int middleLevel, int bottomLevel) { return AtLevels(topLevel, middleLevel, bottomLevel).Attack; }
+        public float GetDefense(int topLevel, int middleLevel, int bottomLevel) { return AtLevels(topLevel, middleLevel, bottomLevel).Defense; }
+        public float GetStamina(int topLevel, int middleLevel, int bottomLevel) { return AtLevels(topLevel, middleLevel, bottomLevel).Stamina; }
+        public float GetWeight(int topLevel, int middleLevel, int bottomLevel) { return AtLevels(topLevel, middleLevel, bottomLevel).Weight; }
+        public float GetAgility(int topLevel, int middleLevel, int bottomLevel) { return AtLevels(topLevel, middleLevel, bottomLevel).Agility; }
+        public float GetBurst(int topLevel, int middleLevel, int bottomLevel) { return AtLevels(topLevel, middleLevel, bottomLevel).Burst; }
+
+        private BladePart mTop;
+        private BladePart mMiddle;
+        private BladePart mBottom;
+
+        BladeStats AtLevels(int topLevel, int middleLevel, int bottomLevel)
+        {
+            BladeStats stats = new BladeStats();
+            stats.SetStats(mTop, topLevel, mMiddle, middleLevel, mBottom, bottomLevel);
+            return stats;
+        }
+
         /// <summary>
         /// Sums the parts' amounts at their current levels. A switch value above 0 adds the part's
         /// BladePartSwitch of that number (1 is the first) at the same level multiplier.
@@ -45,6 +64,9 @@ public class BladeManager
         public void SetStats(BladePart top, BladePart middle, BladePart bottom, int topSwitch = 0, int middleSwitch = 0, int bottomSwitch = 0)
         {
             Clear();
+            mTop = top;
+            mMiddle = middle;
+            mBottom = bottom;
             AddPart(top, top != null ? top.Level : 0, topSwitch);
             AddPart(middle, middle != null ? middle.Level : 0, middleSwitch);
             AddPart(bottom, bottom != null ? bottom.Level : 0, bottomSwitch);
@@ -56,6 +78,9 @@ public class BladeManager
         public void SetStats(BladePart top, int topLevel, BladePart middle, int middleLevel, BladePart bottom, int bottomLevel)
         {
             Clear();
+            mTop = top;
+            mMiddle = middle;
+            mBottom = bottom;
             AddPart(top, topLevel, 0);
             AddPart(middle, middleLevel, 0);
             AddPart(bottom, bottomLevel, 0);

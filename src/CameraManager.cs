@@ -266,7 +266,7 @@ public class CameraManager
     /// camera. With no active camera there is nothing to blend from, and the new camera takes over
     /// at once.
     /// </summary>
-    public void SetCamera(BaseCamera.CameraType type, Transform target0, Transform target1, float transitionLength, Vector3 vParam1, Vector3 vParam2)
+    public void SetCamera(BaseCamera.CameraType type, Transform target0, Transform target1 = null, float transitionLength = 0f, Vector3 vParam1 = default(Vector3), Vector3 vParam2 = default(Vector3))
 	{
         if (Locked)
         {
@@ -332,7 +332,7 @@ public class CameraManager
         return mMainCamera.fieldOfView;
     }
 
-	public void PlayCameraImpact(bool hard)
+	public void PlayCameraImpact(bool hard = false)
 	{
         // A new hit restarts the shake only once the current one is past 0.25 or idle. The hard
         // flag is always updated, so it can change the strength of a shake already playing.
@@ -345,7 +345,7 @@ public class CameraManager
 	}
 
 	//sets lighting
-	public void PlayLightFlash(Color color, float intensity, float duration)
+	public void PlayLightFlash(Color color, float intensity, float duration = 0.5f)
 	{
 		if (mMainCameraRenderEffect != null)
 		{

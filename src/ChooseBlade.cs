@@ -188,7 +188,7 @@ public class ChooseBlade : MonoBehaviour
 	/// Sets up materials, builds the description list and picks the starting entry. mDescriptions
 	/// must not be empty afterwards, because entry 0 and mCurrentSlot are indexed directly.
 	/// </summary>
-	public void Initialize(Transform parent, ChooseBladeAnimator.AnimationStyle animStyle, int currentSlot, bool allBlades, int forceConfiguration)
+	public void Initialize(Transform parent, ChooseBladeAnimator.AnimationStyle animStyle, int currentSlot, bool allBlades = false, int forceConfiguration = 0)
 	{
 		mAllBlades = allBlades;
 		mCurrentBladeStats = new BladeManager.BladeStats();

@@ -83,6 +83,15 @@ IPointerDownHandler, IPointerUpHandler, IPointerExitHandler, IPointerClickHandle
 		}
 	}
 
+	// A click is refused until CLICK_DELAY has passed since the last one.
+	void Update()
+	{
+		if(_clickDelay > 0)
+		{
+			_clickDelay -= Time.deltaTime;
+		}
+	}
+
 	public void OnPointerClick(PointerEventData eventData)
 	{
 		if(_enabled == false)

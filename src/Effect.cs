@@ -44,6 +44,7 @@ public class Effect : MonoBehaviour
     private float mTime;
     private float mStopTime;
     private Action<Effect> mKilledCallback;
+    private ParticleSystem[] mParticles;
 
     public virtual void Initialize()
     {
@@ -51,6 +52,7 @@ public class Effect : MonoBehaviour
         mStopping = false;
         mTime = 0.0f;
         mStopTime = 0.0f;
+        mParticles = GetComponentsInChildren<ParticleSystem>();
 
         gameObject.SetActive(true);
 
@@ -92,7 +94,28 @@ public class Effect : MonoBehaviour
     /// </summary>
     public bool CanRecycle()
     {
-        return !mAlive || (mStopping && mStopTime >= k_fadeOutTime);
+        if (!mAlive)
+        {
+            return true;
+        }
+        // A particle effect is done once it has run and none of its systems has a particle left.
+        if ((mStopping || mTime > 0.0f) && mParticles != null && mParticles.Length > 0 && !AnyParticleAlive())
+        {
+            return true;
+        }
+        return mStopping && mStopTime >= k_fadeOutTime;
+    }
+
+    private bool AnyParticleAlive()
+    {
+        for (int i = 0; i < mParticles.Length; i++)
+        {
+            if (mParticles[i] != null && mParticles[i].IsAlive())
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public float GetAge()
@@ -110,10 +133,15 @@ public class Effect : MonoBehaviour
             return;
         }
 
-        ParticleSystem[] particles = GetComponentsInChildren<ParticleSystem>();
-        for (int i = 0; i < particles.Length; i++)
+        if (mParticles != null)
         {
-            particles[i].Stop();
+            for (int i = 0; i < mParticles.Length; i++)
+            {
+                if (mParticles[i] != null)
+                {
+                    mParticles[i].Stop();
+                }
+            }
         }
 
         if (immediate)

@@ -287,7 +287,7 @@ public class MoveComponent {
         return speed * (1.0f - mBrake) * mActiveMovement.GetForceModifier();
     }
 
-    public void OverrideDrivingForce(bool enable, float force) {
+    public void OverrideDrivingForce(bool enable, float force = 0f) {
         mOverrideDrivingForce = force;
         mUseOverrideDrivingForce = enable;
     }
@@ -300,7 +300,7 @@ public class MoveComponent {
         mBrake = brakeAmount;
     }
 
-    public void Teleport(Vector3 pos, Vector3 vel, bool cleanTrail) {
+    public void Teleport(Vector3 pos, Vector3 vel = default(Vector3), bool cleanTrail = false) {
         float groundY = ArenaManager.Instance.GetGroundYValueAtLocation(pos) + 0.02f;
 
         // The effect velocity becomes the jump offset, so effects point along the teleport.
@@ -326,7 +326,7 @@ public class MoveComponent {
         }
     }
 
-    public void TeleportOffGround(Vector3 pos, Vector3 vel, bool cleanTrail) {
+    public void TeleportOffGround(Vector3 pos, Vector3 vel, bool cleanTrail = false) {
         mOnGround = false;
         float groundY = ArenaManager.Instance.GetGroundYValueAtLocation(pos) + 0.02f;
 

@@ -15,7 +15,7 @@ public class PlayerProfileState : BaseState
         base.EndState();
     }
 
-    public override void NextState( StateType nextState, int nextStateParameter )
+    public override void NextState( StateType nextState, int nextStateParameter = -1 )
     {
         UIManager.Instance.FadeOut( true, true, 0.25f, delegate()
         {

@@ -50,7 +50,7 @@ public class RegionGlobeScene : MonoBehaviour {
 		BackgroundContainer.AnimateScaleTo(new Vector3(1f,1f,1f), duration, EaseMode.Out, EaseType.Exponential, new Vector3(1.3f,1.3f,1f), delay);
 	}
 
-	public void Init(bool leftEnabled, bool rightEnabled, bool showPins)
+	public void Init(bool leftEnabled, bool rightEnabled, bool showPins = false)
 	{
 		GlobeLeft.Init(SceneCamera.orthographicSize * 2f, RegionGlobeController.GlobeSide.Left, showPins);
 		GlobeRight.Init(SceneCamera.orthographicSize * 2f, RegionGlobeController.GlobeSide.Right, showPins);

@@ -21,7 +21,7 @@ public class RenderEffectComponent
         mBlade = blade;
     }
 
-    public void ActivateRotation(bool activate, float angleStep)
+    public void ActivateRotation(bool activate, float angleStep = 0f)
     {
         mRotationActive = activate;
         mAngleStep = angleStep;

@@ -202,7 +202,7 @@ public class SlingShockArena : MonoBehaviour
         if (NetworkConnectionManager.Instance.IsServer() || !NetworkConnectionManager.Instance.IsMultiplayer())
         {
             SelroTor otherBlade = BladeManager.Instance.GetOtherBlade(selrotor);
-            NetworkMessageManager.Instance.SendMessage(Message.StartAI, new StartAIScenarioMessage(selrotor.Id, otherBlade.Id, (int) SelroTor.ExtraAttack.Slingshock));
+            NetworkMessageManager.Instance.SendMessage(Message.StartAI, new StartAIScenarioMessage(selrotor.Id, otherBlade.Id, (int) AIScenario.AIScenarioType.RELAUNCH));
         }
     }
 }

@@ -61,18 +61,18 @@ public class Translator
         }
     }
 
-    public string Token(string token)
+    public string Token(string localizeTerm)
     {
-        if (string.IsNullOrEmpty(token))
-            return token;
+        if (string.IsNullOrEmpty(localizeTerm))
+            return localizeTerm;
 
         Load();
 
         string text;
-        if (mTexts.TryGetValue(token, out text))
+        if (mTexts.TryGetValue(localizeTerm, out text))
             return text;
 
-        return token;
+        return localizeTerm;
     }
 
     /// <summary>

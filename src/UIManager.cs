@@ -216,7 +216,7 @@ public class UIManager
 
   }
 
-	public void FadeIn(bool world, bool ui, float time, FadeCompleteDelegate fadeCompleteDelegate)
+	public void FadeIn(bool world = true, bool ui = true, float time = 0.25f, FadeCompleteDelegate fadeCompleteDelegate = null)
 	{
 		mFadeWorld = world;
 		mFadeUI = ui;
@@ -237,7 +237,7 @@ public class UIManager
 		}
 	}
 
-	public void FadeOut(bool world, bool ui, float time, FadeCompleteDelegate fadeCompleteDelegate)
+	public void FadeOut(bool world = true, bool ui = true, float time = 0.25f, FadeCompleteDelegate fadeCompleteDelegate = null)
 	{
 		mFadeWorld = world;
 		mFadeUI = ui;

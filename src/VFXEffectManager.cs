@@ -451,7 +451,7 @@ public class VFXEffectManager
             rv.EmitterMesh.SetLayer(layer);
             
             //Parent the mesh to the transform if local space.
-            if(rv.EmitterDesc.EmitSpace == VFXEmitterDesc.VFXEmitSpace.VFX_Local)
+            if(rv.EmitterDesc.EmitSpace == VFXSpace.Local)
             {
                 // Only local-space emitters carry their mesh along with the transform. Other
                 // meshes stay under the VFX root, so their particles do not follow the emitter
@@ -718,7 +718,7 @@ public class VFXEffectManager
         {
             mStringBuilder.Length = 0;
             mStringBuilder.Append(name);
-            if(blendType == VFXEmitterDesc.VFXBlendType.VFX_BlendMat)
+            if(blendType == VFXEmitterDesc.VFXBlendType.Blend)
             {
                 mStringBuilder.Append("_blend");
             }
@@ -749,7 +749,7 @@ public class VFXEffectManager
                     Material newMat = (Material)new Material(mat);
                     newMat.name = nameOut;
                     
-                    if(blendType == VFXEmitterDesc.VFXBlendType.VFX_BlendMat)
+                    if(blendType == VFXEmitterDesc.VFXBlendType.Blend)
                     {
                         if(velocityStretch)
                         {
