@@ -28,6 +28,10 @@ public class Main : MonoBehaviour
 
         CreateSceneCameras();
 
+        // The scene's own managers that live on objects: videos and the remote-control blade.
+        gameObject.AddComponent<VideoManager>();
+        gameObject.AddComponent<RCBladeController>();
+
         // Job queue, save data, effects, audio, spine, dialogs, input and notifications.
         PlatformCore.InitializeCore();
 
@@ -35,6 +39,7 @@ public class Main : MonoBehaviour
         UIManager.Instance.Initialize();
 
         // The managers that load their data once at start.
+        BuffManager.Instance.Initialize();
         CameraManager.Instance.Initialize();
         ProjectileManager.Instance.Initialize();
         NetworkVariableManager.Instance.Initialize();

@@ -144,8 +144,26 @@ namespace UnityEngine
                 }
             }
             c.m_GameObject = this;
+            if (c is MonoBehaviour) FillSerializedContainers(c);
             m_Components.Add(c);
             return c;
+        }
+
+        // As Unity's serializer does, a script's serialized arrays, lists and plain serializable
+        // classes are never null: the ones the constructor left null get empty instances.
+        private static void FillSerializedContainers(Component c)
+        {
+            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!Cloner.IsSerialized(f) || f.GetValue(c) != null) continue;
+                    Type ft = f.FieldType;
+                    if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(ft));
+                }
+            }
         }
 
         // Adding a RectTransform replaces the plain Transform, keeping the place in the hierarchy.

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Resources: loads assets by path from JSON files in
 // <AppContext.BaseDirectory>/Resources/<path>.json (src/Resources is copied to the output).
 //  - A prefab: {"name":"X","active":true,"layer":0,"tag":"T","components":[{"type":"ClassName",
-//    "enabled":true,"fields":{...}}],"children":[{...}]}; a "Transform"/"RectTransform" entry sets the
+//    "enabled":true,"blanks":false,"fields":{...}}],"children":[{...}]}; a "Transform"/"RectTransform" entry sets the
 //    transform (a RectTransform entry makes it one).
 //  - Any other asset: {"type":"ClassName","name":"X","fields":{...}} ("type" optional: the asked type).
 //  - Field values: JSON numbers, strings, bools, enums by name, arrays for arrays/lists, objects for
@@ -214,6 +214,8 @@ namespace UnityEngine
 
         // ---- prefabs ----------------------------------------------------------------------------
 
+        private static readonly List<Component> s_WantBlanks = new List<Component>();
+
         private static GameObject BuildPrefab(JsonElement json, string path)
         {
             Engine.s_AssetMode++;
@@ -227,6 +229,11 @@ namespace UnityEngine
                 {
                     JsonValues.Fill(entry.Key, entry.Value, false, resolver, path);
                 }
+                foreach (Component c in s_WantBlanks)
+                {
+                    FillBlankReferences(c, c.gameObject);
+                }
+                s_WantBlanks.Clear();
                 return root;
             }
             finally
@@ -260,6 +267,10 @@ namespace UnityEngine
                     if (b != null && entry.TryGetProperty("enabled", out enabled) && enabled.ValueKind == JsonValueKind.False) b.m_Enabled = false;
                     JsonElement fields;
                     if (entry.TryGetProperty("fields", out fields)) pending.Add(new KeyValuePair<Component, JsonElement>(c, fields));
+                    // "blanks": true gives the reference fields the entry leaves empty blank objects, as
+                    // a placeholder prefab's component gets them.
+                    JsonElement blanks;
+                    if (entry.TryGetProperty("blanks", out blanks) && blanks.ValueKind == JsonValueKind.True) s_WantBlanks.Add(c);
                 }
             }
             if (json.TryGetProperty("children", out value) && value.ValueKind == JsonValueKind.Array)
@@ -438,8 +449,20 @@ namespace UnityEngine
             }
         }
 
+        private static int s_PrefabDepth;
+
         private static Object BlankFor(Type type, string name, GameObject root)
         {
+            // A prefab field named after a component class ("QuickNavigationPrefab") gets that
+            // class's placeholder prefab, as a field named by a path would; one level deep.
+            string prefabName = name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 6) : name;
+            Type named = type == typeof(GameObject) && s_PrefabDepth == 0 ? TypeFinder.Find(prefabName, typeof(Component)) : null;
+            if (named != null && IsPlaceableComponent(named))
+            {
+                s_PrefabDepth++;
+                try { return Placeholder(prefabName, typeof(GameObject)); }
+                finally { s_PrefabDepth--; }
+            }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(RectTransform) && type.IsAbstract) return null;
