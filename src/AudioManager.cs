@@ -46,7 +46,11 @@ public class AudioManager
     {
         mCues = new Dictionary<string, AudioCue>();
         mPlaying = new List<PlayingCue>();
-        mTypeVolumes = new float[] { 1.0f, 1.0f, 1.0f, 1.0f };
+        // The settings' sound and music switches as the player left them (Effect, UI, Music,
+        // PitchEffect).
+        float sfx = PlayerSaveDataManager.Instance.SFXEnabled ? 1.0f : 0.0f;
+        float music = PlayerSaveDataManager.Instance.MusicEnabled ? 1.0f : 0.0f;
+        mTypeVolumes = new float[] { sfx, sfx, music, sfx };
         mNextId = 1;
         return true;
     }

@@ -279,7 +279,7 @@ public class BattleState : BaseState
     }
 
     /// <summary>
-    /// The sling shock arena's relaunch: the blade is put back into the arena at full charge.
+    /// Runs the scenario the message names for its two blades (the sling shock arena sends the relaunch).
     /// </summary>
     private void HandleStartAIScenarioMessage(NetworkMessageBase message)
     {
@@ -291,7 +291,7 @@ public class BattleState : BaseState
 
         SelroTor blade0 = BladeManager.Instance.GetBladeById(scenarioMessage.mBlade0);
         SelroTor blade1 = BladeManager.Instance.GetBladeById(scenarioMessage.mBlade1);
-        AIBrain.Instance.RunAIScenario(AIScenario.AIScenarioType.RELAUNCH, blade0, blade1);
+        AIBrain.Instance.RunAIScenario((AIScenario.AIScenarioType)scenarioMessage.mScenario, blade0, blade1);
     }
 
     /// <summary>

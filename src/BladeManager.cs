@@ -224,6 +224,46 @@ public class BladeManager
     // Blades in battle
 
     /// <summary>
+    /// The states create the battle blades by sending CREATE_BLADE (looped back, or from the
+    /// server in multiplayer); this builds them.
+    /// </summary>
+    public void Initialize()
+    {
+        NetworkMessageManager.Instance.RegisterMessageHandler(NetworkMessageType.CREATE_BLADE, new CreateBladeMessage(), HandleCreateBladeMessage, null);
+    }
+
+    /// <summary>
+    /// Slot 0 is the server's (or the single player's) blade, slot 1 the other one; the blade this
+    /// machine plays is the local one. A blade already in the slot is replaced.
+    /// </summary>
+    void HandleCreateBladeMessage(NetworkMessageBase message)
+    {
+        CreateBladeMessage msg = (CreateBladeMessage)message;
+        BladeDescription description = new BladeDescription(msg.mTopId, msg.mMiddleId, msg.mBottomId, msg.mTopLevel, msg.mMiddleLevel, msg.mBottomLevel);
+        bool serverSide = !NetworkConnectionManager.Instance.IsMultiplayer() || NetworkConnectionManager.Instance.IsServer();
+        bool isLocal = (msg.mBladeId == 0) == serverSide;
+
+        SelroTor blade = CreateSelroTor(msg.mBladeId, isLocal, description);
+        if (isLocal)
+        {
+            DestroyBlade(mLocalBlade);
+            mLocalBlade = blade;
+        }
+        else
+        {
+            DestroyBlade(mRemoteBlade);
+            mRemoteBlade = blade;
+        }
+
+        // A host that has both players' blades starts the battle; the switch tells the client.
+        if (NetworkConnectionManager.Instance.IsMultiplayer() && NetworkConnectionManager.Instance.IsServer() &&
+            mLocalBlade != null && mRemoteBlade != null)
+        {
+            GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLEINTRO, 0);
+        }
+    }
+
+    /// <summary>
     /// Creates a blade from the SelroTor prefab with the described parts. Id 0 is player one, 1 is
     /// player two.
     /// </summary>

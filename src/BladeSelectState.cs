@@ -4,7 +4,7 @@ using UnityEngine;
 /// Choosing the player's blade for a battle set up in the battle menu (BladeSelectDialog in
 /// select mode). What happens after the choice depends on BattleMenuModel.Mode: a battle against
 /// the chosen or a random opponent, the multiplayer lounge, a battle request to a friend, a
-/// VELDAREX tournament entry or training.
+/// VELDAREX tournament entry, a challenge or training.
 /// </summary>
 public class BladeSelectState : BaseState
 {
@@ -50,7 +50,18 @@ public class BladeSelectState : BaseState
                 break;
 
             case BattleMenuModel.BattleMode.TRAINING:
+                // The training menu chose the type through the blade requirement.
+                TrainingState.CurrentType = model.AbilityTypeRequirement;
                 NextState(StateType.TRAINING, 0);
+                break;
+
+            case BattleMenuModel.BattleMode.CHALLENGE:
+                // The entry is paid once the blade is chosen; the challenge then runs as a
+                // tournament, one opponent a round.
+                PlayerSaveDataManager.Instance.ModifyPoints(-model.SelectedChallenge.entryCost);
+                PlayerSaveDataManager.Instance.SavePlayerData(true);
+                MatchManager.Instance.StartTournament(model.SelectedChallenge, 0);
+                NextState(StateType.TOURNAMENTPROGRESS, 0);
                 break;
 
             case BattleMenuModel.BattleMode.MULTIPLAYER_HOST:
@@ -83,35 +94,20 @@ public class BladeSelectState : BaseState
                 break;
 
             default:
-                // Custom, recent and league exhibitions and challenges: the opponent was chosen
-                // before this screen.
+                // Custom, recent and league exhibitions: the opponent was chosen before this
+                // screen.
                 StartBattle();
                 break;
         }
     }
 
     /// <summary>
-    /// Called by EnterVELDAREXTournamentDialog once the entry is accepted: the VELDAREX match in the
-    /// tournament's arena against BattleMenuModel's opponent.
+    /// Called by EnterVELDAREXTournamentDialog once the entry is accepted: on to the tournament's
+    /// overview in the battle menu, where each opponent is chosen before its match.
     /// </summary>
     public void BattleVELDAREX()
     {
-        UIManager.Instance.FadeOut(true, true, 0.25f, delegate
-        {
-            DialogManager.Instance.Hide("EnterVELDAREXTournamentDialog");
-            DialogManager.Instance.Hide("BladeSelectDialog");
-
-            int arenaId = VELDAREXTournamentManager.Instance.ActiveTournament.ArenaID;
-            ArenaManager.Instance.SetCurrentArena(arenaId);
-            ArenaManager.Instance.ShowVELDAREXLogo(true);
-            ArenaManager.Instance.SetVELDAREXLogoTint(ArenaManager.Instance.GetArenaDescs(arenaId).UIColor);
-
-            BattleMenuModel.Instance.IsVeldarexMatch = true;
-            MatchManager.Instance.IsVELDAREX = true;
-            ChatServer.Instance.SetCurrentStatus(FriendStatus.InBattle);
-
-            CreateBladesAndStart();
-        });
+        NextState(StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_VELDAREX_OVERVIEW);
     }
 
     private void StartBattle()

@@ -65,6 +65,8 @@ public class FriendsListDialog : DialogController
         yield return DataManager.Instance.UpdateFriendList();
 
         LoadingWheel.SetActive(false);
+
+        BuildFriendsList();
     }
 
     public override void Exit(bool terminate)

@@ -19,6 +19,8 @@ public class HostGameDialog : DialogController
 	public override void Enter ()
 	{
 		base.Enter ();
+        // Opens the game the address and short game id on this screen lead to.
+        NetworkConnectionManager.Instance.HostFriendGame(null);
         Entered();
 	}
 

@@ -211,7 +211,8 @@ public class IntroDialog : DialogController
         // in local time.
         if (timeSinceLastSync.TotalHours > 24)
         {
-            StartCoroutine(VideoManager.Instance.SyncVideos());
+            // Run on the manager: the intro's own coroutines stop when it is hidden.
+            VideoManager.Instance.StartCoroutine(VideoManager.Instance.SyncVideos());
         }
         
         Entered();

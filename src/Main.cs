@@ -40,6 +40,7 @@ public class Main : MonoBehaviour
 
         // The managers that load their data once at start.
         BuffManager.Instance.Initialize();
+        BladeManager.Instance.Initialize();
         CameraManager.Instance.Initialize();
         ProjectileManager.Instance.Initialize();
         NetworkVariableManager.Instance.Initialize();

@@ -129,6 +129,13 @@ public class MatchResultModel : EventDispatcher
 
         PlayerSaveDataManager.Instance.ModifyPoints(Coins + BonusCoins);
 
+        // A VELDAREX match counts in its tournament: the points for beating the chosen opponent,
+        // or the loss or draw.
+        if (MatchManager.Instance.IsVELDAREX && VELDAREXTournamentManager.Instance.ActiveTournament != null)
+        {
+            RecordVELDAREXResult(winner);
+        }
+
         mParts = new List<PartResult>();
         if (CurrentSelroTor != null)
         {
@@ -139,6 +146,23 @@ public class MatchResultModel : EventDispatcher
                 AddPartExp(CurrentSelroTor.Middle, exp);
             }
             AddPartExp(CurrentSelroTor.Bottom, exp);
+        }
+    }
+
+    private static void RecordVELDAREXResult(int winner)
+    {
+        VELDAREXTournamentManager manager = VELDAREXTournamentManager.Instance;
+        if (winner == 1)
+        {
+            manager.AddPlayerWin(manager.GetBattlePoints(MatchManager.Instance.GetVELDAREXOpponentDifficulty(), true, MatchManager.Instance.GetBurst()));
+        }
+        else if (winner == 2)
+        {
+            manager.AddPLayerLoss();
+        }
+        else
+        {
+            manager.AddPlayerDraw();
         }
     }
 

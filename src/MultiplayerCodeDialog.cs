@@ -55,6 +55,7 @@ public class MultiplayerCodeDialog : DialogController
 
     public void OnEnterClick()
     {
+        NetworkConnectionManager.Instance.JoinGame(NetworkUtility.GetIPAddressFromShortGameId(inputField.text));
         Close();
     }
 

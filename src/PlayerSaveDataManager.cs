@@ -466,9 +466,29 @@ public class PlayerSaveDataManager
             {
                 s_Instance = new PlayerSaveDataManager();
                 s_Instance.LoadPlayerData();
+                SaveLoadManager.Instance.AddLoadHandler(s_Instance.OnSaveFileLoaded);
             }
             return s_Instance;
         }
+    }
+
+    /// <summary>
+    /// The save file was read again (cleared by the settings): a file without the player's data
+    /// gives a new player, who keeps only a running age-gate lockout.
+    /// </summary>
+    void OnSaveFileLoaded(SaveLoadManager.SaveLoadFile file)
+    {
+        if (file.GetSaveLoadRecord(kRecordName, false) != null)
+        {
+            return;
+        }
+        SaveLoadManager.Instance.RemoveLoadHandler(OnSaveFileLoaded);
+        PlayerSaveDataManager fresh = new PlayerSaveDataManager();
+        fresh.AgeGateLocked = AgeGateLocked;
+        fresh.AgeGateUnlockDate = AgeGateUnlockDate;
+        s_Instance = fresh;
+        fresh.LoadPlayerData();
+        SaveLoadManager.Instance.AddLoadHandler(fresh.OnSaveFileLoaded);
     }
 
     public List<BladeSlot> mBladeSlots = new List<BladeSlot>();

@@ -549,6 +549,9 @@ public class SaveLoadManager
     {
 
         mSaveLoadFile.RemoveAllRecords();
+        // The data holders read the emptied file again, as on a first start.
+        foreach (LoadDelegate loadDelegate in mLoadHandlers.ToArray())
+            loadDelegate(mSaveLoadFile);
         WriteSaveFileToDisk();
     }
 

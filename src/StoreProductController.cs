@@ -47,7 +47,16 @@ public class StoreProductController : MonoBehaviour
     /// </summary>
     public void Init(BladePart part, int variant, int cost)
     {
-        mainPart = part;
+        // The panel holds its own (hidden) object of the part in this variant, so the part it
+        // offers, and the id the store unlocks from it (GetBladePartId), is that variant.
+        BladePartId id = part.GetBladePartId();
+        id = new BladePartId(id.ObjectName, variant, id.PartType);
+        GameObject partObject = id.PartType == BladeManager.BladePartType.TOP ? BladeManager.Instance.GetBladeTopObj(id)
+            : id.PartType == BladeManager.BladePartType.MIDDLE ? BladeManager.Instance.GetBladeMiddleObj(id)
+            : BladeManager.Instance.GetBladeBottomObj(id);
+        partObject.SetActive(false);
+        partObject.transform.SetParent(transform, false);
+        mainPart = partObject.GetComponent<BladePart>();
         this.variant = variant;
         nameText.text = part.PartName.ToUpper();
         descriptionText.text = string.IsNullOrEmpty(part.AliasName) ? string.Empty : part.AliasName.ToUpper();

@@ -29,7 +29,26 @@ public class TournamentResultsState : BaseState
             }
         }
 
+        AwardPlace();
+
         DialogManager.Instance.Show("TournamentResultsDialog", null, parameter);
+    }
+
+    /// <summary>
+    /// Pays the coins and blader points of the place reached and tells the achievements the
+    /// tournament is over (while MatchManager still holds it).
+    /// </summary>
+    void AwardPlace()
+    {
+        Tournament tournament = MatchManager.Instance.GetCurrentTournament();
+        if (tournament == null)
+            return;
+
+        int place = MatchManager.Instance.GetTournamentPlace();
+        PlayerSaveDataManager.Instance.ModifyPoints(tournament.GetPoints(place));
+        BeymasterManager.Instance.AddPoints(tournament.GetExperience(place));
+        AchievementManager.Instance.CompleteTournament(BladeManager.Instance.GetLocalBlade());
+        PlayerSaveDataManager.Instance.SavePlayerData(false);
     }
 
     public override void EndState()
@@ -44,7 +63,7 @@ public class TournamentResultsState : BaseState
 
     /// <summary>
     /// Runs once per entry: the tournament is finished, so it is cleared before going back to the
-    /// tournament menu.
+    /// tournament menu, or for a challenge chosen in the battle menu to its list of challenges.
     /// </summary>
     public void Continue()
     {
@@ -52,11 +71,18 @@ public class TournamentResultsState : BaseState
             return;
         mContinued = true;
 
+        BattleMenuModel model = BattleMenuModel.Instance;
+        bool battleMenuChallenge = model.Mode == BattleMenuModel.BattleMode.CHALLENGE &&
+            model.SelectedChallenge == MatchManager.Instance.GetCurrentTournament();
+
         BladeManager.Instance.ClearBlades();
         AIBrain.Instance.StopMatch();
         MatchManager.Instance.StartTournament(null, 0);
 
-        NextState(StateType.TOURNAMENTMENU, 0);
+        if (battleMenuChallenge)
+            NextState(StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_CHALLENGES);
+        else
+            NextState(StateType.TOURNAMENTMENU, 0);
     }
 
     public override void NextState(StateType nextState, int nextStateParameter)

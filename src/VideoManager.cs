@@ -115,6 +115,11 @@ public class VideoManager : MonoBehaviour
 
         if (mHasSynced == true)
         {
+            // A sync already started (the intro's) may still be loading: the caller waits for its lists.
+            while (mAds == null)
+            {
+                yield return null;
+            }
             yield break;
         }
 

@@ -26,8 +26,12 @@ namespace UnityEngine
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
             Debug.Log("Handheld.PlayFullScreenMovie: " + path + " (" + controlMode + ", " + scalingMode + ")");
+            LastMovie = path;
             return true;
         }
+
+        /// <summary>The path of the movie played last (what the player would have watched; tests may clear it).</summary>
+        public static string LastMovie { get; set; }
 
         public static void Vibrate()
         {

@@ -214,11 +214,15 @@ namespace UnityEngine
 
         // ---- prefabs ----------------------------------------------------------------------------
 
-        private static readonly List<Component> s_WantBlanks = new List<Component>();
+        // The components of the prefab being built that asked for blanks; a prefab loaded while
+        // resolving its fields keeps its own list.
+        private static List<Component> s_WantBlanks = new List<Component>();
 
         private static GameObject BuildPrefab(JsonElement json, string path)
         {
             Engine.s_AssetMode++;
+            List<Component> outerBlanks = s_WantBlanks;
+            s_WantBlanks = new List<Component>();
             try
             {
                 List<KeyValuePair<Component, JsonElement>> pending = new List<KeyValuePair<Component, JsonElement>>();
@@ -233,11 +237,11 @@ namespace UnityEngine
                 {
                     FillBlankReferences(c, c.gameObject);
                 }
-                s_WantBlanks.Clear();
                 return root;
             }
             finally
             {
+                s_WantBlanks = outerBlanks;
                 Engine.s_AssetMode--;
             }
         }
@@ -429,6 +433,8 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!Cloner.IsSerialized(f)) continue;
+                    // A field hidden from the inspector is never set in a prefab: it stays empty.
+                    if (f.IsDefined(typeof(HideInInspector), false)) continue;
                     Type ft = f.FieldType;
                     if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()))
                     {
@@ -454,13 +460,14 @@ namespace UnityEngine
         private static Object BlankFor(Type type, string name, GameObject root)
         {
             // A prefab field named after a component class ("QuickNavigationPrefab") gets that
-            // class's placeholder prefab, as a field named by a path would; one level deep.
+            // class's prefab, as a field named by a path would: Resources/<Class>.json when shipped,
+            // else its placeholder prefab, one level deep.
             string prefabName = name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 6) : name;
             Type named = type == typeof(GameObject) && s_PrefabDepth == 0 ? TypeFinder.Find(prefabName, typeof(Component)) : null;
             if (named != null && IsPlaceableComponent(named))
             {
                 s_PrefabDepth++;
-                try { return Placeholder(prefabName, typeof(GameObject)); }
+                try { return Load(prefabName, typeof(GameObject)); }
                 finally { s_PrefabDepth--; }
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))

@@ -106,6 +106,11 @@ namespace Game.Tests
                     {
                         field.SetValue(null, null);
                     }
+                    // Per-process flags (the splash played, the videos synced) start false in a new app.
+                    if (!field.IsLiteral && !field.IsInitOnly && field.FieldType == typeof(bool))
+                    {
+                        field.SetValue(null, false);
+                    }
                 }
                 foreach (PropertyInfo property in type.GetProperties(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 {

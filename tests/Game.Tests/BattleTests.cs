@@ -1,0 +1,209 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleTests
+    {
+        [Fact]
+        public void ABattleAgainstTheAIRunsFromTheIntroToTheResults()
+        {
+            using (GameRun game = new GameRun())
+            {
+                // Earlier matches left the player's parts 40 short of level 2, so any result levels them.
+                BladeDescription blade = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
+                BladePartId[] parts = { blade.Top, blade.Middle, blade.Bottom };
+                foreach (BladePartId part in parts)
+                {
+                    PlayerSaveDataManager.Instance.AddBladePartExp(part, 60);
+                }
+                int coins = PlayerSaveDataManager.Instance.GetNumPoints();
+
+                game.Dialog<IntroDialog>("Intro").OnBattleClick();
+                game.Frames(2);
+                game.Dialog<BattleTypeSelectDialog>("BattleTypeSelectDialog").OnQuickBattleClicked();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
+                BattleMenuDialog menu = game.Dialog<BattleMenuDialog>("BattleMenuDialog");
+                ((QuickBattleMenu)menu.QuickBattle).OfflineExhibitionClicked();
+                ((ExhibitionMenu)menu.Exhibition).CustomOpponentClick();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEOPPONENT, 100));
+                ChooseOpponentDialog opponent = game.Dialog<ChooseOpponentDialog>("ChooseOpponentDialog");
+                opponent.NextTop();
+                opponent.NextBottom();
+                opponent.Play();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.SELECT_BLADE, 100));
+                BladeDescription chosen = BattleMenuModel.Instance.OpponentBladeDescription;
+                game.Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLEINTRO, 100));
+                Assert.Equal(chosen.Top, BladeManager.Instance.GetRemoteBlade().Top.GetBladePartId());
+                Assert.Equal(chosen.Bottom, BladeManager.Instance.GetRemoteBlade().Bottom.GetBladePartId());
+
+                // Rounds until a blade has the winning rounds, each launched with the rip.
+                do
+                {
+                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.LAUNCH, 1000));
+                    Rip(game);
+                    if (MatchManager.Instance.GetCurrentRound() == 1)
+                    {
+                        SpiritAttack(game);
+                    }
+                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.RESULTS, 6000));
+                    Assert.NotEqual(0, MatchManager.Instance.GetRoundWinner());
+                }
+                while (!MatchManager.Instance.MatchIsOver());
+                Assert.Contains(MatchManager.Instance.GetMatchWinner(), new[] { 1, 2 });
+
+                MatchResultsDialog results = null;
+                Assert.True(game.RunUntil(() => (results = game.Dialog<MatchResultsDialog>("MatchResultsDialog")) != null, 1000));
+                int levelUps = 0;
+                Assert.True(game.RunUntil(() =>
+                {
+                    if (results.levelUpScreen.IsOpen) { levelUps++; results.levelUpScreen.OnContinueClick(); }
+                    return results.resultsScreen.IsComplete;
+                }, 1000));
+
+                MatchResultModel model = MatchResultModel.Instance;
+                Assert.True(model.Coins > 0);
+                Assert.Equal(coins + model.Coins + model.BonusCoins, PlayerSaveDataManager.Instance.GetNumPoints());
+                Assert.Equal(3, levelUps);
+                foreach (BladePartId part in parts)
+                {
+                    Assert.Equal(2, PlayerSaveDataManager.Instance.GetBladePartLevel(part));
+                }
+                results.Continue();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEBLADE, 100));
+            }
+        }
+
+        [Fact]
+        public void TheArenaChosenForASinglePlayerMatchIsTheBattleArena()
+        {
+            using (GameRun game = new GameRun())
+            {
+                // A second arena, as the store would unlock it.
+                foreach (ArenaDesc arena in ArenaManager.Instance.GetArenaDescs())
+                {
+                    PlayerSaveDataManager.Instance.UnlockArena(arena.Id);
+                }
+                game.Dialog<IntroDialog>("Intro").OnBeyLockerClick();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEBLADE, 100));
+                ((ChooseBladesState)game.State).Play();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.SINGLEPLAYERSETUP, 100));
+                SinglePlayerDialog setup = game.Dialog<SinglePlayerDialog>("SinglePlayerDialog");
+                game.Frames(5);
+                int before = ArenaManager.Instance.GetCurrentArenaId();
+                setup.NextArena();
+                setup.RandomOpponent();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLEINTRO, 100));
+                int chosen = ArenaManager.Instance.GetCurrentArenaId();
+                Assert.NotEqual(before, chosen);
+                Assert.NotNull(BladeManager.Instance.GetRemoteBlade());
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.LAUNCH, 1000));
+                Assert.Equal(chosen, ArenaManager.Instance.GetCurrentArenaId());
+                Assert.Equal(chosen, PlayerSaveDataManager.Instance.CurrentArena);
+            }
+        }
+
+        [Theory]
+        [InlineData(1, 1)]
+        [InlineData(0, 2)]
+        public void TheBladeThatBurstsLosesTheRound(int burstingSlot, int winner)
+        {
+            using (GameRun game = new GameRun())
+            {
+                game.Dialog<IntroDialog>("Intro").OnInstantBattleClick();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE, 300));
+                game.Frames(10);
+                Assert.False(MatchManager.Instance.HasRoundResult());
+
+                BladeManager.Instance.GetBladeById(burstingSlot).SetToExploding();
+                game.Frames(1);
+                Assert.Equal(winner, MatchManager.Instance.GetRoundWinner());
+                Assert.True(MatchManager.Instance.GetBurst());
+            }
+        }
+
+        [Fact]
+        public void AMatchEndsWhenABladeHasTheWinningRounds()
+        {
+            MatchManager match = new MatchManager();
+            match.NewMatch();
+            match.NewRound();
+            match.SetRoundResult(2, true);
+            match.SetRoundResult(1, false); // a round has one result
+            match.NewRound();
+            match.SetRoundResult(1, false);
+            Assert.False(match.MatchIsOver());
+            Assert.Equal(0, match.GetMatchWinner());
+            match.NewRound();
+            match.SetRoundResult(1, true);
+            Assert.True(match.MatchIsOver());
+            Assert.Equal(1, match.GetMatchWinner());
+            Assert.Equal(1, match.GetPlayer1BurstWins());
+        }
+
+        [Theory]
+        [InlineData(5, 1, true)]
+        [InlineData(1, 5, false)]
+        public void AHigherLevelBladeHitsHarder(int localLevel, int remoteLevel, bool harder)
+        {
+            using (GameRun game = new GameRun())
+            {
+                BladeManager.Instance.ClearBlades();
+                BladeDescription blade = BladeManager.Instance.GetRandomBlade(1);
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageType.CREATE_BLADE, new CreateBladeMessage(0, blade.Top, blade.Middle, blade.Bottom, localLevel, localLevel, localLevel));
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageType.CREATE_BLADE, new CreateBladeMessage(1, blade.Top, blade.Middle, blade.Bottom, remoteLevel, remoteLevel, remoteLevel));
+
+                float modifier = AIBrain.Instance.GetLevelDiffDamageModifier(BladeManager.Instance.GetLocalBlade());
+                Assert.Equal(harder, modifier > 1f);
+                Assert.Equal(2f, modifier + AIBrain.Instance.GetLevelDiffDamageModifier(BladeManager.Instance.GetRemoteBlade()), 3);
+            }
+        }
+
+        // The rip as a player plays it: ready once the launch button shows, then a tap whenever
+        // the sweeping indicator lights an active cell, until the blades are launched.
+        static void Rip(GameRun game)
+        {
+            RipMiniGame rip = null;
+            Assert.True(game.RunUntil(() => (rip = game.Dialog<RipMiniGame>("RipMiniGame")) != null && !rip.RoundPrompt.activeSelf && rip.GetReady.activeSelf, 1000));
+            rip.Ready();
+            Assert.True(game.RunUntil(() =>
+            {
+                if (game.StateType == BaseState.StateType.BATTLE) return true;
+                if (IndicatorOnActiveCell(rip)) rip.Tap();
+                return false;
+            }, 1000));
+        }
+
+        // The spirit button, then the bar: a tap once the sweep lights the max cell.
+        static void SpiritAttack(GameRun game)
+        {
+            Assert.True(game.RunUntil(() => AIBrain.Instance.IsSpiritAbiltyUsable(), 300));
+            game.Dialog<BattleDialog>("BattleDialog").ActivateSpirit();
+            TimingBar bar = null;
+            Assert.True(game.RunUntil(() => (bar = Object.FindObjectOfType<TimingBar>()) != null, 300));
+            Image max = bar.MaxCell.transform.Find("Indicator").GetComponent<Image>();
+            Assert.True(game.RunUntil(() => max.color.a < 1f, 300));
+            Assert.True(game.RunUntil(() => max.color.a == 1f, 300));
+            bar.Click();
+            Assert.True(game.RunUntil(() => !BladeManager.Instance.GetLocalBlade().IsSpiritActive() || game.StateType != BaseState.StateType.BATTLE, 1000));
+            Assert.Equal(1, MatchManager.Instance.GetSpiritUsage());
+            Assert.Equal(1f, bar.GetScore());
+        }
+
+        static bool IndicatorOnActiveCell(RipMiniGame rip)
+        {
+            Transform cells = rip.CellTemplate.transform.parent;
+            for (int i = 0; i < cells.childCount; i++)
+            {
+                Transform cell = cells.GetChild(i);
+                if (cell.gameObject.activeSelf && cell.Find("Indicator").GetComponent<Image>().color.a == 1f)
+                {
+                    return cell.Find("Active").gameObject.activeSelf;
+                }
+            }
+            return false;
+        }
+    }
+}
