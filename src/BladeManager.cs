@@ -259,6 +259,7 @@ public class BladeManager
         if (NetworkConnectionManager.Instance.IsMultiplayer() && NetworkConnectionManager.Instance.IsServer() &&
             mLocalBlade != null && mRemoteBlade != null)
         {
+            MatchManager.Instance.SetIsMultiplayer(true);
             GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLEINTRO, 0);
         }
     }

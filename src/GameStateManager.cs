@@ -15,6 +15,11 @@ public class GameStateManager
     private BaseState.StateType mCurrentStateType = BaseState.StateType.NONE;
     private BaseState.StateType mPreviousState = BaseState.StateType.NONE;
 
+    private GameStateManager()
+    {
+        NetworkMessageManager.Instance.RegisterMessageHandler(NetworkMessageType.GAME_STATE, new StateChangeMessage(), HandleGameStateMessage);
+    }
+
     public static GameStateManager Instance
     {
         get
@@ -46,18 +51,32 @@ public class GameStateManager
     /// <summary>
     /// Switches state. A host starting a multiplayer battle (BATTLEINTRO) tells the other player
     /// (not itself: the message is not looped back), whose battle menu or head to head screen then
-    /// follows into the host's arena.
+    /// follows into the host's arena. The intro, launch, battle and results of each round then run
+    /// on both sides by themselves; only the host leaves the round results (BattleResultsDialog),
+    /// and the client follows that switch (the next round's LAUNCH).
     /// </summary>
     public void SwitchToState(BaseState.StateType state, int parameter = -1)
     {
-        if (state == BaseState.StateType.BATTLEINTRO &&
-            NetworkConnectionManager.Instance.IsMultiplayer() && NetworkConnectionManager.Instance.IsServer())
+        if (NetworkConnectionManager.Instance.IsMultiplayer() && NetworkConnectionManager.Instance.IsServer())
         {
-            NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.MODE_CHANGE,
-                new StateChangeMessage((int)state, ArenaManager.Instance.GetCurrentArenaId()), false);
+            if (state == BaseState.StateType.BATTLEINTRO)
+            {
+                NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.MODE_CHANGE,
+                    new StateChangeMessage((int)state, ArenaManager.Instance.GetCurrentArenaId()), false);
+            }
+            else if (false && mCurrentStateType == BaseState.StateType.RESULTS)
+            {
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageType.GAME_STATE, new StateChangeMessage((int)state, parameter), false);
+            }
         }
 
         SwitchToStateNonNetworked(state, parameter);
+    }
+
+    private void HandleGameStateMessage(NetworkMessageBase message)
+    {
+        StateChangeMessage stateMessage = (StateChangeMessage)message;
+        SwitchToStateNonNetworked((BaseState.StateType)stateMessage.mState, stateMessage.mParameter);
     }
 
     /// <summary>

@@ -22,6 +22,9 @@ public class NetworkMessageType
     // message under the name BattleMenuState uses.
     public const int STARTMULTIPLAYERGAME = 202;
     public const int MODE_CHANGE = STARTMULTIPLAYERGAME;
+    // StateChangeMessage (state, parameter): the host leaves the round results and the client
+    // follows it there (GameStateManager).
+    public const int GAME_STATE = 203;
 
     // ActivateAbilityMessage (BattleDialog, TutorialDialog, ScanTutorialDialog).
     public const int ACTIVATE_ABILITY = 400;

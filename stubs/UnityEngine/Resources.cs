@@ -10,7 +10,8 @@
 //    prefab, giving that object or its component of the field's type.
 //  - No file: when the asked type, or the path's last part, names a component class, a blank placeholder
 //    prefab holding that component (its serialized UnityEngine.Object fields get blank objects, one level
-//    deep; arrays and lists empty); otherwise a blank object of the asked type.
+//    deep; arrays and lists empty; [HideInInspector] fields stay empty); otherwise a blank object of the
+//    asked type.
 // Loaded assets are not live (no Awake/Update) and are cached per path until Engine.Reset.
 using System;
 using System.Collections;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -39,20 +38,8 @@ namespace Game.Tests
                 Assert.Equal(chosen.Top, BladeManager.Instance.GetRemoteBlade().Top.GetBladePartId());
                 Assert.Equal(chosen.Bottom, BladeManager.Instance.GetRemoteBlade().Bottom.GetBladePartId());
 
-                // Rounds until a blade has the winning rounds, each launched with the rip.
-                do
-                {
-                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.LAUNCH, 1000));
-                    Rip(game);
-                    if (MatchManager.Instance.GetCurrentRound() == 1)
-                    {
-                        SpiritAttack(game);
-                    }
-                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.RESULTS, 6000));
-                    Assert.NotEqual(0, MatchManager.Instance.GetRoundWinner());
-                }
-                while (!MatchManager.Instance.MatchIsOver());
-                Assert.Contains(MatchManager.Instance.GetMatchWinner(), new[] { 1, 2 });
+                BattleDriver.FightMatch(game);
+                Assert.Equal(1, MatchManager.Instance.GetSpiritUsage());
 
                 MatchResultsDialog results = null;
                 Assert.True(game.RunUntil(() => (results = game.Dialog<MatchResultsDialog>("MatchResultsDialog")) != null, 1000));
@@ -159,51 +146,6 @@ namespace Game.Tests
                 Assert.Equal(harder, modifier > 1f);
                 Assert.Equal(2f, modifier + AIBrain.Instance.GetLevelDiffDamageModifier(BladeManager.Instance.GetRemoteBlade()), 3);
             }
-        }
-
-        // The rip as a player plays it: ready once the launch button shows, then a tap whenever
-        // the sweeping indicator lights an active cell, until the blades are launched.
-        static void Rip(GameRun game)
-        {
-            RipMiniGame rip = null;
-            Assert.True(game.RunUntil(() => (rip = game.Dialog<RipMiniGame>("RipMiniGame")) != null && !rip.RoundPrompt.activeSelf && rip.GetReady.activeSelf, 1000));
-            rip.Ready();
-            Assert.True(game.RunUntil(() =>
-            {
-                if (game.StateType == BaseState.StateType.BATTLE) return true;
-                if (IndicatorOnActiveCell(rip)) rip.Tap();
-                return false;
-            }, 1000));
-        }
-
-        // The spirit button, then the bar: a tap once the sweep lights the max cell.
-        static void SpiritAttack(GameRun game)
-        {
-            Assert.True(game.RunUntil(() => AIBrain.Instance.IsSpiritAbiltyUsable(), 300));
-            game.Dialog<BattleDialog>("BattleDialog").ActivateSpirit();
-            TimingBar bar = null;
-            Assert.True(game.RunUntil(() => (bar = Object.FindObjectOfType<TimingBar>()) != null, 300));
-            Image max = bar.MaxCell.transform.Find("Indicator").GetComponent<Image>();
-            Assert.True(game.RunUntil(() => max.color.a < 1f, 300));
-            Assert.True(game.RunUntil(() => max.color.a == 1f, 300));
-            bar.Click();
-            Assert.True(game.RunUntil(() => !BladeManager.Instance.GetLocalBlade().IsSpiritActive() || game.StateType != BaseState.StateType.BATTLE, 1000));
-            Assert.Equal(1, MatchManager.Instance.GetSpiritUsage());
-            Assert.Equal(1f, bar.GetScore());
-        }
-
-        static bool IndicatorOnActiveCell(RipMiniGame rip)
-        {
-            Transform cells = rip.CellTemplate.transform.parent;
-            for (int i = 0; i < cells.childCount; i++)
-            {
-                Transform cell = cells.GetChild(i);
-                if (cell.gameObject.activeSelf && cell.Find("Indicator").GetComponent<Image>().color.a == 1f)
-                {
-                    return cell.Find("Active").gameObject.activeSelf;
-                }
-            }
-            return false;
         }
     }
 }

@@ -25,17 +25,18 @@ namespace Game.Tests
         }
 
         /// <summary>A league exhibition against the offered (medium) opponent: chosen in the league
-        /// screen, won in two rounds, and handed back to the league as the battle results do.</summary>
-        internal static void WinExhibition(GameRun game, BattleLeagueDialog dialog)
+        /// screen, fought with the player's blade, and handed back to the league by the battle results.
+        /// Returns the score it earns: 50 for a win (a fifth more for a burst), a fifth for a loss.</summary>
+        internal static int FightExhibition(GameRun game, BattleLeagueDialog dialog)
         {
             dialog.SelectDigitalExhibition();
             dialog.ConfirmOpponents();
             Assert.True(game.Wait(() => game.StateType == BaseState.StateType.SELECT_BLADE));
-            MatchManager.Instance.NewMatch();
-            MatchManager.Instance.SetRoundResult(1, false);
-            MatchManager.Instance.NewRound();
-            MatchManager.Instance.SetRoundResult(1, false);
-            GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLE_LEAGUE, (int)BattleLeagueDialog.State.DigitalResults);
+            game.Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+            Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLEINTRO, 300), "no battle from " + game.StateType);
+            bool won = BattleDriver.FightMatch(game) == 1;
+            Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_LEAGUE, 600));
+            return won ? (MatchManager.Instance.GetBurst() ? 60 : 50) : 10;
         }
 
         [Fact]
@@ -65,20 +66,20 @@ namespace Game.Tests
                 other.Call("/chat/send", new JsonObject { ["to"] = me, ["type"] = "league_response" });
                 Assert.True(game.Wait(() => PlayerSaveDataManager.Instance.LoadLeagueSlot(0).IsStarted));
 
-                // A league battle, won.
+                // A league battle, fought.
                 dialog.ConfirmArena();
                 dialog.SelectDigital();
-                WinExhibition(game, dialog);
-                Assert.True(game.Wait(() => league.Members[me].Score == 50));
+                int score = FightExhibition(game, dialog);
+                Assert.True(game.Wait(() => league.Members[me].Score == score));
 
                 // The friend scores more; back at the league the player sees the standing.
                 other.Call("/leagues/score", new JsonObject { ["league"] = league.Id, ["username"] = other.UserName, ["arena"] = 0, ["score"] = 80 });
                 dialog = game.Dialog<BattleLeagueDialog>("LeagueDialog");
                 dialog.ContinueFromDigitalResults();
-                Assert.True(game.Wait(() => PlayerSaveDataManager.Instance.LoadLeagueSlot(0).LastScore == 50));
+                Assert.True(game.Wait(() => PlayerSaveDataManager.Instance.LoadLeagueSlot(0).LastScore == score));
                 LeagueSlot slot = PlayerSaveDataManager.Instance.LoadLeagueSlot(0);
                 Assert.Equal(new[] { other.UserName, me }, slot.Players.Select(p => p.Player.BuildUserName()));
-                Assert.Equal(new[] { 80, 50 }, slot.Players.Select(p => p.Score));
+                Assert.Equal(new[] { 80, score }, slot.Players.Select(p => p.Score));
                 Assert.Equal(2, slot.LastRank);
 
                 // Leave the league.

@@ -12,9 +12,10 @@ namespace Game.Tests
     /// own data folder against the same server stand-in, meeting over the loopback network.</summary>
     public class MultiplayerTests
     {
-        /// <summary>The second instance: `dotnet Game.Tests.dll random` plays a random multiplayer
-        /// match on GAME_DATA_PATH and GAME_SERVER_URL (set by the test) and prints LOUNGE when it
-        /// waits in the lounge and WINNER n (the winning blade's id) at the first round's results.</summary>
+        /// <summary>The second instance: `dotnet Game.Tests.dll random|friend|host` plays the other
+        /// side on GAME_DATA_PATH and GAME_SERVER_URL (set by the test), printing what the test reads:
+        /// LOUNGE, NAME, CODE, JOINED, WINNER n (the winning blade's id) at the first results and
+        /// MATCH n (the match winner's blade id) at the match results.</summary>
         public static int Main(string[] args)
         {
             Engine.RethrowExceptions = true;
@@ -45,6 +46,7 @@ namespace Game.Tests
                 ToRandomLounge();
                 Console.WriteLine("LOUNGE");
                 Console.WriteLine("WINNER " + BattleToResults());
+                Console.WriteLine("MATCH " + MatchToResults());
             }
             Wait(() => false, 20);
             return 0;
@@ -114,8 +116,19 @@ namespace Game.Tests
         {
             Check(Wait(() => StateType == BaseState.StateType.BATTLEINTRO), "battle intro");
             Check(Wait(() => StateType == BaseState.StateType.RESULTS, 60), "results");
-            SelroTor winner = MatchManager.Instance.GetRoundWinner() == 1 ? BladeManager.Instance.GetLocalBlade() : BladeManager.Instance.GetRemoteBlade();
-            return winner.Id;
+            return WinnerId(MatchManager.Instance.GetRoundWinner());
+        }
+
+        /// <summary>Plays the next rounds to the match results; the match winner's blade id.</summary>
+        static int MatchToResults()
+        {
+            Check(Wait(() => DialogManager.Instance.GetDialog<MatchResultsDialog>("MatchResultsDialog") != null, 120), "match results");
+            return WinnerId(MatchManager.Instance.GetMatchWinner());
+        }
+
+        static int WinnerId(int winner)
+        {
+            return (winner == 1 ? BladeManager.Instance.GetLocalBlade() : BladeManager.Instance.GetRemoteBlade()).Id;
         }
 
         /// <summary>Types the code into the code screen and taps enter (shown once the code is valid).</summary>
@@ -169,7 +182,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TwoPlayersMeetAtRandomBattleAndReachTheSameWinner()
+        public void TwoPlayersMeetAtRandomBattleAndPlayTheMatchToTheSameWinner()
         {
             using (GameRun game = new GameRun())
             using (SecondInstance other = new SecondInstance("random"))
@@ -180,9 +193,12 @@ namespace Game.Tests
                 int winner = BattleToResults();
                 Assert.True(Wait(() => other.Line("WINNER") != null));
                 Assert.Equal("WINNER " + winner, other.Line("WINNER"));
+                int matchWinner = MatchToResults();
+                Assert.True(Wait(() => other.Line("MATCH") != null));
+                Assert.Equal("MATCH " + matchWinner, other.Line("MATCH"));
             }
         }
-    
+
         [Fact]
         public void ASecondPlayerJoinsAHostedGameByItsShortCode()
         {
@@ -196,7 +212,7 @@ namespace Game.Tests
                 Assert.Equal("JOINED True 1", host.Line("JOINED"));
             }
         }
-    
+
         [Theory]
         [InlineData("EAAAAAA")] // the first character carries two bits only: A to D
         [InlineData("AB0CDEF")] // 0, 1, I and O are not in the code alphabet
@@ -228,7 +244,7 @@ namespace Game.Tests
                 Assert.Equal(0, NetworkConnectionManager.Instance.GetNumberActiveConnections());
             }
         }
-    
+
         [Fact]
         public void AFriendAcceptsABattleRequestAndBothReachTheSameWinner()
         {

@@ -76,7 +76,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(12, BaseState.StateType.LAUNCH)] // the Rail arena
         [InlineData(22, BaseState.StateType.LAUNCH)] // the power launcher
-        [InlineData(31, BaseState.StateType.SCAN)]   // the grip accessory, with its coin reward
+        [InlineData(31, BaseState.StateType.INTRO)]  // the grip accessory, with its coin reward
         public void ScanningAnArenaLauncherOrAccessoryMarkerUnlocksIt(int id, BaseState.StateType then)
         {
             using (GameRun game = new GameRun())
@@ -94,6 +94,11 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => scanner.foundUI.activeSelf, 100));
                 scanner.Continue();
                 game.Frames(10);
+                if (id == 31)
+                {
+                    Assert.True(scanner.accessoryUnlockRewardPrompt.gameObject.activeSelf);
+                    scanner.DismissAccessoryRewardPrompt();
+                }
 
                 Assert.True(unlocked());
                 Assert.Equal(coins + reward, save.GetNumPoints());
@@ -114,9 +119,11 @@ namespace Game.Tests
                 ScanBladeDialog scanner = OpenScanner(game);
 
                 Assert.True(game.RunUntil(() => scanner.alreadyScannedPopup.gameObject.activeSelf, 100));
-                game.Frames(30);
+                game.Frames(5);
                 Assert.False(scanner.foundUI.activeSelf);
-                Assert.Equal(BaseState.StateType.SCAN, game.StateType);
+                scanner.DismissAlreadyScanned();
+                scanner.Back();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO));
             }
         }
 
@@ -136,7 +143,8 @@ namespace Game.Tests
                 Assert.True(game.RunUntil(() => { Thread.Sleep(5); return scanner.alreadyScannedPopup.gameObject.activeSelf; }, 600));
                 Assert.Equal(Translator.Instance.Token("scan_unrecognized_qr_code"), scanner.alreadyScannedPopup.Headline.text);
                 Assert.False(scanner.foundUI.activeSelf);
-                Assert.Equal(BaseState.StateType.SCAN, game.StateType);
+                scanner.Back();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO));
             }
         }
     }

@@ -59,15 +59,15 @@ namespace Game.Tests
                 BattleLeagueDialog dialog = game.Dialog<BattleLeagueDialog>("LeagueDialog");
                 Assert.True(game.Wait(() => dialog.gameObject.activeSelf));
 
-                // One battle of the event, won.
-                LeagueTests.WinExhibition(game, dialog);
+                // One battle of the event, fought.
+                int score = LeagueTests.FightExhibition(game, dialog);
                 GameServer.GameServerState.League league = GameRun.Server.State.Leagues[GameRun.Server.State.Events[id].LeagueId];
                 string me = PlayerSaveDataManager.Instance.NetworkUserName;
-                Assert.True(game.Wait(() => league.Members[me].Score == 50));
+                Assert.True(game.Wait(() => league.Members[me].Score == score));
                 dialog = game.Dialog<BattleLeagueDialog>("LeagueDialog");
                 dialog.ContinueFromDigitalResults();
                 // Back on the event's page, the player's score is shown (and kept as the last seen).
-                Assert.True(game.Wait(() => PlayerSaveDataManager.Instance.LoadLeagueSlot(BattleLeagueDialog.CurrentLeagueSlotId).LastScore == 50));
+                Assert.True(game.Wait(() => PlayerSaveDataManager.Instance.LoadLeagueSlot(BattleLeagueDialog.CurrentLeagueSlotId).LastScore == score));
                 dialog.GoBack();
                 Assert.True(game.Wait(() => game.StateType == BaseState.StateType.BATTLE_MENU));
 

@@ -59,23 +59,32 @@ namespace Game.Tests
                 menu.ConfirmEntry();
                 Assert.Equal(coins - 100, PlayerSaveDataManager.Instance.GetNumPoints());
 
-                for (int opponent = 0; opponent < 3; opponent++)
+                // Each opponent fought in turn, until one wins or all three are beaten.
+                int won = 0;
+                do
                 {
-                    Assert.Equal(opponent, MatchManager.Instance.GetTournamentRound());
-                    PlayTournamentMatch(game, 1);
+                    Assert.Equal(won, MatchManager.Instance.GetTournamentRound());
+                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLEINTRO, 300), "no battle from " + game.StateType);
+                    Assert.Equal(MatchManager.Instance.GetTournamentOpponent().Top, BladeManager.Instance.GetRemoteBlade().Top.GetBladePartId());
+                    if (BattleDriver.FightMatch(game) == 1) won++;
+                    Assert.True(game.RunUntil(() => game.StateType != BaseState.StateType.RESULTS, 600));
                 }
-                Assert.Equal(BaseState.StateType.TOURNAMENTRESULTS, game.StateType);
-                Assert.Equal(1, MatchManager.Instance.GetTournamentPlace());
-                Assert.Equal(coins - 100 + 400, PlayerSaveDataManager.Instance.GetNumPoints());
-                Assert.Equal(200, BeymasterManager.Instance.Points);
+                while (game.StateType != BaseState.StateType.TOURNAMENTRESULTS);
+
+                // The place follows the wins; coins and blader points are all, half, a quarter or none
+                // of the prize, and only the winner of the whole challenge completes it.
+                int place = 4 - won;
+                Assert.Equal(place, MatchManager.Instance.GetTournamentPlace());
+                Assert.Equal(coins - 100 + new[] { 400, 200, 100, 0 }[place - 1], PlayerSaveDataManager.Instance.GetNumPoints());
+                Assert.Equal(new[] { 200, 100, 50, 0 }[place - 1], BeymasterManager.Instance.Points);
 
                 game.Dialog<TournamentResultsDialog>("TournamentResultsDialog").Continue();
                 Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.TOURNAMENTMENU, 300));
                 game.Frames(5);
                 menu = game.Dialog<TournamentMenuDialog>("TournamentMenuDialog");
-                Assert.True(Challenge(menu, 1).GetTournament().completed);
+                Assert.Equal(place == 1, Challenge(menu, 1).GetTournament().completed);
                 Challenge(menu, 1).StartClicked();
-                Assert.False(menu.confirmEntry.activeSelf);
+                Assert.Equal(place != 1, menu.confirmEntry.activeSelf);
             }
         }
 
@@ -143,10 +152,14 @@ namespace Game.Tests
 
                 overview.OnBattleClick();
                 game.Dialog<VELDAREXSelectOpponentDialog>("VELDAREXSelectOpponentDialog").EasyOpponent.OnClick();
-                PlayMatch(game, 1);
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLEINTRO, 300), "no battle from " + game.StateType);
+                bool won = BattleDriver.FightMatch(game) == 1;
                 VELDAREXMatchResultDialog result = null;
                 Assert.True(game.RunUntil(() => (result = game.Dialog<VELDAREXMatchResultDialog>("VELDAREXMatchResultDialog")) != null, 600));
-                Assert.Equal(VELDAREXTournamentManager.POINTS_EASY_OPPONENT, tournament.PlayerData.Points);
+                // A win over the easy opponent scores its points (and a bonus for a burst), any other end a flat amount.
+                int points = !won ? VELDAREXTournamentManager.POINTS_NON_WIN
+                    : VELDAREXTournamentManager.POINTS_EASY_OPPONENT + (MatchManager.Instance.GetBurst() ? VELDAREXTournamentManager.POINTS_BURST : 0);
+                Assert.Equal(points, tournament.PlayerData.Points);
 
                 // Meanwhile another player in the same tournament scores more.
                 string token = Post("/users/register", "{\"tumbler1\":3,\"tumbler2\":4}").RootElement.GetProperty("token").GetString();
