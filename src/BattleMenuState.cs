@@ -139,8 +139,6 @@ public class BattleMenuState : BaseState
         NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.CREATE_BLADE, new CreateBladeMessage(0, localBlade), true);
         NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.CREATE_BLADE, new CreateBladeMessage(1, remoteBlade), true);
 
-        // The blade messages may already have moved the game on; if not, start the intro.
-        if (GameStateManager.Instance.GetCurrentState() == this)
-            GameStateManager.Instance.SwitchToState(StateType.BATTLEINTRO, 0);
+        GameStateManager.Instance.SwitchToState(StateType.BATTLEINTRO, 0);
     }
 }

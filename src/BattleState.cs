@@ -6,6 +6,7 @@ using UnityEngine;
 /// keeps the round clock and ends the round when a blade bursts, spins out (no hit points left)
 /// or the 90 s run out (the blade with more hit points wins). The winner is handed to
 /// MatchManager, the winner's burst or victory dance plays, then the state moves on to RESULTS.
+/// In a multiplayer match only the host judges the round; the client records the result it sends.
 /// Parameter: 0 a battle, 2 the tutorial battle, -99 an instant battle, 1 and 4 a scan's demo
 /// launch (which runs until the scan screen leaves it).
 /// </summary>
@@ -46,6 +47,7 @@ public class BattleState : BaseState
         NetworkMessageManager.Instance.UnregisterMessageHandler(NetworkMessageType.BladeDamage);
         NetworkMessageManager.Instance.UnregisterMessageHandler(NetworkMessageType.StartAI);
         NetworkMessageManager.Instance.UnregisterMessageHandler(NetworkMessageType.SLINGSHOCK);
+        NetworkMessageManager.Instance.UnregisterMessageHandler(NetworkMessageType.ROUND_RESULT);
     }
 
     public override void Update(float dTime)
@@ -106,6 +108,7 @@ public class BattleState : BaseState
         NetworkMessageManager.Instance.RegisterMessageHandler(NetworkMessageType.BladeDamage, new BladeDamageMessage(), HandleBladeDamageMessage, null);
         NetworkMessageManager.Instance.RegisterMessageHandler(NetworkMessageType.StartAI, new StartAIScenarioMessage(), HandleStartAIScenarioMessage, null);
         NetworkMessageManager.Instance.RegisterMessageHandler(NetworkMessageType.SLINGSHOCK, new SlingShockMessage(), HandleSlingShockMessage, null);
+        NetworkMessageManager.Instance.RegisterMessageHandler(NetworkMessageType.ROUND_RESULT, new StateChangeMessage(), HandleRoundResultMessage, null);
     }
 
     private void UpdateRound(float dTime)
@@ -120,6 +123,12 @@ public class BattleState : BaseState
         SelroTor localBlade = BladeManager.Instance.GetLocalBlade();
         SelroTor remoteBlade = BladeManager.Instance.GetRemoteBlade();
         if (localBlade == null || remoteBlade == null)
+        {
+            return;
+        }
+
+        // In a multiplayer match the host judges the round and sends its result (HandleRoundResultMessage).
+        if (NetworkConnectionManager.Instance.IsMultiplayer() && !NetworkConnectionManager.Instance.IsServer())
         {
             return;
         }
@@ -158,11 +167,41 @@ public class BattleState : BaseState
             loserBlade.Attributes.SetHitPoints(0.0f);
         }
 
+        if (NetworkConnectionManager.Instance.IsMultiplayer())
+        {
+            NetworkMessageManager.Instance.SendMessage(NetworkMessageType.ROUND_RESULT, new StateChangeMessage(winnerBlade.Id, burst ? 1 : 0), false);
+        }
+        EndRound(winner, winnerBlade, loserBlade, burst);
+    }
+
+    private void EndRound(int winner, SelroTor winnerBlade, SelroTor loserBlade, bool burst)
+    {
         MatchManager.Instance.SetRoundResult(winner, burst);
         mRoundOver = true;
         mRoundOverTime = 0.0f;
 
         AIBrain.Instance.StartRoundOver(winnerBlade, loserBlade, burst);
+    }
+
+    /// <summary>
+    /// The client's round result, as the host judged it: the winning blade's id and whether by
+    /// burst. A loser still standing (the time ran out) spins out.
+    /// </summary>
+    private void HandleRoundResultMessage(NetworkMessageBase message)
+    {
+        StateChangeMessage resultMessage = (StateChangeMessage)message;
+        SelroTor winnerBlade = BladeManager.Instance.GetBladeById(resultMessage.mState);
+        SelroTor loserBlade = BladeManager.Instance.GetOtherBlade(winnerBlade);
+        if (winnerBlade == null || loserBlade == null || mRoundOver)
+        {
+            return;
+        }
+
+        if (!loserBlade.IsDying)
+        {
+            loserBlade.Attributes.SetHitPoints(0.0f);
+        }
+        EndRound(winnerBlade == BladeManager.Instance.GetLocalBlade() ? 1 : 2, winnerBlade, loserBlade, resultMessage.mParameter == 1);
     }
 
     /// <summary>

@@ -15,6 +15,9 @@ public class GameStateManager
     private BaseState.StateType mCurrentStateType = BaseState.StateType.NONE;
     private BaseState.StateType mPreviousState = BaseState.StateType.NONE;
 
+    /// <summary>
+    /// The client's side of SwitchToState: the host's switches sent as GAME_STATE are followed here.
+    /// </summary>
     private GameStateManager()
     {
         NetworkMessageManager.Instance.RegisterMessageHandler(NetworkMessageType.GAME_STATE, new StateChangeMessage(), HandleGameStateMessage);
@@ -64,7 +67,7 @@ public class GameStateManager
                 NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.MODE_CHANGE,
                     new StateChangeMessage((int)state, ArenaManager.Instance.GetCurrentArenaId()), false);
             }
-            else if (false && mCurrentStateType == BaseState.StateType.RESULTS)
+            else if (mCurrentStateType == BaseState.StateType.RESULTS)
             {
                 NetworkMessageManager.Instance.SendMessage(NetworkMessageType.GAME_STATE, new StateChangeMessage((int)state, parameter), false);
             }

@@ -79,12 +79,12 @@ public class NeptuneAttack : BaseAI
 		{
 			mFireBallTime += dTime;
 			// The remainder carries over, so on average one ball fires every 0.15s. The ball flies
-			// along blade1's velocity at speed 4.
+			// toward blade2 at speed 4.
 			if (mFireBallTime >= kFireBallInterval)
 			{
 				Vector3 direction = mBlade2.MoveComponent.Position() - mBlade1.MoveComponent.Position();
 				direction.Normalize();
-				ProjectileManager.Instance.CreateProjectile(mBlade1.transform.localPosition, mBlade1.MoveComponent.GetVelocity().normalized * 4f, 5f, 0f, 0.1f, mBlade2.Id, ProjectileManager.EffectId.WaterBall, ProjectileManager.EffectId.NumEffectIds, Vector3.zero);
+				ProjectileManager.Instance.CreateProjectile(mBlade1.transform.localPosition, direction * 4f, 5f, 0f, 0.1f, mBlade2.Id, ProjectileManager.EffectId.WaterBall, ProjectileManager.EffectId.NumEffectIds, Vector3.zero);
 				mFireBallTime -= kFireBallInterval;
 			}
 			if (mETime > mJumpTime)

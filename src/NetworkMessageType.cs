@@ -25,6 +25,9 @@ public class NetworkMessageType
     // StateChangeMessage (state, parameter): the host leaves the round results and the client
     // follows it there (GameStateManager).
     public const int GAME_STATE = 203;
+    // StateChangeMessage (the winning blade's id, 1 for a burst): in a multiplayer match the host
+    // judges each round and the client records this result (BattleState).
+    public const int ROUND_RESULT = 204;
 
     // ActivateAbilityMessage (BattleDialog, TutorialDialog, ScanTutorialDialog).
     public const int ACTIVATE_ABILITY = 400;

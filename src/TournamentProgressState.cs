@@ -58,9 +58,7 @@ public class TournamentProgressState : BaseState
 		NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, describe), true);
 		NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, oppo), true);
 
-		// The blade messages may already have moved the game on; if not, start the intro.
-		if (GameStateManager.Instance.GetCurrentState() == this)
-			GameStateManager.Instance.SwitchToState(StateType.BATTLEINTRO, 0);
+		GameStateManager.Instance.SwitchToState(StateType.BATTLEINTRO, 0);
 	}
 	
 	public override void EndState()

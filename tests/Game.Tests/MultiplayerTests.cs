@@ -122,7 +122,7 @@ namespace Game.Tests
         /// <summary>Plays the next rounds to the match results; the match winner's blade id.</summary>
         static int MatchToResults()
         {
-            Check(Wait(() => DialogManager.Instance.GetDialog<MatchResultsDialog>("MatchResultsDialog") != null, 120), "match results");
+            Check(Wait(() => DialogManager.Instance.GetDialog<MatchResultsDialog>("MatchResultsDialog") != null, 60), "match results");
             return WinnerId(MatchManager.Instance.GetMatchWinner());
         }
 

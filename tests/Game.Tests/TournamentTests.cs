@@ -22,9 +22,10 @@ namespace Game.Tests
             return menu.challengeContent.GetComponentsInChildren<TournamentPanel>().Single(p => p.GetTournament().id == id);
         }
 
-        // The match against the opponent in the ring: MatchManager records the two rounds as the
-        // battle would, then the battle's end moves on to RESULTS.
-        static void PlayMatch(GameRun game, int winner)
+        // A match with a set winner, for the rules that rest on it: MatchManager records the two
+        // rounds as the battle would, then the battle's end moves on to RESULTS and the game's own
+        // flow hands on to the next opponent or the tournament's results.
+        static void PlayTournamentMatch(GameRun game, int winner)
         {
             Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLEINTRO, 300), "no battle from " + game.StateType);
             for (int round = 0; round < 2; round++)
@@ -33,11 +34,6 @@ namespace Game.Tests
                 MatchManager.Instance.SetRoundResult(winner, round == 0);
             }
             GameStateManager.Instance.SwitchToState(BaseState.StateType.RESULTS, 0);
-        }
-
-        static void PlayTournamentMatch(GameRun game, int winner)
-        {
-            PlayMatch(game, winner);
             Assert.True(game.RunUntil(() => game.StateType != BaseState.StateType.RESULTS, 600));
         }
 
