@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -61,7 +63,10 @@ namespace Game.Tests
                 GameServer.GameServerState.League league = GameRun.Server.State.Leagues.Values.Single(l => l.Owner == me);
                 Assert.False(league.Members[other.UserName].Active);
 
-                // The friend accepts and tells the player; the league starts.
+                // The friend accepts and tells the player, who waits on the league's waiting screen
+                // (the answer is heard there); the league starts.
+                GameObject waiting = (GameObject)typeof(BattleLeagueDialog).GetField("_waitingForParticpants", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                Assert.True(game.Wait(() => waiting.activeSelf));
                 other.Call("/leagues/accept", new JsonObject { ["league"] = league.Id });
                 other.Call("/chat/send", new JsonObject { ["to"] = me, ["type"] = "league_response" });
                 Assert.True(game.Wait(() => PlayerSaveDataManager.Instance.LoadLeagueSlot(0).IsStarted));
