@@ -1,20 +1,19 @@
 /// <summary>
 /// The background ambience of a screen (crowd, blade room hum): one loop at a time, played as the
-/// cue "Audio/Ambience/<name>" through AudioManager. Lazily created singleton.
+/// cue "Audio/Ambience/<name>" through AudioManager, with the music's rules (MusicManager) and its
+/// own volume and mute. Lazily created singleton.
 /// </summary>
-public class AmbientAudioManager
+public class AmbientAudioManager : MusicManager
 {
     private const string k_AmbiencePath = "Audio/Ambience/";
-    private const float k_FadeOutTime = 0.5f;
 
     private static AmbientAudioManager s_Instance;
 
-    private string mCurrentAmbience;
-    private int mCueId = -1;
-    private float mVolume = 1.0f;
-    private bool mMute;
+    private AmbientAudioManager() : base(k_AmbiencePath)
+    {
+    }
 
-    public static AmbientAudioManager Instance
+    public static new AmbientAudioManager Instance
     {
         get
         {
@@ -23,55 +22,5 @@ public class AmbientAudioManager
 
             return s_Instance;
         }
-    }
-
-    public float Volume
-    {
-        get { return mVolume; }
-        set { mVolume = value; ApplyVolume(); }
-    }
-
-    public bool Mute
-    {
-        get { return mMute; }
-        set { mMute = value; ApplyVolume(); }
-    }
-
-    /// <summary>
-    /// Starts ambience; the same ambience already playing just keeps going.
-    /// </summary>
-    public void Play(string ambience, bool loop = false)
-    {
-        if (ambience == mCurrentAmbience && mCueId != -1 && AudioManager.Instance.IsCuePlaying(mCueId))
-            return;
-
-        Stop();
-
-        mCurrentAmbience = ambience;
-        mCueId = AudioManager.Instance.PlayTrack(k_AmbiencePath + ambience, loop);
-        ApplyVolume();
-    }
-
-    /// <summary>
-    /// Stops the ambience, at once or (fadeOut) over half a second.
-    /// </summary>
-    public void Stop(bool fadeOut = false)
-    {
-        if (mCueId != -1)
-        {
-            if (fadeOut)
-                AudioManager.Instance.FadeOutCue(mCueId, k_FadeOutTime);
-            else
-                AudioManager.Instance.StopCue(mCueId);
-        }
-
-        mCueId = -1;
-        mCurrentAmbience = null;
-    }
-
-    private void ApplyVolume()
-    {
-        if (mCueId != -1)
-            AudioManager.Instance.SetVolume(mCueId, mMute ? 0.0f : mVolume);
     }
 }

@@ -55,8 +55,8 @@ public class GameStateManager
     /// Switches state. A host starting a multiplayer battle (BATTLEINTRO) tells the other player
     /// (not itself: the message is not looped back), whose battle menu or head to head screen then
     /// follows into the host's arena. The intro, launch, battle and results of each round then run
-    /// on both sides by themselves; only the host leaves the round results (BattleResultsDialog),
-    /// and the client follows that switch (the next round's LAUNCH).
+    /// on both sides (the host decides the round, see BattleState); only the host leaves the round
+    /// results (BattleResultsDialog), and the client follows that switch (the next round's LAUNCH).
     /// </summary>
     public void SwitchToState(BaseState.StateType state, int parameter = -1)
     {
