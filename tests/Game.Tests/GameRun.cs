@@ -27,6 +27,8 @@ namespace Game.Tests
             {
                 if (s_Server == null)
                 {
+                    // Several games' requests and the server share the thread pool in one process.
+                    System.Threading.ThreadPool.SetMinThreads(32, 32);
                     s_Server = GameServer.GameServerHost.Start(0);
                     Environment.SetEnvironmentVariable("GAME_SERVER_URL", s_Server.Url);
                     Environment.SetEnvironmentVariable("GAME_VIDEO_URL", s_Server.Url);
