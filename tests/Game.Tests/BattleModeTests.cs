@@ -92,6 +92,38 @@ namespace Game.Tests
             RunToLaunch(game);
         }
 
+        // Battle League's page leads to head-to-head, the VELDAREX formats and the leagues; Back returns to it.
+        [Fact]
+        public void TheBattleLeaguePageLeadsToHeadToHeadVeldarexAndTheLeagues()
+        {
+            using (GameRun game = new GameRun())
+            {
+                game.Dialog<IntroDialog>("Intro").OnBattleClick();
+                game.Frames(2);
+                game.Dialog<BattleTypeSelectDialog>("BattleTypeSelectDialog").OnBattleLeagueClicked();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
+                BattleMenuDialog menu = game.Dialog<BattleMenuDialog>("BattleMenuDialog");
+                BattleLeagueMenu main = (BattleLeagueMenu)menu.Main;
+                QuickNavigation back = menu.GetComponentInChildren<QuickNavigation>();
+                main.HeadToHeadClicked();
+                Assert.True(menu.HeadToHead.gameObject.activeSelf && !main.gameObject.activeSelf);
+                back.OnBackClick();
+                Assert.True(main.gameObject.activeSelf && !menu.HeadToHead.gameObject.activeSelf);
+                main.VELDAREXClicked();
+                Assert.True(menu.VELDAREX.gameObject.activeSelf && !main.gameObject.activeSelf);
+                back.OnBackClick();
+                Assert.True(main.gameObject.activeSelf && !menu.VELDAREX.gameObject.activeSelf);
+                main.LeaguesClicked();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_LEAGUE, 100));
+                BattleLeagueDialog leagues = game.Dialog<BattleLeagueDialog>("LeagueDialog");
+                Assert.True(game.RunUntil(() => leagues.gameObject.activeSelf, 100));
+                leagues.GoBack();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
+                Assert.Equal(BattleMenuModel.MenuType.MENU_MAIN, BattleMenuModel.Instance.Menu);
+                Assert.True(game.Dialog<BattleMenuDialog>("BattleMenuDialog").Main.gameObject.activeSelf);
+            }
+        }
+
         [Fact]
         public void QuickBattleAgainstARandomOpponentReachesTheLaunch()
         {
