@@ -196,6 +196,36 @@ public class MatchManager
         mForfeitWinner = 2;
     }
 
+    /// <summary>
+    /// Adds the match just finished to the history of the local player's blade slot, newest first:
+    /// the blade's top level and parts, the remote blade, the result (0 a win, 1 a win by burst, 2 a
+    /// draw, 3 a loss, 4 a loss by burst) and the tournament it belongs to; then saves.
+    /// </summary>
+    public void RecordBattle()
+    {
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        PlayerSaveDataManager.BladeSlot slot = save.GetBladeSlot(mLocalPlayerBladeSlot);
+        SelroTor opponent = BladeManager.Instance.GetRemoteBlade();
+        int winner = GetMatchWinner();
+
+        PlayerSaveDataManager.BladeBattle battle = new PlayerSaveDataManager.BladeBattle();
+        battle.Slot = slot;
+        battle.Level = save.GetBladeSlotTopPartLevel(slot.mIndex);
+        battle.Middle = slot.mMiddle.ObjectName;
+        battle.Bottom = slot.mBottom.ObjectName;
+        battle.OpponentTop = opponent.Top.GetBladePartId();
+        battle.OpponentMiddle = opponent.Middle.GetBladePartId();
+        battle.OpponentBottom = opponent.Bottom.GetBladePartId();
+        battle.OpponentLevel = opponent.Top.Level;
+        battle.Result = winner == 1 ? (GetBurst() ? 1 : 0) : winner == 2 ? (GetBurst() ? 4 : 3) : 2;
+        if (mTournament != null)
+        {
+            battle.TournamentName = mTournament.GenerateTitle(" ");
+        }
+        slot.mBattles.Insert(0, battle);
+        save.SavePlayerData();
+    }
+
     public void SetIsMultiplayer(bool isMultiplayer)
     {
         mIsMultiplayer = isMultiplayer;
@@ -280,11 +310,16 @@ public class MatchManager
     }
 
     /// <summary>
-    /// After a tournament match: a win moves on to the next opponent. True while an opponent is
-    /// left to fight, false once the tournament is over (all beaten, or this match lost).
+    /// After a tournament match: the match goes into the blade's history and a win moves on to the
+    /// next opponent. True while an opponent is left to fight, false once the tournament is over
+    /// (all beaten, or this match lost).
     /// </summary>
     public bool NextTournamentRound()
     {
+        if (mTournament != null)
+        {
+            RecordBattle();
+        }
         if (mTournament == null || GetMatchWinner() != 1)
         {
             return false;

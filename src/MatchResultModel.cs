@@ -128,6 +128,10 @@ public class MatchResultModel : EventDispatcher
         exp += burstWins * k_BurstBonusExp;
 
         PlayerSaveDataManager.Instance.ModifyPoints(Coins + BonusCoins);
+        if (!fromTraining)
+        {
+            MatchManager.Instance.RecordBattle();
+        }
 
         // A VELDAREX match counts in its tournament: the points for beating the chosen opponent,
         // or the loss or draw.

@@ -128,8 +128,8 @@ public class PlayerSaveDataManager
     }
 
     /// <summary>
-    /// One battle in a blade's history. Result: 0 lost, 1 won by burst, 2 won, 3 lost by burst,
-    /// 4 won by spirit burst.
+    /// One battle in a blade's history. Result: 0 won, 1 won by burst, 2 a draw, 3 lost, 4 lost by
+    /// burst.
     /// </summary>
     public class BladeBattle
     {

@@ -130,6 +130,59 @@ namespace Game.Tests
             }
         }
 
+        // A won and a lost match are kept in the blade's history: the blade room counts them and,
+        // after a restart, Recent Opponent lists both and rematches the last opponent.
+        [Fact]
+        public void RecentOpponentListsThePlayedMatchesAndRematchesOne()
+        {
+            string data;
+            BladePartId[] opponents = new BladePartId[2];
+            using (GameRun game = new GameRun())
+            {
+                data = game.DataPath;
+                BattleMenuDialog menu = OpenQuickBattle(game);
+                ((QuickBattleMenu)menu.QuickBattle).OfflineExhibitionClicked();
+                ((ExhibitionMenu)menu.Exhibition).RandomOpponentClick();
+                SelectBlade(game);
+                for (int match = 0; match < 2; match++)
+                {
+                    RunToLaunch(game);
+                    opponents[match] = BladeManager.Instance.GetRemoteBlade().Top.GetBladePartId();
+                    FightRound(game, match + 1);
+                    RunToLaunch(game);
+                    FightRound(game, match + 1);
+                    MatchResultsDialog results = null;
+                    Assert.True(game.RunUntil(() => (results = game.Dialog<MatchResultsDialog>("MatchResultsDialog")) != null, 1000));
+                    results.Continue();
+                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEBLADE, 100));
+                    if (match == 0)
+                    {
+                        ((ChooseBladesState)game.State).Play();
+                        Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.SINGLEPLAYERSETUP, 100));
+                        game.Dialog<SinglePlayerDialog>("SinglePlayerDialog").RandomOpponent();
+                    }
+                }
+                game.Frames(5);
+                BladeRoomHistoryPanelController panel = game.Dialog<ChooseBladeDialog>("ChooseBladeDialog").GetComponentInChildren<BladeRoomHistoryPanelController>(true);
+                Assert.Equal(new[] { "2", "1", "1" }, new[] { panel.BattlesText.text, panel.WinsText.text, panel.LossesText.text });
+            }
+            using (GameRun game = new GameRun(data))
+            {
+                BattleMenuDialog menu = OpenQuickBattle(game);
+                ((QuickBattleMenu)menu.QuickBattle).OfflineExhibitionClicked();
+                ((ExhibitionMenu)menu.Exhibition).RecentOpponentClick();
+                game.Frames(2);
+                BattleHistoryResult[] rows = game.Dialog<BattleHistoryDialog>("BattleHistory").GetComponentsInChildren<BattleHistoryResult>();
+                Assert.Equal(new[] { false, true }, rows.Select(r => r.Win));
+                Assert.Equal(new[] { opponents[1], opponents[0] }, rows.Select(r => r.battleData.OpponentTop));
+                Assert.Equal(BladeManager.Instance.GetTopPartName(opponents[1].ObjectName).ToUpper(), rows[0].opponentBladeTopName.text);
+                rows[0].OnRematchClick();
+                SelectBlade(game);
+                RunToLaunch(game);
+                Assert.Equal(opponents[1], BladeManager.Instance.GetRemoteBlade().Top.GetBladePartId());
+            }
+        }
+
         [Fact]
         public void AChallengeIsPaidAndFoughtAsATournamentAgainstItsFirstOpponent()
         {
