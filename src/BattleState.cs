@@ -8,7 +8,7 @@ using UnityEngine;
 /// MatchManager, the winner's burst or victory dance plays, then the state moves on to RESULTS.
 /// In a multiplayer match only the host judges the round; the client records the result it sends.
 /// Parameter: 0 a battle, 2 the tutorial battle, -99 an instant battle, 1 and 4 a scan's demo
-/// launch (which runs until the scan screen leaves it).
+/// launch (whose round ends in the scan unlock dialog instead of RESULTS).
 /// </summary>
 public class BattleState : BaseState
 {
@@ -48,6 +48,11 @@ public class BattleState : BaseState
         NetworkMessageManager.Instance.UnregisterMessageHandler(NetworkMessageType.StartAI);
         NetworkMessageManager.Instance.UnregisterMessageHandler(NetworkMessageType.SLINGSHOCK);
         NetworkMessageManager.Instance.UnregisterMessageHandler(NetworkMessageType.ROUND_RESULT);
+
+        if (IsScanning())
+        {
+            DialogManager.Instance.Hide("ScanArenaUnlockDialog");
+        }
     }
 
     public override void Update(float dTime)
@@ -60,7 +65,14 @@ public class BattleState : BaseState
             if (mRoundOverTime >= k_RoundOverDelay)
             {
                 mLeaving = true;
-                NextState(StateType.RESULTS, GetResultsParameter());
+                if (IsScanning())
+                {
+                    DialogManager.Instance.Show("ScanArenaUnlockDialog", null, mParameter);
+                }
+                else
+                {
+                    NextState(StateType.RESULTS, GetResultsParameter());
+                }
             }
         }
     }
@@ -152,7 +164,7 @@ public class BattleState : BaseState
             timeUp = true;
         }
 
-        if (winner == 0 || IsScanning())
+        if (winner == 0)
         {
             return;
         }

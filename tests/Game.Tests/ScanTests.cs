@@ -53,7 +53,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ScanningABladeMarkerUnlocksTheBladeAndStartsItsBattle()
+        public void ScanningABladeMarkerUnlocksTheBladeAndItsDemoBattleEndsInTheUnlockDialog()
         {
             using (GameRun game = new GameRun())
             {
@@ -70,6 +70,11 @@ namespace Game.Tests
                 Assert.True(PlayerSaveDataManager.Instance.IsConfigurationUnlocked(2));
                 Assert.True(PlayerSaveDataManager.Instance.HasBladeBeenScanned(blade, 2));
                 Assert.Equal(BaseState.StateType.BATTLE, game.StateType);
+
+                Assert.True(game.RunUntil(() => DialogManager.Instance.mActiveDialogs.ContainsKey("ScanArenaUnlockDialog"), 3000));
+                game.Dialog<ScanUnlockDialog>("ScanArenaUnlockDialog").Continue();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO));
+                Assert.False(DialogManager.Instance.mActiveDialogs.ContainsKey("ScanArenaUnlockDialog"));
             }
         }
 
