@@ -1381,7 +1381,7 @@ public class PlayerSaveDataManager
 
     /// <summary>
     /// Writes the player's data into the save file and has SaveLoadManager write the file to disk:
-    /// at once when immediate, otherwise on its next update.
+    /// at once when immediate, and then uploaded as the server backup; otherwise on its next update.
     /// </summary>
     public void SavePlayerData(bool immediate = false)
     {
@@ -1390,6 +1390,7 @@ public class PlayerSaveDataManager
         AchievementManager.Instance.SaveAchievements(file);
         if (immediate)
         {
+            SaveLoadManager.Instance.RequestSave(file);
             SaveLoadManager.Instance.WriteSaveFileToDisk();
         }
         else

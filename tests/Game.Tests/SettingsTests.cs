@@ -88,20 +88,35 @@ namespace Game.Tests
         [InlineData(false)]
         public void ProgressIsRestoredOnAnotherDeviceWithTheTransferCodeOnly(bool rightCode)
         {
-            string name, code;
-            int first, second, suffix;
+            string name, code, data;
+            int first, second, suffix, coins, blades, configurationId;
             using (GameRun game = new GameRun())
             {
                 // The restore code as the profile screen shows it.
-                code = ProfileTests.SetUpName(game).RestoreCodeText.text;
+                PlayerProfileDialog profile = ProfileTests.SetUpName(game);
+                code = profile.RestoreCodeText.text;
+                data = game.DataPath;
+                ProfileTests.FinishOnboarding(game, profile);
+            }
+            using (GameRun game = new GameRun(data))
+            {
+                // Play: part experience, then a blade bought in the store.
                 PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-                save.ModifyPoints(777);
-                // A save that is backed up on the server (as the tournaments do).
-                save.ForcePlayerSaveData();
+                save.AddBladePartExp(save.GetBladeDescription(save.CurrentBlade).Top, 100);
+                StoreDialog store = StoreTests.OpenStore(game, 5000);
+                StoreProductController blade = StoreTests.Products(store).First(p => p.Panel.bladeConfiguration != null).Panel;
+                configurationId = blade.bladeConfiguration.Id;
+                StoreTests.Buy(game, store, blade);
+                coins = save.GetNumPoints();
+                blades = save.mBladeSlots.Count;
                 string token = save.UserToken;
+                // Until the server holds the save with the purchase.
                 Assert.True(ProfileTests.AwaitServer(game, () =>
                 {
-                    lock (GameRun.Server.State) return GameRun.Server.State.Users.Values.Any(u => u.Token == token && u.SaveData.Length > 0);
+                    string saved;
+                    lock (GameRun.Server.State) saved = GameRun.Server.State.Users.Values.First(u => u.Token == token).SaveData;
+                    return saved.Length > 0 && new SaveLoadManager.SaveLoadFile(new System.IO.BinaryReader(new System.IO.MemoryStream(System.Convert.FromBase64String(saved))))
+                        .GetSaveLoadRecord("PlayerData", false).GetSaveLoadField("Points", false).Integer == coins;
                 }));
                 name = save.UserName;
                 first = save.NameTumbler1;
@@ -126,7 +141,10 @@ namespace Game.Tests
                 PromptController shown = rightCode ? setup.RestoreSuccessPrompt : setup.CodeInvalidPrompt;
                 Assert.True(ProfileTests.AwaitServer(game, () => shown.gameObject.activeSelf));
                 Assert.Equal(rightCode ? name : string.Empty, save.UserName);
-                Assert.Equal(PlayerSaveDataManager.kStartingPoints + (rightCode ? 777 : 0), save.GetNumPoints());
+                Assert.Equal(rightCode ? coins : PlayerSaveDataManager.kStartingPoints, save.GetNumPoints());
+                Assert.Equal(rightCode ? blades : 1, save.mBladeSlots.Count);
+                Assert.Equal(rightCode, save.IsConfigurationUnlocked(configurationId));
+                Assert.Equal(rightCode ? 2 : 1, save.GetBladePartLevel(save.GetBladeDescription(0).Top));
             }
         }
 

@@ -6,7 +6,7 @@ namespace Game.Tests
     public class StoreTests
     {
         // From the title screen's store button into the store; the player's coins set first.
-        static StoreDialog OpenStore(GameRun game, int coins)
+        internal static StoreDialog OpenStore(GameRun game, int coins)
         {
             PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
             save.ModifyPoints(coins - save.GetNumPoints());
@@ -17,13 +17,13 @@ namespace Game.Tests
         }
 
         // The product panels in the order of the saved store list, each with its list item.
-        static (StoreProductController Panel, PlayerSaveDataManager.StoreList.StoreItem Item)[] Products(StoreDialog store)
+        internal static (StoreProductController Panel, PlayerSaveDataManager.StoreList.StoreItem Item)[] Products(StoreDialog store)
         {
             var items = PlayerSaveDataManager.Instance.GetStoreItemList().mItems.Where(i => i != null);
             return store.GetComponentsInChildren<StoreProductController>(true).Zip(items, (p, i) => (p, i)).ToArray();
         }
 
-        static void Buy(GameRun game, StoreDialog store, StoreProductController product)
+        internal static void Buy(GameRun game, StoreDialog store, StoreProductController product)
         {
             product.OnClick();
             game.Frames(2);
