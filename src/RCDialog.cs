@@ -301,13 +301,15 @@ public class RCDialog : DialogController
       }
     }
 
-    // Losing the connection mid-battle destroys the scene objects and returns to the intro.
+    // Losing the connection mid-battle destroys the scene objects and returns to the intro, once:
+    // the screen stops updating, so the fade to the intro is not restarted every frame.
     if (RCBladeController.Instance.CurrentState == RCBladeController.State.Disconnected)
     {
       Destroy(mRCBlade.gameObject);
       Destroy(environmentScene.gameObject);
 
       GameStateManager.Instance.GetCurrentState().NextState(BaseState.StateType.INTRO);
+      enabled = false;
     }
   }
 

@@ -17,24 +17,31 @@ namespace Game.Tests
             return connect;
         }
 
+        /// <summary>From the intro: connect the top, choose a blade, count down to the battle.</summary>
+        static RCDialog StartBattle(GameRun game)
+        {
+            RCConnectDialog connect = Scan(game);
+            Assert.True(game.RunUntil(() => connect.ConfirmConnection.activeSelf));
+            Assert.Equal(BluetoothLEHardwareInterface.PeripheralAddress, RCBladeController.Instance.DeviceId);
+            connect.OnConnectConfirm();
+            Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.RC_SELECT));
+            Assert.True(PlayerSaveDataManager.Instance.IsDeviceKnown(BluetoothLEHardwareInterface.PeripheralAddress));
+            game.Frames(30);
+            game.Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+            Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.RC));
+            RCDialog rc = game.Dialog<RCDialog>("RCDialog");
+            rc.BeginCountdown();
+            Assert.True(game.RunUntil(() => rc.BattleUI.activeSelf, 600));
+            game.Frames(30);
+            return rc;
+        }
+
         [Fact]
         public void ThePlayerConnectsTheRemoteBladeSelectsABladeAndBattlesWithIt()
         {
             using (GameRun game = new GameRun())
             {
-                RCConnectDialog connect = Scan(game);
-                Assert.True(game.RunUntil(() => connect.ConfirmConnection.activeSelf));
-                Assert.Equal(BluetoothLEHardwareInterface.PeripheralAddress, RCBladeController.Instance.DeviceId);
-                connect.OnConnectConfirm();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.RC_SELECT));
-                Assert.True(PlayerSaveDataManager.Instance.IsDeviceKnown(BluetoothLEHardwareInterface.PeripheralAddress));
-                game.Frames(30);
-                game.Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.RC));
-                RCDialog rc = game.Dialog<RCDialog>("RCDialog");
-                rc.BeginCountdown();
-                Assert.True(game.RunUntil(() => rc.BattleUI.activeSelf, 600));
-                game.Frames(30);
+                RCDialog rc = StartBattle(game);
                 rc.SwipeRight();
                 // Command 0xE1: the left motor on at 12% (5 of 40 against the spin), the red LED on.
                 byte[] swipe = new byte[20];
@@ -48,6 +55,22 @@ namespace Game.Tests
             }
         }
     
+        [Fact]
+        public void TheTopSwitchingOffMidBattleBringsThePlayerBackToTheIntroWithTheMessage()
+        {
+            using (GameRun game = new GameRun())
+            {
+                StartBattle(game);
+                // The top drops the link by itself.
+                BluetoothLEHardwareInterface.DisconnectPeripheral(BluetoothLEHardwareInterface.PeripheralAddress, null);
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO, 300));
+                game.Frames(2);
+                IntroDialog intro = game.Dialog<IntroDialog>("Intro");
+                Assert.True(intro.RCFeedback.activeSelf);
+                Assert.Equal(Translator.Instance.Token("rc_disconnected_header"), intro.RCFeedbackHeader.text);
+            }
+        }
+
         [Fact]
         public void ANewTopBlinksItsRedLedAndARejectedOneIsDroppedAndNotRemembered()
         {
