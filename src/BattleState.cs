@@ -180,6 +180,13 @@ public class BattleState : BaseState
         mRoundOver = true;
         mRoundOverTime = 0.0f;
 
+        // The tutorial battle is over: the blade room moves on to its Continue page.
+        if (IsInTutorial())
+        {
+            PlayerSaveDataManager.Instance.CompletedTutorialPart(TutorialFlags.FirstBattle);
+            PlayerSaveDataManager.Instance.SavePlayerData();
+        }
+
         AIBrain.Instance.StartRoundOver(winnerBlade, loserBlade, burst);
     }
 

@@ -29,6 +29,28 @@ namespace Game.Tests
             return winner;
         }
 
+        /// <summary>From the tutorial battle's launch: the rules, the rip, then each prompt the tutorial
+        /// pauses on answered as asked, until the round is decided and the game is in RESULTS.</summary>
+        public static void FightTutorialRound(GameRun game)
+        {
+            RipMiniGame rip = null;
+            Assert.True(game.RunUntil(() => (rip = game.Dialog<RipMiniGame>("RipMiniGame")) != null && rip.Rules.activeSelf, 1000));
+            game.Frames(1);
+            rip.ContinueFromRules();
+            rip.Ready();
+            Assert.True(game.RunUntil(() =>
+            {
+                if (game.StateType == BaseState.StateType.LAUNCH) rip.Tap();
+                TutorialDialog tutorial = game.Dialog<TutorialDialog>("TutorialDialog");
+                if (tutorial != null && tutorial.SpiritAttackHelp.activeSelf) tutorial.ActivateSpirit();
+                if (tutorial != null && tutorial.BasicAbilityHelp.activeSelf) tutorial.ActivateAbility();
+                if (tutorial != null && tutorial.OrbHelp.activeSelf) tutorial.ContinueFromOrb();
+                TimingBar bar = Object.FindObjectOfType<TimingBar>();
+                if (bar != null && bar.TutorialPrompt.activeSelf) bar.Click();
+                return game.StateType == BaseState.StateType.RESULTS;
+            }, 6000));
+        }
+
         // The rip: ready once the launch button shows, then a tap whenever the sweeping indicator
         // lights an active cell, until the blades are launched.
         static void Rip(GameRun game)

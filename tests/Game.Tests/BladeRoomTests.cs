@@ -179,5 +179,52 @@ namespace Game.Tests
                 Assert.False(slot.mTrackActive);
             }
         }
+
+        [Fact]
+        public void AfterTheTutorialBattleTheRoomShowsContinueOnceAndKeepsTheCurrentBlade()
+        {
+            using (GameRun game = new GameRun())
+            {
+                PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+                // The welcome tutorial's pages lead into the tutorial battle.
+                game.Dialog<IntroDialog>("Intro").OnBeyLockerClick();
+                Assert.True(game.RunUntil(() =>
+                {
+                    ChooseBladeTutorialDialog tutorial = game.Dialog<ChooseBladeTutorialDialog>("ChooseBladeTutorialDialog");
+                    if (tutorial != null && tutorial.gameObject.activeSelf) tutorial.NextTutorialPage();
+                    return game.StateType == BaseState.StateType.LAUNCH;
+                }, 300));
+                BattleDriver.FightTutorialRound(game);
+                BattleDriver.FightMatch(game);
+                MatchResultsDialog results = null;
+                Assert.True(game.RunUntil(() => (results = game.Dialog<MatchResultsDialog>("MatchResultsDialog")) != null, 1000));
+                Assert.True(game.RunUntil(() =>
+                {
+                    if (results.levelUpScreen.IsOpen) results.levelUpScreen.OnContinueClick();
+                    return results.resultsScreen.IsComplete;
+                }, 1000));
+                results.Continue();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEBLADE, 100));
+                game.Frames(2);
+
+                // Back in the room the tutorial's Continue page closes it for good.
+                game.Dialog<ChooseBladeTutorialDialog>("ChooseBladeTutorialDialog").NextTutorialPage();
+                Assert.True(save.HasCompletedTutorialPart(TutorialFlags.ContinueAfterBattle));
+                game.State.NextState(BaseState.StateType.INTRO, -1);
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO, 100));
+
+                // A second blade chosen elsewhere stays the current blade through a visit.
+                OwnSecondBlade();
+                save.CurrentBlade = 1;
+                game.Dialog<IntroDialog>("Intro").OnBeyLockerClick();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEBLADE, 100));
+                game.Frames(2);
+                Assert.Null(game.Dialog<ChooseBladeTutorialDialog>("ChooseBladeTutorialDialog"));
+                Assert.Equal(1, ((ChooseBladesState)game.State).GetCurrentBladeSlotIndex());
+                game.State.NextState(BaseState.StateType.INTRO, -1);
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO, 100));
+                Assert.Equal(1, save.CurrentBlade);
+            }
+        }
     }
 }
