@@ -257,6 +257,7 @@ public class MatchManager
         mTournamentRound = Mathf.Max(0, round);
         mTournamentRoundsWon = mTournamentRound;
         mIsMultiplayer = false;
+        SaveTournament(tournament);
     }
 
     public Tournament GetCurrentTournament()
@@ -287,12 +288,25 @@ public class MatchManager
     {
         if (mTournament == null || GetMatchWinner() != 1)
         {
+            // A lost match ends the tournament: nothing is left to resume.
+            SaveTournament(null);
             return false;
         }
 
         mTournamentRoundsWon++;
         mTournamentRound++;
+        SaveTournament(mTournament);
         return mTournamentRound < GetTournamentOpponents().Length;
+    }
+
+    /// <summary>
+    /// Keeps the tournament and the round to play next, which the intro resumes after a restart
+    /// (a round past the last opponent counts as finished); null clears it.
+    /// </summary>
+    private void SaveTournament(Tournament tournament)
+    {
+        PlayerSaveDataManager.Instance.SaveTournament("InProgressTournament", tournament, mTournamentRound);
+        PlayerSaveDataManager.Instance.SavePlayerData();
     }
 
     /// <summary>

@@ -103,6 +103,39 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ATournamentLeftAfterAMatchResumesOnTheNextStartAndOneFinishedDoesNot()
+        {
+            string data;
+            using (GameRun game = new GameRun())
+            {
+                data = game.DataPath;
+                TournamentMenuDialog menu = OpenTournamentMenu(game);
+                Challenge(menu, 1).StartClicked();
+                menu.ConfirmEntry();
+                PlayTournamentMatch(game, 1);
+                Assert.Equal(BaseState.StateType.TOURNAMENTPROGRESS, game.StateType);
+                game.Frames(2);
+            }
+            using (GameRun game = new GameRun(data))
+            {
+                game.Dialog<IntroDialog>("Intro").OnTapScreen();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.TOURNAMENTPROGRESS, 300));
+                Assert.Same(TournamentManager.Instance.GetTournament(1), MatchManager.Instance.GetCurrentTournament());
+                Assert.Equal(1, MatchManager.Instance.GetTournamentRound());
+                PlayTournamentMatch(game, 2);
+                Assert.Equal(BaseState.StateType.TOURNAMENTRESULTS, game.StateType);
+                game.Frames(2);
+            }
+            using (GameRun game = new GameRun(data))
+            {
+                game.Dialog<IntroDialog>("Intro").OnTapScreen();
+                game.Frames(60);
+                Assert.Equal(BaseState.StateType.INTRO, game.StateType);
+                Assert.Null(MatchManager.Instance.GetCurrentTournament());
+            }
+        }
+
         [Theory]
         [InlineData(1, 950, "funds")]
         [InlineData(2, 0, "blade")]
