@@ -138,6 +138,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARipFireDriverSwappedInAndTakenApartKeepsTheStatsAndTheSave()
+        {
+            using (GameRun game = new GameRun())
+            {
+                PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+                // The player owns the blade with the rip-fire driver.
+                BladeConfiguration other = BladeManager.Instance.GetBladeConfiguration(3);
+                BladeDescription bought = new BladeDescription(other.GetTopPartId(), other.GetMiddlePartId(), other.GetBottomPartId(), 1, 1, 1);
+                bought.Id = 3;
+                save.AddBlade(bought, false);
+
+                ChooseBladeDialog room = OpenBladeRoom(game);
+                BladeRoomModel model = BladeRoomModel.Instance;
+                float stamina = model.CurrentBlade.stats.Stamina;
+                game.Frames(40);
+                room.ModifyBlade();
+                game.Frames(40);
+                room.NextBottom();
+                game.Frames(40);
+                Assert.Equal(other.GetBottomPartId().ObjectName, model.CurrentBlade.bottom.name);
+                Assert.NotEqual(stamina, model.CurrentBlade.stats.Stamina);
+                room.Save();
+                game.Frames(40);
+                Assert.Equal(other.GetBottomPartId().ObjectName, save.GetBladeSlot(0).mBottom.ObjectName);
+
+                // Taken apart again, the blade with that driver is edited and saved.
+                room.ModifyBlade();
+                game.Frames(40);
+                Assert.True(((ChooseBladesState)game.State).GetChooseBlade().ripFireFX.gameObject.activeSelf);
+                room.Save();
+                game.Frames(40);
+                Assert.Equal(BladeRoomModel.STATE_CHOOSE_BLADE, model.State);
+            }
+        }
+
+        [Fact]
         public void CancellingAnEditPutsTheBladesPartsBack()
         {
             using (GameRun game = new GameRun())
