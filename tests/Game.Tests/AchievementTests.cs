@@ -63,20 +63,29 @@ namespace Game.Tests
                 AchievementsDialog dialog = game.Dialog<AchievementsDialog>("AchievementsDialog");
                 game.RunUntil(() => !dialog.Animating);
                 StandardAchievementPanel panel = dialog.StandardAchievementContainer.GetComponentsInChildren<StandardAchievementPanel>().Single(p => p.Achievement == target);
+                // The reward takes the blader to level 3, which unlocks an arena.
+                int start = 750 - target.Reward;
+                PlayerSaveDataManager.Instance.BeymasterPoints = start;
                 panel.OnCollectClick();
 
                 Assert.True(game.RunUntil(() => game.Dialog<BeymasterLevelUpDialog>("BeymasterLevelUpDialog") != null, 300));
-                Assert.Equal(target.Reward, BeymasterManager.Instance.Points);
-                Assert.Equal(2, BeymasterManager.Instance.Level);
+                Assert.Equal(start + target.Reward, BeymasterManager.Instance.Points);
+                Assert.Equal(3, BeymasterManager.Instance.Level);
                 Assert.DoesNotContain(target, AchievementManager.Instance.ActiveAchievements);
                 Assert.Equal(AchievementManager.kNumActiveAchievements, AchievementManager.Instance.ActiveAchievements.Count);
                 Assert.Equal(3, dialog.StandardAchievementContainer.GetComponentsInChildren<StandardAchievementPanel>().Length);
                 AchievementManager.Instance.CollectAchievementReward(target);
-                Assert.Equal(target.Reward, BeymasterManager.Instance.Points);
+                Assert.Equal(start + target.Reward, BeymasterManager.Instance.Points);
 
                 game.Dialog<BeymasterLevelUpDialog>("BeymasterLevelUpDialog").OnConfirm();
                 game.Frames(30);
                 Assert.Null(game.Dialog<BeymasterLevelUpDialog>("BeymasterLevelUpDialog"));
+                RewardUnlockDialog reward = game.Dialog<RewardUnlockDialog>("RewardUnlockDialog");
+                Assert.True(reward.ArenaPanel.gameObject.activeSelf);
+                Assert.Equal(12, PlayerSaveDataManager.Instance.CurrentArena);
+                reward.OnClick();
+                game.Frames(30);
+                Assert.Null(game.Dialog<RewardUnlockDialog>("RewardUnlockDialog"));
             }
         }
 
