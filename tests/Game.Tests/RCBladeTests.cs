@@ -40,10 +40,16 @@ namespace Game.Tests
                 byte[] swipe = new byte[20];
                 swipe[0] = 0xE1; swipe[1] = 0x48; swipe[3] = 12; swipe[6] = 0x10;
                 Assert.Equal(swipe, BluetoothLEHardwareInterface.Writes.Last().Data);
-                Assert.True(game.RunUntil(() => rc.GameOverUI.activeSelf, 1200));
-                // The 30 s battle ends by stopping the motors and LEDs.
+                // The spirit attack writes its steps and the stop, then gives the controls back.
                 byte[] stop = new byte[20];
                 stop[0] = 0xE1;
+                int written = BluetoothLEHardwareInterface.Writes.Count;
+                rc.OnSpiritClick();
+                Assert.True(game.RunUntil(() => rc.PanelRect.gameObject.activeSelf, 300));
+                Assert.False(rc.AvatarAttackHeadline.activeSelf);
+                Assert.Contains(BluetoothLEHardwareInterface.Writes.Skip(written), w => w.Data.SequenceEqual(stop));
+                Assert.True(game.RunUntil(() => rc.GameOverUI.activeSelf, 1200));
+                // The 30 s battle ends by stopping the motors and LEDs.
                 Assert.Equal(stop, BluetoothLEHardwareInterface.Writes.Last().Data);
             }
         }
