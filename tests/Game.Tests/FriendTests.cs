@@ -95,6 +95,16 @@ namespace Game.Tests
             dialog.AddFriendPanel.Confirm();
         }
 
+        static void PickName(GameRun game, AddFriendPanel panel, FriendNameRolladex.NameEditType which, string word)
+        {
+            if (which == FriendNameRolladex.NameEditType.FirstName) panel.OnFirstNameClick(); else panel.OnSecondNameClick();
+            var sorted = (which == FriendNameRolladex.NameEditType.FirstName ? NameGeneratorUtility.FirstNameList : NameGeneratorUtility.SecondNameList)
+                .OrderBy(n => n, StringComparer.CurrentCulture).ToList();
+            panel.NameRolladex.Scroll.verticalNormalizedPosition = 1f - sorted.IndexOf(word) / (float)(sorted.Count - 1);
+            game.Frames(1);
+            panel.NameRolladex.Select();
+        }
+
         static FriendsListDialog OpenFriends(GameRun game)
         {
             DialogManager.Instance.Hide("FriendsListDialog");
@@ -109,11 +119,17 @@ namespace Game.Tests
         {
             using (GameRun game = OnlinePlayer.Start())
             {
-                ServerPlayer other = RegisterWithPickerNames();
+                ServerPlayer other = ServerPlayer.Register(3, 4);
                 string me = PlayerSaveDataManager.Instance.NetworkUserName;
 
+                // The friend's names are picked in the name picker, the number typed.
                 FriendsListDialog dialog = OpenFriends(game);
-                RequestById(dialog, other.UserName.Split('#')[1]);
+                dialog.AddFriend();
+                dialog.OnModeEnterBladerIdClicked();
+                PickName(game, dialog.AddFriendPanel, FriendNameRolladex.NameEditType.FirstName, NameGeneratorUtility.FirstNameList[3]);
+                PickName(game, dialog.AddFriendPanel, FriendNameRolladex.NameEditType.SecondName, NameGeneratorUtility.SecondNameList[4]);
+                dialog.AddFriendPanel.PlayerIdInput.text = other.UserName.Split('#')[1];
+                dialog.AddFriendPanel.Confirm();
                 Assert.True(game.Wait(() => dialog.AddFriendPanel.InviteSent.gameObject.activeSelf));
                 Assert.Equal(FriendState.WaitingOnResponse, PlayerSaveDataManager.Instance.Friends.Single().State);
 
@@ -130,6 +146,7 @@ namespace Game.Tests
                 game.Frames(2);
                 game.Dialog<UniversalRewardDialog>("UniversalRewardDialog").OnClick();
                 Assert.True(game.Wait(() => !gift.gameObject.activeSelf));
+                Assert.True(dialog.gameObject.activeSelf);
                 Assert.Equal(coins + 50, PlayerSaveDataManager.Instance.GetNumPoints());
                 Assert.DoesNotContain(GameRun.Server.State.Gifts, g => g.To == me);
 
