@@ -117,6 +117,8 @@ namespace Game.Tests
                 Assert.False(menu.confirmEntry.activeSelf);
                 Assert.Equal(refusal == "funds", menu.insufficientFunds.gameObject.activeSelf);
                 Assert.Equal(refusal == "blade", menu.incompatibleBlade.gameObject.activeSelf);
+                if (refusal == "blade")
+                    Assert.Equal("This tournament needs a Defense top.", menu.incompatibleBlade.Paragraph.text);
             }
         }
 
