@@ -100,6 +100,16 @@ namespace Game.Tests
                 Assert.Equal(3, MatchManager.Instance.GetTournamentPlace());
                 Assert.Equal(coins + 100, PlayerSaveDataManager.Instance.GetNumPoints());
                 Assert.False(MatchManager.Instance.GetCurrentTournament().completed);
+                Assert.Equal("3rd Place", game.Dialog<TournamentResultsDialog>("TournamentResultsDialog").headlineText.text);
+
+                // The weekly tournament has four opponents, so a first-match loss is 5th place.
+                game.Dialog<TournamentResultsDialog>("TournamentResultsDialog").Continue();
+                menu = OpenTournamentMenu(game);
+                menu.weeklyContainer.GetComponentInChildren<TournamentPanel>().StartClicked();
+                menu.ConfirmEntry();
+                PlayTournamentMatch(game, 2);
+                Assert.Equal(5, MatchManager.Instance.GetTournamentPlace());
+                Assert.Equal("5th Place", game.Dialog<TournamentResultsDialog>("TournamentResultsDialog").headlineText.text);
             }
         }
 
