@@ -350,17 +350,25 @@ public class DataManager
 
         mShownGifts.Add(gift.id);
         mShowingGift = true;
-        dialog.Init(gift, () =>
-        {
-            mShowingGift = false;
-            ShowNextGift();
-        });
+        dialog.Init(gift, () => Main.Instance.StartCoroutine(ShowNextGiftAfterExit()));
+    }
+
+    /// <summary>
+    /// The exit callback runs while the closing dialog is still listed as active, so the next gift
+    /// waits a frame for it to be gone.
+    /// </summary>
+    IEnumerator ShowNextGiftAfterExit()
+    {
+        yield return null;
+        mShowingGift = false;
+        ShowNextGift();
     }
 
     static void AddFriendPointsForNewFriend()
     {
         int points = FriendPointsManager.Instance.GetFriendPointsAmountForReason(FriendPointsReason.ADDED_FRIEND);
         FriendPointsManager.Instance.AddFriendPoints(new PendingFriendPoints(points, FriendPointsReason.ADDED_FRIEND));
+        FriendPointsManager.Instance.CheckPendingFriendPoints(0.0f);
     }
 
     static FriendState ParseFriendState(string state)

@@ -117,9 +117,12 @@ namespace Game.Tests
         [Fact]
         public void APlayerAddsAFriendTheyExchangeGiftsAndFriendPointsAreEarned()
         {
+            string data;
             using (GameRun game = OnlinePlayer.Start())
             {
+                data = game.DataPath;
                 ServerPlayer other = ServerPlayer.Register(3, 4);
+                ServerPlayer third = ServerPlayer.Register(5, 6);
                 string me = PlayerSaveDataManager.Instance.NetworkUserName;
 
                 // The friend's names are picked in the name picker, the number typed.
@@ -133,21 +136,33 @@ namespace Game.Tests
                 Assert.True(game.Wait(() => dialog.AddFriendPanel.InviteSent.gameObject.activeSelf));
                 Assert.Equal(FriendState.WaitingOnResponse, PlayerSaveDataManager.Instance.Friends.Single().State);
 
-                // The other player answers the request (asking back makes the friendship).
+                // The other player answers the request (asking back makes the friendship); a third
+                // player's request is accepted from the list. Each sends a gift.
                 other.Call("/friends/request", new JsonObject { ["username"] = me, ["accept"] = true });
+                third.Call("/friends/request", new JsonObject { ["username"] = me });
+                dialog = OpenFriends(game);
+                Assert.True(game.Wait(() => game.Dialog<FriendPointsDialog>("FriendPointsDialog") != null));
+                dialog.FriendsContainer.GetComponentsInChildren<FriendPanelController>().Single(p => p.State == FriendState.IncomingRequest).Button.OnPointerClick(null);
+                dialog.AcceptFriendInvitePanel.OnAcceptClick();
+                Assert.True(game.Wait(() => PlayerSaveDataManager.Instance.Friends.All(f => f.State == FriendState.Friends)));
                 other.Call("/friends/gift/give", new JsonObject { ["username"] = me, ["gift"] = "COINS|50" });
+                third.Call("/friends/gift/give", new JsonObject { ["username"] = me, ["gift"] = "COINS|40" });
                 int coins = PlayerSaveDataManager.Instance.GetNumPoints();
 
+                // The gifts are shown and given one after the other, over the open list.
                 dialog = OpenFriends(game);
-                Assert.Equal(FriendState.Friends, PlayerSaveDataManager.Instance.Friends.Single().State);
-                FriendGiftRecievedDialog gift = game.Dialog<FriendGiftRecievedDialog>("FriendGiftRecievedDialog");
-                Assert.True(gift.gameObject.activeSelf);
-                gift.OnAcceptClick();
-                game.Frames(2);
-                game.Dialog<UniversalRewardDialog>("UniversalRewardDialog").OnClick();
-                Assert.True(game.Wait(() => !gift.gameObject.activeSelf));
+                foreach (int amount in new[] { 50, 40 })
+                {
+                    Assert.True(game.Wait(() => game.Dialog<FriendGiftRecievedDialog>("FriendGiftRecievedDialog") != null));
+                    FriendGiftRecievedDialog gift = game.Dialog<FriendGiftRecievedDialog>("FriendGiftRecievedDialog");
+                    gift.OnAcceptClick();
+                    game.Frames(2);
+                    game.Dialog<UniversalRewardDialog>("UniversalRewardDialog").OnClick();
+                    Assert.True(game.Wait(() => !gift.gameObject.activeSelf));
+                    coins += amount;
+                    Assert.Equal(coins, PlayerSaveDataManager.Instance.GetNumPoints());
+                }
                 Assert.True(dialog.gameObject.activeSelf);
-                Assert.Equal(coins + 50, PlayerSaveDataManager.Instance.GetNumPoints());
                 Assert.DoesNotContain(GameRun.Server.State.Gifts, g => g.To == me);
 
                 // A battle track's winnings go to the friend, as its results screen offers.
@@ -156,22 +171,26 @@ namespace Game.Tests
                 share.Init(DataManager.Instance.LastSimulation);
                 share.OnGiftClicked();
                 ChooseFriendDialog choose = game.Dialog<ChooseFriendDialog>("ChooseFriendDialog");
-                Assert.True(game.Wait(() => choose.FriendsContainer.childCount == 1));
+                Assert.True(game.Wait(() => choose.FriendsContainer.childCount == 2));
                 choose.FriendsContainer.GetChild(0).GetComponent<ChooseFriendPanel>().OnClick();
                 Assert.True(game.Wait(() => share.Recipient != null));
                 GameServer.GameServerState.Gift sent = GameRun.Server.State.Gifts.Single(g => g.From == me);
-                Assert.Equal(other.UserName, sent.To);
+                Assert.Equal(share.Recipient.UserName, sent.To);
                 Assert.Equal("COINS|120", sent.Value);
 
-                // The points for the new friend and the shared gift are shown one after the other.
+                // The points for each new friend, shown when the friendship is made, and for the shared
+                // gift, shown as the track's results screen does, come one after the other.
                 FriendPointsManager.Instance.CheckPendingFriendPoints();
-                foreach (int total in new[] { 10, 15 })
+                foreach (int total in new[] { 10, 20, 25 })
                 {
                     Assert.True(game.Wait(() => game.Dialog<FriendPointsDialog>("FriendPointsDialog") != null && game.Dialog<FriendPointsDialog>("FriendPointsDialog").gameObject.activeSelf));
                     game.Dialog<FriendPointsDialog>("FriendPointsDialog").OnAcceptClicked();
                     Assert.Equal(total, FriendPointsManager.Instance.GetFriendPoints());
                 }
+                game.Frames(2);
             }
+            using (GameRun game = new GameRun(data))
+                Assert.Equal(25, FriendPointsManager.Instance.GetFriendPoints());
         }
 
         [Theory]
