@@ -163,7 +163,7 @@ public class ArUcoDetector
         Imgproc.findContours(thresh, contours, new Mat(), Imgproc.RETR_LIST, Imgproc.CHAIN_APPROX_NONE);
         for (int i = 0; i < contours.Count; i++)
         {
-            var length = (int)contours[i].total() * 2;
+            var length = (int)contours[i].total();
             if (length < minPerimeter || length > maxPerimeter)
             {
                 continue;
