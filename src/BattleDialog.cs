@@ -269,7 +269,7 @@ public class BattleDialog : DialogController
 	{
 		// Only the pause transition is handled, so regaining focus leaves the game paused until
 		// the player resumes.
-		if (paused)
+		if (paused && this.pauseToken == null)
 		{
 			this.PauseGame();
 		}
