@@ -133,7 +133,7 @@ public class BattleLeagueFriendsList : MonoBehaviour
 			// Sort by placement.
 			players = players
 				.OrderByDescending(x => x.Player.BuildUserName() == me)
-				.ThenBy(x => friends.Contains(x.Player.BuildUserName()))
+				.ThenByDescending(x => friends.Contains(x.Player.BuildUserName()))
 				.ToList();
 		} else {
 			players = players
