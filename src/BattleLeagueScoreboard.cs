@@ -156,9 +156,9 @@ public class BattleLeagueScoreboard : MonoBehaviour
         // If the local player is not among those checked, they are shown at place Length + 1; for
         // example, with 10 players that is 11.
         var place = scores.Players.Length + 1;
-        // Only the top three entries are scanned, so a local player ranked below third is not
-        // found and shows with the fallback place and a score of 0.
-        for (int i = 0; i < scores.Players.Length && i < 3; ++i)
+        // All entries are scanned, so a local player ranked below third is still found and shown
+        // with their real place and score.
+        for (int i = 0; i < scores.Players.Length; ++i)
         {
             var player = scores.Players[i];
 
