@@ -75,7 +75,10 @@ public class BattleLeagueScoreboardPanel : MonoBehaviour
         // Rank 0 blanks both score and rank with "-", overriding any score text set above.
         if (rank == 0)
         {
-            _trophy.SetActive(false);
+            if (_trophy != null)
+            {
+                _trophy.SetActive(false);
+            }
             _rankText.gameObject.SetActive(true);
             _scoreText.text = "-";
             _rankText.text = "-";
