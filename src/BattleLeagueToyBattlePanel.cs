@@ -108,6 +108,7 @@ public class BattleLeagueToyBattlePanel : MonoBehaviour
         }
         else
         {
+            this.IsSelectingFinish = selectFinish;
             _footer.sizeDelta = footerSize;
             _selectFinish.anchoredPosition = selectFinishTarget;
             _finishButtons.SetActive(selectFinish);
