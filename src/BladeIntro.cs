@@ -21,6 +21,7 @@ public class BladeIntro : MonoBehaviour
     GameObject layer;
     GameObject disk;
     GameObject driver;
+    Ripfire ripfire;
     float rotationSpeed = 10f;
     float rotationMultiplier = 1f;
 
@@ -101,15 +102,21 @@ public class BladeIntro : MonoBehaviour
 
         // Ripfire
         BladeDriver driverComp = BladeManager.Instance.GetBladeBottom(driverId);
+        if (ripfire != null)
+        {
+            Destroy(ripfire.gameObject);
+        }
+
         if (driverComp.RipFire)
         {
-            // Every call with a RipFire driver spawns a new effect, and it takes the driver
+            // A RipFire driver gets a new effect in place of the last one, and it takes the driver
             // container's layer.
             var ripfireObj = Instantiate<Ripfire>(Resources.Load<Ripfire>("VFX/RipfireSparks"));
             ripfireObj.SetColor(driverComp.RipfireColor);
             ripfireObj.transform.SetParent(ripfireContainer.transform, false);
 
             Utility.SetLayer(ripfireObj.transform, driverContainer.layer);
+            ripfire = ripfireObj;
         }
     }
 
