@@ -251,12 +251,16 @@ public class BladePart : MonoBehaviour
 				{
 					// get effect for variant
 					string effect = mVariants[i].EffectName;
-					if(!string.IsNullOrEmpty(effect))
+					if(!string.IsNullOrEmpty(effect) || Effects != null)
 					{
-						// Effects may be null. The variant's effect is appended on every call,
-						// never replaced.
+						// Effects may be null. Effects of any variant are removed before this
+						// variant's effect is added.
 						List<string> list = new List<string>(Effects ?? new string[0]);
-						list.Add(effect);
+						list.RemoveAll(e => mVariants.Any(v => v.EffectName == e));
+						if(!string.IsNullOrEmpty(effect))
+						{
+							list.Add(effect);
+						}
 						Effects = list.ToArray();
 					}
 
@@ -423,18 +427,24 @@ public class BladePart : MonoBehaviour
 	//--------------------------------------------------------------------
 	public Color GetMainColor()
 	{
-		if(mCurrentVariant < mVariants.Length)
+		foreach(BladeVariant variant in mVariants)
 		{
-			return mVariants[mCurrentVariant].MainColor;
+			if(variant.Id == mCurrentVariant)
+			{
+				return variant.MainColor;
+			}
 		}
 		return Color.white;
 	}
 	//--------------------------------------------------------------------
 	public Color GetReflectColor()
 	{
-		if(mCurrentVariant < mVariants.Length)
+		foreach(BladeVariant variant in mVariants)
 		{
-			return mVariants[mCurrentVariant].ReflectColor;
+			if(variant.Id == mCurrentVariant)
+			{
+				return variant.ReflectColor;
+			}
 		}
 		return Color.white;
 	}
