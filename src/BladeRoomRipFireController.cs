@@ -26,14 +26,17 @@ public class BladeRoomRipFireController : MonoBehaviour
 
 	private BladeDriver currDriver;
 
+	private BladeDisk currDisk;
+
 	public void UpdateParts(BladeDisk disk, BladeDriver driver)
 	{
-		// Same driver returns early, so a disk change alone is ignored.
-		if (currDriver != null && currDriver == driver)
+		// Same driver and same disk return early.
+		if (currDriver != null && currDriver == driver && currDisk == disk)
 		{
 			return;
 		}
 		currDriver = driver;
+		currDisk = disk;
 		bool ripFire = disk.RipFire;
 		bool ripFire2 = driver.RipFire;
 		// Turned off first so the fire branch re-enables them and they restart.
