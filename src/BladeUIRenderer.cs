@@ -43,6 +43,9 @@ public class BladeUIRenderer : MonoBehaviour
         // Resetting the active texture afterwards stops later ReadPixels calls elsewhere from
         // reading this thumbnail.
         RenderTexture.active = (RenderTexture) null;
+        this.Cam.targetTexture = (RenderTexture) null;
+        renderTexture.Release();
+        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
     }
 
     public void RenderBladeConfig(BladeConfiguration config)
@@ -68,6 +71,9 @@ public class BladeUIRenderer : MonoBehaviour
         texture.ReadPixels(new Rect(0.0f, 0.0f, (float) renderTexture.width, (float) renderTexture.height), 0, 0, false);
         BladeThumbManager.Instance.SaveConfigThumb(texture, config.Id);
         RenderTexture.active = (RenderTexture) null;
+        this.Cam.targetTexture = (RenderTexture) null;
+        renderTexture.Release();
+        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
     }
 
     public void RenderBladeConfig(BladeConfiguration config, string path, int size)
@@ -92,6 +98,9 @@ public class BladeUIRenderer : MonoBehaviour
         // Writes PNG bytes to the given path, overwriting any existing file there.
         File.WriteAllBytes(path, texture.EncodeToPNG());
         RenderTexture.active = (RenderTexture) null;
+        this.Cam.targetTexture = (RenderTexture) null;
+        renderTexture.Release();
+        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
     }
 
     public Texture2D GetBladeTexture(BladeDescription description)
@@ -111,6 +120,9 @@ public class BladeUIRenderer : MonoBehaviour
         // paths hand the texture over without this call.
         texture.Apply();
         RenderTexture.active = (RenderTexture) null;
+        this.Cam.targetTexture = (RenderTexture) null;
+        renderTexture.Release();
+        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
         return texture;
     }
 
@@ -153,7 +165,7 @@ public class BladeUIRenderer : MonoBehaviour
     /// </summary>
     public void Clear()
     {
-        foreach (Transform child in this.BladeContainer.transform)
-            GameObject.DestroyImmediate((UnityEngine.Object) child.gameObject);
+        for (int i = this.BladeContainer.childCount - 1; i >= 0; --i)
+            GameObject.DestroyImmediate((UnityEngine.Object) this.BladeContainer.GetChild(i).gameObject);
     }
 }
