@@ -277,8 +277,9 @@ public class ChooseBlade : MonoBehaviour
 			{
 				if (BladeManager.Instance.GetBladeMiddle(mDescriptions[k].Middle).RipFire)
 				{
+					BladePartId middle3 = mDescriptions[0].Middle;
 					mDescriptions[0].Middle = mDescriptions[k].Middle;
-					mDescriptions[k].Middle = mDescriptions[0].Middle;
+					mDescriptions[k].Middle = middle3;
 					break;
 				}
 			}
