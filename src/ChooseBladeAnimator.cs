@@ -1266,17 +1266,20 @@ public class ChooseBladeAnimator
 			ripfire.gameObject.SetActive(false);
             mPushStateTop = mPushStateMiddle = mPushStateBottom = 0;
             mAnimState = BladeAnimationState.Separating;
-			// In VERTICAL style the shared static targets are shifted by each part's vertical
-			// offset before the animations below read them.
+			// In VERTICAL style the targets are copies of the shared static targets, shifted by
+			// each part's vertical offset before the animations below read them.
+			Vector3 topPos = ChooseBladeAnimator.kTopPosVec;
+			Vector3 middlePos = ChooseBladeAnimator.kMiddlePosVec;
+			Vector3 bottomPos = ChooseBladeAnimator.kBottomPosVec;
 			if (mAnimStyle == AnimationStyle.VERTICAL)
 			{
-				ChooseBladeAnimator.kTopPosVec = ChooseBladeAnimator.kTopPosVec + GetVerticalOffset(mTop.mPart);
-				ChooseBladeAnimator.kMiddlePosVec = ChooseBladeAnimator.kMiddlePosVec + GetVerticalOffset(mMiddle.mPart); ;
-				ChooseBladeAnimator.kBottomPosVec = ChooseBladeAnimator.kBottomPosVec + GetVerticalOffset(mBottom.mPart); ;
+				topPos = ChooseBladeAnimator.kTopPosVec + GetVerticalOffset(mTop.mPart);
+				middlePos = ChooseBladeAnimator.kMiddlePosVec + GetVerticalOffset(mMiddle.mPart); ;
+				bottomPos = ChooseBladeAnimator.kBottomPosVec + GetVerticalOffset(mBottom.mPart); ;
 			}
-			mTopAnim.PlayAnimWithRotation(MotionAnim.EaseType.NONE, mTop.mHolder.transform, SeparateFinished, ChooseBladeAnimator.kJoinAnimationLen, ChooseBladeAnimator.kTopPosVec, ChooseBladeAnimator.kTopSeparatedRot);
-            mMiddleAnim.PlayAnimWithRotation(MotionAnim.EaseType.NONE, mMiddle.mHolder.transform, SeparateFinished, ChooseBladeAnimator.kJoinAnimationLen, ChooseBladeAnimator.kMiddlePosVec, ChooseBladeAnimator.kMiddleSeparatedRot);
-            mBottomAnim.PlayAnimWithRotation(MotionAnim.EaseType.NONE, mBottom.mHolder.transform, SeparateFinished, ChooseBladeAnimator.kJoinAnimationLen, ChooseBladeAnimator.kBottomPosVec, ChooseBladeAnimator.kBottomSeparatedRot);
+			mTopAnim.PlayAnimWithRotation(MotionAnim.EaseType.NONE, mTop.mHolder.transform, SeparateFinished, ChooseBladeAnimator.kJoinAnimationLen, topPos, ChooseBladeAnimator.kTopSeparatedRot);
+            mMiddleAnim.PlayAnimWithRotation(MotionAnim.EaseType.NONE, mMiddle.mHolder.transform, SeparateFinished, ChooseBladeAnimator.kJoinAnimationLen, middlePos, ChooseBladeAnimator.kMiddleSeparatedRot);
+            mBottomAnim.PlayAnimWithRotation(MotionAnim.EaseType.NONE, mBottom.mHolder.transform, SeparateFinished, ChooseBladeAnimator.kJoinAnimationLen, bottomPos, ChooseBladeAnimator.kBottomSeparatedRot);
         }
 
         public void Update(float dTime)
