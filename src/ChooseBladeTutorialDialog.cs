@@ -70,8 +70,8 @@ public class ChooseBladeTutorialDialog : DialogController
     private TutorialState tutorialState;
     private BladeSelectPanel targetBladePanel;
     /// <summary>
-    /// Stays -1 unless Enter finds the state in grid mode, so later lookups by this index find no
-    /// panel in that case.
+    /// Stays -1 unless Enter finds the state in grid mode before the first battle is done, so later
+    /// lookups by this index find no panel in that case.
     /// </summary>
     private int targetBladeIndex = -1;
 
@@ -83,7 +83,8 @@ public class ChooseBladeTutorialDialog : DialogController
         base.Enter();
 
         ChooseBladesState chooseBladesState = GameStateManager.Instance.GetCurrentState() as ChooseBladesState;
-        if (chooseBladesState != null && chooseBladesState.InGridState())
+        if (chooseBladesState != null && chooseBladesState.InGridState() &&
+            !PlayerSaveDataManager.Instance.HasCompletedTutorialPart(TutorialFlags.FirstBattle))
         {
             targetBladeIndex = chooseBladesState.GetCurrentBladeSlotIndex();
             // Pre-selects a slot two away from the target so the player must actively pick the
