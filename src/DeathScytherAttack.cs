@@ -132,6 +132,7 @@ public class DeathScytherAttack : BaseAI
                 mState = 3;
                 mJumpAccel = 0.0f;
                 mJumpAccelForce = 6.0f;
+                mAttackExecuted = true;
             }
         }
         else if (mState == 2)
