@@ -31,6 +31,7 @@ public class ElitePromoMilestoneController : MonoBehaviour
 	public void Init(int level, float startProgress, float endProgress, float delay)
 	{
 		mLevel = level;
+		mLeveledUp = false;
 
 		// At full start progress the containers are left as they were.
 		if (startProgress < 1f)
@@ -58,8 +59,7 @@ public class ElitePromoMilestoneController : MonoBehaviour
 			FillSheen.SetActive (true);
 		}
 
-		// mLeveledUp is never cleared, so a milestone that leveled up once skips this plain fill
-		// on later Inits.
+		// A milestone that levels up in this Init skips this plain fill.
 		if (!mLeveledUp && endProgress > startProgress)
 		{
 			mFillTween = new BasicTween (startProgress, endProgress, 0.5f, Ease.QuintEaseOut, delay);
