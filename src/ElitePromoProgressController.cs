@@ -53,6 +53,8 @@ public class ElitePromoProgressController : MonoBehaviour
 
 		for (int a = 0; a < Milestones.Length; a++)
 		{
+			Milestones [a].OnLevelUp -= OnGoalComplete;
+
 			//hide any milestones that are not part of the goal
 			if (a <= promoConstestData.LevelGoal - 2)
 				Milestones [a].gameObject.SetActive (true);
