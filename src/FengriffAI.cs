@@ -75,6 +75,15 @@ public class FengriffAttack : BaseAI {
 
 		// effects
 		KillSpiritEffects(false);
+		
+		// put the opponent back if the run ends after the shock began but before the hit
+		if ( !mAttackExecuted && mState >= 1 ) {
+			mBlade2.EffectComponent.RemoveEffect(shockEffect);
+			foreach(KeyValuePair<MeshRenderer, Material[]> entry in enemyBladeOriginalMaterials) {
+				if (entry.Key != null) entry.Key.materials = entry.Value;
+			}
+			enemyBladeOriginalMaterials.Clear();
+		}
 				
 		// clear
 		mBlade1 = null;
