@@ -38,9 +38,12 @@ public class FrameCamera : BaseCamera {
 		GetCenter( ref center, ref fromOneToTwo, ref dist );
 		Vector3 camDir = GetCameraVec( center );
 
-		// Only the rotation is seeded here. Distance and velocities keep their previous values
-		// across calls.
+		// Rotation and distance are seeded here, and velocities start from rest on each call.
 		mCurrentRotation = GetVectorAngleOld( camDir );
+		mTargetDist = CalculateCameraDistBasedOnTargetSeparation( dist );
+		mCurrentDist = mTargetDist;
+		mDistVelocity = 0.0f;
+		mAngularVelocity = 0.0f;
 	}
 
 	/// <summary>
