@@ -59,6 +59,16 @@ public class GaianonAttack : BaseAI {
 			mTrailKilled = true;
 		}
 		
+		// restore what the unfinished attack left overridden
+		if ( !mAttackExecuted ) {
+			mBlade1.ActiveActionState = SelroTor.ActionState.NONE;
+			mBlade2.ActiveActionState = SelroTor.ActionState.NONE;
+			mBlade1.MoveComponent.OverrideDrivingForce(false, 0);
+			mBlade2.StabilityComponent.OverrideWobble(false, 20, 0.5f);
+			mBlade1.EffectComponent.SetContactSparksActive(true);
+			mBlade2.EffectComponent.SetContactSparksActive(true);
+		}
+		
 		// effects
 		KillSpiritEffects(false);
 
