@@ -23,14 +23,18 @@ public class GlobeCapture : MonoBehaviour
 
         RenderTexture rt = new RenderTexture(1024, 1024, 24);
         RenderTexture.active = rt;
-        // The camera keeps this render texture as its target after the call, and every call
-        // creates a new one.
+        // The camera's previous target is restored after the capture, and this render texture
+        // is released.
+        RenderTexture previousTarget = GlobeCamera.targetTexture;
         GlobeCamera.targetTexture = rt;
         GlobeCamera.Render();
         Texture2D texture = new Texture2D(rt.width, rt.height, TextureFormat.ARGB32, false);
         texture.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0, false);
         texture.Apply();
         RenderTexture.active = null;
+        GlobeCamera.targetTexture = previousTarget;
+        rt.Release();
+        Destroy(rt);
         return texture;
     }
 
