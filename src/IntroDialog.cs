@@ -661,6 +661,10 @@ public class IntroDialog : DialogController
 
             VideoTint.SetActive(false);
         }
+        else
+        {
+            VideoTint.SetActive(false);
+        }
     }
 
     private void PositionLogo()
