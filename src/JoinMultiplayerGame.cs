@@ -122,6 +122,7 @@ public class JoinMultiplayerGame : MonoBehaviour
                     lBattlePanel = mBattles[i];
                     lBattlePanel.Clear();
                     mBattles.Remove(lBattlePanel);
+                    Destroy(lBattlePanel.gameObject);
                     // Remove shifts the later panels down one place, so the same index is checked
                     // again.
                     --i;
