@@ -46,8 +46,9 @@ public class MultiplayerLoungeArenaSelect : MonoBehaviour
     public void UpdateArena(ArenaDesc arenaDescription)
     {
         arenaName.text = string.Empty;
-        // Hidden until Update sees the new name width and starts the reveal.
+        // Hidden until the next Update, which sees a changed width and starts the reveal.
         arenaNameCanvasGroup.alpha = 0.0f;
+        currentArenaNameWidth = -1.0f;
         
         arenaName.text = arenaDescription.ArenaName.ToUpper();
         

@@ -85,7 +85,8 @@ public class SinglePlayerArenaSelect : UnityEngine.MonoBehaviour {
 
 		arenaName.text = string.Empty;
 		arenaNameCanvasGroup.alpha = 0;
-		// The name stays transparent until Update sees its width change.
+		// The name stays transparent until the next Update, which sees a changed width.
+		currentArenaNameWidth = -1;
 		arenaName.text = arenaDescription.ArenaName.ToUpper();
 		currentArena = arenaDescription;
 	}
