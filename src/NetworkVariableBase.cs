@@ -210,6 +210,7 @@ public abstract class NetworkVariableBase
                                 }
                                 correction.mOlder = mUnusedFrames;
                                 mUnusedFrames = correction;
+                                temp.mAuthoritive = true;
                             }
                             frame.mOlder = mUnusedFrames;
                             mUnusedFrames = frame;
