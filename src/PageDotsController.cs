@@ -53,11 +53,14 @@ public class PageDotsController : MonoBehaviour
 			dots.Add (paginationDot);
 		}
 
-		eventTrigger = GetComponent<EventTrigger>();
-		EventTrigger.Entry entry = new EventTrigger.Entry();
-		entry.eventID = EventTriggerType.PointerClick;
-		entry.callback.AddListener((data) => {OnClick((PointerEventData)data);});
-		eventTrigger.triggers.Add(entry);
+		if(eventTrigger == null)
+		{
+			eventTrigger = GetComponent<EventTrigger>();
+			EventTrigger.Entry entry = new EventTrigger.Entry();
+			entry.eventID = EventTriggerType.PointerClick;
+			entry.callback.AddListener((data) => {OnClick((PointerEventData)data);});
+			eventTrigger.triggers.Add(entry);
+		}
 
 		RectTransform rectTransform = GetComponent<RectTransform>();
 		rectTransform.sizeDelta = new Vector2(width, rectTransform.sizeDelta.y);
