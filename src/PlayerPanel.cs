@@ -19,6 +19,7 @@ public class PlayerPanel : MonoBehaviour
     private BasicTween dischargeTween;
     private int currCoins;
     private bool levelingUp;
+    private bool initialized;
 
     public void Awake()
     {
@@ -42,6 +43,20 @@ public class PlayerPanel : MonoBehaviour
         // The meter fills from empty to the saved progress when the panel first appears.
         fillTween = new BasicTween(0, currLevelProgress, 0.5f, Ease.ExpoEaseOut, 0);
 
+        initialized = true;
+        BeymasterManager.Instance.OnBeymasterLevelUp += OnLevelUp;
+        BeymasterManager.Instance.OnCollectBeymasterPoints += OnCollectBeymasterPoints;
+    }
+
+    public void OnEnable()
+    {
+        if (!initialized)
+        {
+            return;
+        }
+
+        BeymasterManager.Instance.OnBeymasterLevelUp -= OnLevelUp;
+        BeymasterManager.Instance.OnCollectBeymasterPoints -= OnCollectBeymasterPoints;
         BeymasterManager.Instance.OnBeymasterLevelUp += OnLevelUp;
         BeymasterManager.Instance.OnCollectBeymasterPoints += OnCollectBeymasterPoints;
     }
@@ -117,7 +132,7 @@ public class PlayerPanel : MonoBehaviour
     /// </summary>
     void OnLevelUp()
     {
-        levelingUp = false;
+        levelingUp = true;
         fillTween = null;
         levelUpTween = new BasicTween(currLevelProgress, 1f, 0.5f, Ease.QuartEaseInOut, 0f);
     }
