@@ -53,6 +53,10 @@ public class ProfileDisplay : MonoBehaviour
 		{
 			_icon.sprite = PlayerProfileModel.Instance.GetIconById(profile.Icon);
 		}
+		if (_beymasterIndicator != null)
+		{
+			_beymasterIndicator.SetActive(true);
+		}
 		if(_beymasterLevel != null)
 		{
 			_beymasterLevel.text = level.ToString();
