@@ -13,6 +13,7 @@ public class RCBladeController : MonoBehaviour
     private string _deviceId;
     private bool _initialized;
     private bool _disconnecting;
+    private int _connectSequence;
 
     #region Public Members
 
@@ -230,6 +231,7 @@ public class RCBladeController : MonoBehaviour
     
     private IEnumerator ConnectSequence()
     {
+        int sequenceId = ++_connectSequence;
         FeedbackHeader = null;
         FeedbackMessage = null;
         _disconnecting = false;
@@ -265,6 +267,9 @@ public class RCBladeController : MonoBehaviour
         BluetoothLEHardwareInterface.StopScan();
 
         yield return new WaitForSeconds(.5f);
+        // A Disconnect during the pause, or a newer sequence, ends this one without connecting.
+        if (CurrentState != State.Scanning || sequenceId != _connectSequence)
+            yield break;
 
         CurrentState = State.Connecting;
         BluetoothLEHardwareInterface.ConnectToPeripheral(_deviceId, OnDeviceConnected, null, OnCharacteristicFound, OnDeviceDisconnected);
