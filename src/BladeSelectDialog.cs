@@ -46,7 +46,7 @@ public class BladeSelectDialog : DialogController
         base.Enter();
 
         var avatarGo = Instantiate(Resources.Load("Scenes/SelectBladeAvatarScene")) as GameObject;
-        avatarGo.layer = SortingLayer.GetLayerValueFromName("AvatarScene");
+        avatarGo.layer = LayerMask.NameToLayer("AvatarScene");
         
         avatarScene = avatarGo.GetComponent<BladeSelectAvatarScene>();
 

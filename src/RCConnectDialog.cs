@@ -52,7 +52,7 @@ public class RCConnectDialog : DialogController
     AudioManager.Instance.PlayCue("Audio/Cues/Scan_Start", 0);
 
     GameObject obj = Instantiate(Resources.Load("Scenes/RCEnvironmentScene")) as GameObject;
-    obj.layer = SortingLayer.GetLayerValueFromName("AvatarScene");
+    obj.layer = LayerMask.NameToLayer("AvatarScene");
     environmentScene = obj.GetComponent<RCEnvironmentScene>();
     environmentScene.SetAvatar( string.Empty, new Color( 0.19607843f, 0.53333336f, 0.78039217f, 1.0f ) );
 

@@ -75,7 +75,7 @@ public class RCDialog : DialogController
     BladeLayer layer = BladeManager.Instance.GetBladeTop(bladeDescription.Top);
 
     GameObject obj = Instantiate(Resources.Load("Scenes/RCEnvironmentScene")) as GameObject;
-    obj.layer = SortingLayer.GetLayerValueFromName("AvatarScene");
+    obj.layer = LayerMask.NameToLayer("AvatarScene");
     environmentScene = obj.GetComponent<RCEnvironmentScene>();
     environmentScene.SetAvatar( layer.SpiritAbilityName, layer.UIColor1 );
 
