@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Shows a two-layer trail that is blue while moving right and red while moving left.
+/// Shows a two-layer trail that is red while moving right and blue while moving left, as the
+/// blade's LEDs light on a swipe.
 /// </summary>
 public class RCSwipeTrail : MonoBehaviour
 {
@@ -17,6 +18,8 @@ public class RCSwipeTrail : MonoBehaviour
 	private Vector3 mMoveSpeed;
 	private Vector3 mLastPosition;
 	private bool mIsShowing;
+	private Coroutine mShowRoutine;
+	private Coroutine mHideRoutine;
 
 	private Material mTrailMaterial;
 
@@ -55,14 +58,16 @@ public class RCSwipeTrail : MonoBehaviour
 
 		mMoveSpeed = Vector3.zero;
 		mIsShowing = true;
-		StartCoroutine(DoShowTrail());
+		mShowRoutine = StartCoroutine(DoShowTrail());
 	}
 
 	private IEnumerator DoShowTrail()
 	{
-		// StopCoroutine is given a new enumerator here, not the one started by Hide, so it does
-		// not cancel that pending hide.
-		StopCoroutine(DoHideTrail());
+		// Cancels the hide started by Hide, if one is still pending.
+		if (mHideRoutine != null)
+		{
+			StopCoroutine(mHideRoutine);
+		}
 		OuterTrail.Clear();
 		InnerTrail.Clear();
 
@@ -82,12 +87,15 @@ public class RCSwipeTrail : MonoBehaviour
 		InnerTouchPoint.AnimateScaleTo(new Vector3(0f, 0f, 1f), 0.25f, EaseMode.In, EaseType.Exponential, new Vector3(0.02f, 0.02f, 1f));
 		mIsShowing = false;
 
-		StartCoroutine(DoHideTrail());
+		mHideRoutine = StartCoroutine(DoHideTrail());
 	}
 
 	private IEnumerator DoHideTrail()
 	{
-		StopCoroutine(DoShowTrail());
+		if (mShowRoutine != null)
+		{
+			StopCoroutine(mShowRoutine);
+		}
 
 		// The delay lets the 0.25 s shrink animation mostly finish before the objects are switched
 		// off.
