@@ -71,7 +71,7 @@ public class BattleIntroDialog : DialogController
 
 
       var globeSceneObject = GameObject.Instantiate(GlobeScenePrefab);
-      globeSceneObject.layer = SortingLayer.GetLayerValueFromName("GlobeScene");
+      globeSceneObject.layer = LayerMask.NameToLayer("GlobeScene");
       globeScene = globeSceneObject.GetComponent<RegionGlobeScene>();
       globeScene.Init(true, true);
       globeScene.Open(1.25f, .5f);
@@ -106,7 +106,7 @@ public class BattleIntroDialog : DialogController
       var remoteRegion = regions[remote.Region];
 
       var globeSceneObject = GameObject.Instantiate(GlobeScenePrefab);
-      globeSceneObject.layer = SortingLayer.GetLayerValueFromName("GlobeScene");
+      globeSceneObject.layer = LayerMask.NameToLayer("GlobeScene");
       globeScene = globeSceneObject.GetComponent<RegionGlobeScene>();
       globeScene.Init(true, true);
       globeScene.Open(1.25f, .5f);

@@ -16,7 +16,7 @@ public class RegionSelectController : MonoBehaviour
 	{
 		GameObject go = GameObject.Instantiate (GlobeScenePrefab);
 		// Puts the globe on its own layer so it renders apart from the UI camera.
-		go.layer = SortingLayer.GetLayerValueFromName ("GlobeScene");
+		go.layer = LayerMask.NameToLayer ("GlobeScene");
 		globeScene = go.GetComponent<RegionGlobeScene>();
 		Navigation.gameObject.SetActive (false);
 
