@@ -311,9 +311,12 @@ public class SaveLoadManager
         {
             mId.Save(writer);
 
-            int numFields = mFields.Count;
+            int numFields = 0;
+            for (int i = 0; i < mFields.Count; ++i)
+                if (mFields[i].BeginStreamRead() != null)
+                    numFields++;
             writer.Write(numFields);
-            for (int i = 0; i < numFields; ++i)
+            for (int i = 0; i < mFields.Count; ++i)
                 mFields[i].Save(writer);
 
             mDirty = false;
