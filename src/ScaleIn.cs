@@ -26,11 +26,12 @@ public class ScaleIn : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Progress is linear and ignores easing, e.g. halfway from 0 to 1 gives scale 0.5.
+	/// Progress is eased out by the easing exponent; an easing of 1 gives linear progress.
 	/// </summary>
 	void ApplyCounter()
 	{
 		float factor = Mathf.Clamp01((counter - delay) / time);
+		factor = 1.0f - Mathf.Pow(1.0f - factor, easing);
 		
 		// rectTransform is fetched in Start, so the OnEnable call on first enable does nothing.
 		if (rectTransform != null)
