@@ -93,7 +93,7 @@ public class SelfTerminating : MonoBehaviour {
             Animator animator = _animators[i];
 
             // No animations that aren't inactive / playing
-            if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f || animator.IsInTransition(0))
+            if (animator != null && (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f || animator.IsInTransition(0)))
             {
                 // Any animator on layer 0 still before its end (normalizedTime under 1) or
                 // mid-transition keeps the object alive another frame.
