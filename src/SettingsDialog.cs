@@ -137,6 +137,7 @@ public class SettingsDialog : DialogController {
 			URLSchemeHandler.LatestURL != null && 
 			URLSchemeHandler.LatestURL.StartsWith(privacyURL, System.StringComparison.OrdinalIgnoreCase)) 
 		{
+			URLSchemeHandler.LatestURL = null;
 			this.PPEulaViewer.Close();
 			OnPrivacyPolicyClick();
 		}
