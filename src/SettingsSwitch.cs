@@ -72,9 +72,9 @@ public class SettingsSwitch : MonoBehaviour
 
         // stop the toggle switch if it's already tweening
         // this avoids any kind of weird positional stuff
-        iTween.StopByName("toggleSwitch");
-        // The tween name is shared by every switch, so stopping it also halts a tween running on
-        // another switch.
+        iTween.StopByName(switchPanel, "toggleSwitch");
+        // The tween name is shared by every switch, so only tweens on this switch's panel are
+        // stopped.
         iTween.MoveTo(switchPanel, tweenDLData);
 
          

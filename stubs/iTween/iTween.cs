@@ -82,10 +82,16 @@ public class iTween : MonoBehaviour
     /// <summary>Stops (without completing) every running tween with the given name.</summary>
     public static void StopByName(string name)
     {
+        StopByName(null, name);
+    }
+
+    /// <summary>Stops (without completing) the running tweens with the given name on the object, or on any object when it is null.</summary>
+    public static void StopByName(GameObject target, string name)
+    {
         s_Tweens.RemoveAll(t => t == null);
         foreach (iTween tween in s_Tweens.ToArray())
         {
-            if (tween == null || tween.mDone || tween.mName != name)
+            if (tween == null || tween.mDone || tween.mName != name || (target != null && tween.gameObject != target))
                 continue;
             tween.Finish();
         }
