@@ -62,8 +62,8 @@ public class SpineAnimManager
 				if(originalGO != null)
 				{
 					GameObject go = GameObject.Instantiate(originalGO);
-					// Drops the "(Clone)" suffix that Instantiate appends.
-					go.name = originalGO.name;
+					// Drops the "(Clone)" suffix that Instantiate appends and names it after its pool key.
+					go.name = name;
 					SpineAnim spineAnim = new SpineAnim(go);
 					spineAnim.ParentToObject(mParentObject.transform);
 					return spineAnim;
