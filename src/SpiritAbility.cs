@@ -71,7 +71,7 @@ public class SpiritAbility : Ability
         CameraManager.Instance.SetCamera(BaseCamera.CameraType.FOLLOW, user.transform, null, 1.0f, new Vector3(0.8f, 0.6f, 0), Vector3.zero);
         // The token is released in FinishSpiritAnim or Cleanup.
         slowMotionToken = TimingManager.Instance.ModifyTime(0.05f);
-        AudioManager.Instance.PlayCue("Audio/Cues/SpiritStart", 0, true);
+        mSpiritStartSoundId = AudioManager.Instance.PlayCue("Audio/Cues/SpiritStart", 0, true);
         user.EffectComponent.PauseSound(true);
 
         StartCoroutine(PlaySpirit());
