@@ -89,6 +89,7 @@ public class SpriteSequence : MonoBehaviour
 
 	void Update()
 	{
+		EnsureFramesAreLoaded ();
 		image.color = color;
 
 		if(Application.isEditor && !Application.isPlaying)
