@@ -113,6 +113,7 @@ public class StoreDialog : DialogController
         {
             storeList.ClearList();
             CreateNewStoreList(storeList);
+            UpdateStoreTimer(storeList, currentTime);
         }
         else if (storeList.GetNumberItems() == 0 || (currentTime - storeList.TimeSaleStart).TotalSeconds >= kStoreSaleDuration)
         {
@@ -146,9 +147,9 @@ public class StoreDialog : DialogController
         timer.SoldOut = soldOut;
         if(!soldOut)
         {
-            // StoreSoldOut can still be true here only if the store was sold out before this call
-            // and has now restocked. In that case the countdown starts now rather than from the
-            // saved sale start.
+            // A restock after a sell-out has gone through UpdateStoreTimer above, which cleared
+            // StoreSoldOut and started the sale now, so the countdown starts from the saved sale
+            // start.
             if (PlayerSaveDataManager.Instance.StoreSoldOut)
             {
                 timer.Init(currentTime);
