@@ -94,10 +94,10 @@ public class DrainFafnirAttack : BaseAI
 
 	public override void HandleBladeCollision(Vector3 pos)
 	{
-		// mAttackExecuted is never set here, so each later collision restarts state 4 and its
-		// 0.5-second timer.
+		// Only the first contact is handled, because later contacts see mAttackExecuted set.
 		if (!this.mAttackExecuted)
 		{
+			this.mAttackExecuted = true;
 			Vector3 targetPos = new Vector3(0f, 0f, 0.25f);
 			((MaintainPositionMovement)this.mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION)).SetTargetPos(targetPos);
 			targetPos.z = -2.75f;

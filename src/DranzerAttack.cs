@@ -87,10 +87,10 @@ public class DranzerAttack : BaseAI
 
 	public override void HandleBladeCollision(Vector3 pos)
 	{
-		// Nothing here sets the flag, so every collision repeats the separation and flashes and
-		// restarts the half-second clock.
+		// Only the first contact is handled, because later contacts see mAttackExecuted set.
 		if (!mAttackExecuted)
 		{
+			mAttackExecuted = true;
 			Vector3 posBlade1 = new Vector3(0, 0, 0.25f);	// just a test
 			var moveMovement1 = (MaintainPositionMovement)mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION);
 			moveMovement1.SetTargetPos(posBlade1);

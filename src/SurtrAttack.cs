@@ -111,6 +111,7 @@ public class SurtrAttack : BaseAI
 		// Only the first contact is handled, because later contacts see mAttackExecuted set.
 		if (!this.mAttackExecuted)
 		{
+            this.mAttackExecuted = true;
             Vector3 tPos = new Vector3(0f, 0f, 0.25f);
             MaintainPositionMovement maintainMove = (MaintainPositionMovement)this.mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.MAINTAINPOSITION);
             maintainMove.SetTargetPos(tPos);
