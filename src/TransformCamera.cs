@@ -134,12 +134,12 @@ public class TransformCamera : BaseCamera {
 	/// <param name="length">the amount of time to get to the target</param>
 	/// <param name="lerpType">the lerp function to use</param>
 	public void MoveCamera(Vector3 pos, Vector3 rot, float FOV, float length, LerpType lerpType) {
-		// A near-zero length applies the pose at once and leaves any move in progress running,
-		// which would then overwrite it.
+		// A near-zero length applies the pose at once and cancels any move in progress.
 		if ( length <= 0.0001f ) {
 			mPos = pos;
 			ConvertEulerToQuaternion( ref mRot, rot );
 			mFOV = FOV;
+			mMoveDuration = 0.0f;
 		}
 		else {
 			// The move starts from the current pose, including a pose partway through a previous
@@ -172,6 +172,7 @@ public class TransformCamera : BaseCamera {
 			mPos = pos;
 			mRot = rot;
 			mFOV = FOV;
+			mMoveDuration = 0.0f;
 		}
 		else {
 			mStartPos = mPos;
