@@ -60,8 +60,8 @@ public class UniWebViewEdgeInsets {
 	/// Right side insets.
 	/// </param>
 	public static bool operator == (UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2) {
-		// This calls Equals on the left operand, so a null left side throws NullReferenceException
-		// while a null right side gives false.
+		// Two null operands are equal; a null and a non-null operand are not.
+		if (object.ReferenceEquals(inset1, null)) return object.ReferenceEquals(inset2, null);
 		return inset1.Equals(inset2);
 	}
 
@@ -75,7 +75,7 @@ public class UniWebViewEdgeInsets {
 	/// Right side insets.
 	/// </param>
 	public static bool operator != (UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2) {
-		return !inset1.Equals(inset2);
+		return !(inset1 == inset2);
 	}
 
 	/// <summary>
