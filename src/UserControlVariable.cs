@@ -43,7 +43,8 @@ public class UserControlVariable
 			mDuration = duration;
 			mValue = value;
 			if ((easeType == ValueEaseType.IMMEDIATE)
-				|| (easeType == ValueEaseType.IMMEDIATE_WITH_DECAY))
+				|| (easeType == ValueEaseType.IMMEDIATE_WITH_DECAY)
+				|| (easeType == ValueEaseType.OVERRIDE))
 			{
 				mCurrentValue = value;
 			}
@@ -82,11 +83,11 @@ public class UserControlVariable
 				// value 2, at t=0.1 the value is 1 and at t=0.9 it is 1.
 				if (normValue < 0.2f)
 				{
-					mCurrentValue = (normValue * 10.0f) * mValue;
+					mCurrentValue = (normValue * 5.0f) * mValue;
 				}
 				else if ((normValue > 0.8f) && (normValue < 1.0f))
 				{
-					mCurrentValue = mValue - ( (normValue - 0.8f) * 10.0f) * mValue;
+					mCurrentValue = mValue - ( (normValue - 0.8f) * 5.0f) * mValue;
 				}
 				else
 				{
@@ -100,8 +101,8 @@ public class UserControlVariable
 				// at the end.
 				mCurrentValue = Mathf.Sin( normValue * 3.1415927f ) * mValue;
 			}
-			// Note there is no case for OVERRIDE here since its value will not be
-			// read from the value list, but be replaced globally
+			// Note there is no case for OVERRIDE here since its value is set when it is
+			// pushed, and replaces the value globally
 			
 			return true;
 		}
