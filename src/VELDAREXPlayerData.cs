@@ -83,7 +83,7 @@ public class VELDAREXPlayerData : IComparable<VELDAREXPlayerData>
 		// 720 s, so 60 elapsed minutes give 3600 / 720 = 5 battles due.
 		float duration = 14400.0f * this.AIPlayDuration / this.AIBattleCount;
 		// A negative or zero result (early on, or already caught up) runs no iterations.
-		int battlesSinceLastSimulation = (elapsedMinutes * 60 / (int)duration) - battleCount;
+		int battlesSinceLastSimulation = Math.Min(elapsedMinutes * 60 / (int)duration, this.AIBattleCount) - battleCount;
 
 		for (int i = 0; i < battlesSinceLastSimulation; ++i)
 		{
