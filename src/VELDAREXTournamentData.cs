@@ -137,6 +137,7 @@ public class VELDAREXTournamentData
 		// The tournament runs four hours after the last join; it is marked complete once server
 		// time is past that.
 		var endTime = lastJoined.AddHours(4);
+		EndTime = endTime;
 		var remaining = endTime - DataManager.ServerTime.ToLocalTime();
 		if (DataManager.ServerTime.ToLocalTime() > endTime)
 		{
@@ -189,6 +190,7 @@ public class VELDAREXTournamentData
 		EndTime = record.GetSaveLoadField("EndTime", true).Date;
 		Complete = record.GetSaveLoadField("Complete", true).Boolean;
 		Rewarded = record.GetSaveLoadField("Rewarded", true).Boolean;
+		PlayerBlade = new BladeDescription(record.GetSaveLoadField("PlayerBlade", true));
 
         SaveLoadManager.SaveLoadField saveLoadField = record.GetSaveLoadField("EasyOpponentBlade", false);
         // A record without rival blades gets fresh random ones, which needs PlayerBlade loaded
@@ -205,7 +207,6 @@ public class VELDAREXTournamentData
         }
 
 		PlayerData = new VELDAREXPlayerData(record, string.Empty);
-		PlayerBlade = new BladeDescription(record.GetSaveLoadField("PlayerBlade", true));
 
 		OpponentList = new List<VELDAREXPlayerData>();
 		var opponentCount = record.GetSaveLoadField("OpponentCount", true).Integer;
