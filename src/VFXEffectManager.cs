@@ -66,6 +66,8 @@ public class VFXEffectManager
             // replaced, so assets are loaded again on demand.
             mActiveEmitters = null;
             mInactiveEmitters = null;
+            mMeshes = null;
+            mTransforms = null;
             
             mEmitterDescs = new Dictionary<string, VFXEmitterDesc>();
             mMaterials = new Dictionary<string, Material>();
