@@ -239,11 +239,11 @@ public class VFXEmitter
         {
             if ( mEmitterDesc.EmitType == VFXEmitterDesc.VFXEmitterType.Emitters )
             {
-                for( VFXParticle p=mParticles; p != null; p = p.mNext )
+                for( int i=0; i < mParticleContainer.mNumParticles; i++ )
                 {
                     // Child-emitter particles expire at once, so the next update hands them to
                     // RemoveParticle, which stops their child emitters.
-                    p.mLife = p.mLifetime;
+                    mParticleContainer.mLife[i] = ( mParticleContainer.mLifetime != null ) ? mParticleContainer.mLifetime[i] : mConstantParticleLifeTime;
                 }
             }
             else
@@ -259,15 +259,16 @@ public class VFXEmitter
                     }
                 }
 
-                for( VFXParticle p=mParticles; p != null; p = p.mNext )
+                for( int i=0; i < mParticleContainer.mNumParticles; i++ )
                 {
                     // Cuts each particle's remaining life down to the fade-out time so it fades
                     // out from its current alpha instead of vanishing. Example: fade 0.5, lifetime
                     // 3, life 1 sets life to 2.5. Particles already inside the fade window are
                     // left alone.
-                    if ( (p.mLifetime - p.mLife) > fadeOutTime )
+                    float lifetime = ( mParticleContainer.mLifetime != null ) ? mParticleContainer.mLifetime[i] : mConstantParticleLifeTime;
+                    if ( (lifetime - mParticleContainer.mLife[i]) > fadeOutTime )
                     {
-                        p.mLife = p.mLifetime - fadeOutTime;
+                        mParticleContainer.mLife[i] = lifetime - fadeOutTime;
                     }
                 }
             }
@@ -303,9 +304,9 @@ public class VFXEmitter
         {
             if ( mEmitterDesc.EmitSpace == VFXSpace.World )
             {
-                // TransformVector applies the emitter's rotation and scale but not its position to
-                // the attractor offset.
-                attractorPos = mTransform.mGameObject.transform.TransformVector(mAttractor.mPos);
+                // TransformPoint applies the emitter's position, rotation and scale to the
+                // attractor offset.
+                attractorPos = mTransform.mGameObject.transform.TransformPoint(mAttractor.mPos);
             }
             else
             {
@@ -793,7 +794,7 @@ public class VFXEmitter
         {
             if ( mEmitterDesc.EmitSpace == VFXSpace.World )
             {
-                attractorPos = mTransform.mGameObject.transform.TransformVector(mAttractor.mPos);
+                attractorPos = mTransform.mGameObject.transform.TransformPoint(mAttractor.mPos);
             }
             else
             {
@@ -1260,7 +1261,8 @@ public class VFXEmitter
             {
                 // Child emitters are moved to their particle's position through localPosition, so
                 // they follow it.
-                emitters[i].EmitterTransform.mGameObject.transform.localPosition = positions[i];
+                if ( emitters[i] != null )
+                    emitters[i].EmitterTransform.mGameObject.transform.localPosition = positions[i];
             }
         }
     }
