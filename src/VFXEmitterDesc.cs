@@ -311,6 +311,7 @@ public class VFXEmitterDesc : ScriptableObject
         mEmitVelArg4 = source.mEmitVelArg4;
         mEmitVelArg5 = source.mEmitVelArg5;
         mEmitColor = source.mEmitColor;
+        mBlendType = source.mBlendType;
     }
 
     public void CalculateMaxParticleCountAndFieldMask()
