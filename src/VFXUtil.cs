@@ -35,10 +35,9 @@ public static class VFXUtil
             for(int i = 1; i < numSegments; ++i)
             {
                 float s = segInc*i;
-                // The bulge uses sin(s) for s from 0 to 1, so the offset keeps growing toward the
-                // end rather than peaking in the middle, and only the final point snaps back to
-                // end.
-                points[i] = start + (diff * length * s) + (Mathf.Sin(s)*radius*perpendicular);
+                // The bulge uses sin(s*pi) for s from 0 to 1, so the offset peaks in the middle
+                // and falls back to zero at both ends.
+                points[i] = start + (diff * length * s) + (Mathf.Sin(s*Mathf.PI)*radius*perpendicular);
             }
         }
         else
