@@ -253,7 +253,29 @@ public class VideoManager : MonoBehaviour
         yield return request;
 
         string playlistJsonText = request.text;
-        YouTubePlaylist playlistData = JsonUtility.FromJson<YouTubePlaylist>(playlistJsonText);
+        YouTubePlaylist playlistData = null;
+        if (string.IsNullOrEmpty(request.error) && !string.IsNullOrEmpty(playlistJsonText))
+        {
+            try { playlistData = JsonUtility.FromJson<YouTubePlaylist>(playlistJsonText); }
+            catch (ArgumentException) { playlistData = null; }
+        }
+
+        if (playlistData == null)
+        {
+            //Request failed, allow a later sync attempt
+            mHasSynced = false;
+            if (ads)
+            {
+                mAds = new List<YouTubePlaylistItem>();
+                mAdIds = new List<string>();
+            }
+            else
+            {
+                mVideos = new List<YouTubePlaylistItem>();
+                mVideoIds = new List<string>();
+            }
+            yield break;
+        }
 
         if (ads)
         {
@@ -349,10 +371,15 @@ public class VideoManager : MonoBehaviour
 
         //Extract Json data
         string videoDataJsonText = videos.text;
-        YouTubeVideoList videoItemList = JsonUtility.FromJson<YouTubeVideoList>(videoDataJsonText);
+        YouTubeVideoList videoItemList = null;
+        if (string.IsNullOrEmpty(videos.error) && !string.IsNullOrEmpty(videoDataJsonText))
+        {
+            try { videoItemList = JsonUtility.FromJson<YouTubeVideoList>(videoDataJsonText); }
+            catch (ArgumentException) { videoItemList = null; }
+        }
 
         //Match up with video container to find max length
-        if (videoItemList.items != null)
+        if (videoItemList != null && videoItemList.items != null)
         {
             for (int i = 0; i < videoItemList.items.Length; i++)
             {
