@@ -76,8 +76,8 @@ public class VideoThumbController : MonoBehaviour
         WWW thumbLoader = new WWW(mData.OptimizedThumbnail.url);
         yield return thumbLoader;
         thumbLoader.LoadImageIntoTexture(mTexture);
-        // The sprite rect uses the metadata size, so it must not exceed the decoded texture size.
-        mThumbSprite = Sprite.Create(mTexture, new Rect(0, 0, mData.OptimizedThumbnail.width, mData.OptimizedThumbnail.height), new Vector2(0.5f, 0.5f));
+        // The sprite rect uses the metadata size, clamped to the decoded texture size.
+        mThumbSprite = Sprite.Create(mTexture, new Rect(0, 0, Mathf.Min(mData.OptimizedThumbnail.width, mTexture.width), Mathf.Min(mData.OptimizedThumbnail.height, mTexture.height)), new Vector2(0.5f, 0.5f));
 
         Thumb.sprite = mThumbSprite;
 
