@@ -87,15 +87,15 @@ public class VideosDialog : DialogController
 		base.Exit (terminate);
 
 		VideoGrid.OnFocusCellChange -= OnVideoFocusChange;
-		GameObject.DestroyImmediate (mVideoScene.gameObject);
+		if (mVideoScene != null)
+			GameObject.DestroyImmediate (mVideoScene.gameObject);
 		StopCoroutine (BuildVideos ());
 		StopCoroutine (FadeOutForVideoLoading (0.0f));
 		StopCoroutine (LoadVideo ());
 		StopCoroutine (RewardPoints (0.0f));
 
-		// Throws if Exit runs before BuildVideos has created the list, since mThumbs is still null
-		// then.
-		for (int i = 0; i < mThumbs.Count; ++i) 
+		// mThumbs is still null if Exit runs before BuildVideos has created the list.
+		for (int i = 0; mThumbs != null && i < mThumbs.Count; ++i) 
 		{
 			mThumbs [i].OnVideoSelect -= OnVideoSelect;
 		}
@@ -346,8 +346,9 @@ public class VideosDialog : DialogController
 		}
 		else
 		{
-			// A failed lookup still slides the thumbs back; with no start time taken in this call,
-			// the watch time is measured from an earlier or default start time.
+			// A failed lookup still slides the thumbs back; the start time is taken here, so no
+			// watch time is counted.
+			videoStartTime = DateTime.Now;
 			ReturnFromVideoPlayer ();
 		}
 	}
