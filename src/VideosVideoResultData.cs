@@ -69,6 +69,14 @@ public class YouTubeVideoContentDetails
     public int GetDuration()
     {
         string formattedDuration = duration;
+        int hours = 0;
+        int hoursIndex = formattedDuration.IndexOf('H');
+        if (hoursIndex >= 0)
+        {
+            int hoursStart = formattedDuration.IndexOf('T') + 1;
+            hours = Int32.Parse(formattedDuration.Substring(hoursStart, hoursIndex - hoursStart));
+            formattedDuration = "PT" + formattedDuration.Substring(hoursIndex + 1);
+        }
         // Splitting on the markers leaves only the numbers, e.g. "PT4M13S" gives ["4", "13"] and
         // 253.
         string[] timeElements = formattedDuration.Split(new string[] { "PT", "M", "S" }, StringSplitOptions.RemoveEmptyEntries);
@@ -96,6 +104,6 @@ public class YouTubeVideoContentDetails
         }
 
         // Returns 0 when no parts are recognized.
-        return intDuration;
+        return intDuration + hours * 3600;
     }
 }
