@@ -77,7 +77,7 @@ public class WebcamMarkerDetector : MonoBehaviour
                 float height = Screen.height;
 
                 float aspect = width / height;
-                int halfWidth = actualWidth / actualHeight;
+                float halfWidth = (float)actualWidth / actualHeight;
                 RawImage webcamImage = gameObject.GetComponent<RawImage>();
 
                 webcamImage.texture = webCamTexture;
