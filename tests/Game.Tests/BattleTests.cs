@@ -81,6 +81,9 @@ namespace Game.Tests
                 game.Frames(5);
                 int before = ArenaManager.Instance.GetCurrentArenaId();
                 setup.NextArena();
+                // The new arena's name shows as soon as it is chosen.
+                game.Frames(2);
+                Assert.Equal(1f, setup.GetComponentInChildren<SinglePlayerArenaSelect>().GetComponentInChildren<CanvasGroup>(true).alpha);
                 setup.RandomOpponent();
                 Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLEINTRO, 100));
                 int chosen = ArenaManager.Instance.GetCurrentArenaId();

@@ -97,6 +97,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ClosingTheScreenAsATopIsFoundConnectsNothing()
+        {
+            using (GameRun game = new GameRun())
+            {
+                RCConnectDialog connect = Scan(game);
+                Assert.True(game.RunUntil(() => RCBladeController.Instance.DeviceId != null));
+                connect.OnClose();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO));
+                game.Frames(60);
+                Assert.Equal(RCBladeController.State.None, RCBladeController.Instance.CurrentState);
+            }
+        }
+
+        [Fact]
         public void ARememberedTopConnectsWithoutAskingAgain()
         {
             string dataPath;

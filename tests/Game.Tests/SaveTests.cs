@@ -51,6 +51,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFieldAskedForButNeverSetLeavesTheFieldsAfterItReadable()
+        {
+            SaveLoadManager.SaveLoadFile file = new SaveLoadManager.SaveLoadFile();
+            SaveLoadManager.SaveLoadRecord record = file.GetSaveLoadRecord("Tournament", true);
+            // A field made by asking for it, with nothing written to it.
+            Assert.Null(record.GetSaveLoadField("PlayerBlade", true).BeginStreamRead());
+            record.SetField("Points", 42);
+            file.GetSaveLoadRecord("Player", true).SetField("Level", 7);
+            MemoryStream stream = new MemoryStream();
+            file.Save(new BinaryWriter(stream));
+
+            SaveLoadManager.SaveLoadFile read = new SaveLoadManager.SaveLoadFile(new BinaryReader(new MemoryStream(stream.ToArray())));
+            Assert.Equal(42, read.GetSaveLoadRecord("Tournament", false).GetSaveLoadField("Points", false).Integer);
+            Assert.Equal(7, read.GetSaveLoadRecord("Player", false).GetSaveLoadField("Level", false).Integer);
+        }
+
+        [Fact]
         public void AnEmptySaveFileStartsANewPlayer()
         {
             string data = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));

@@ -68,6 +68,23 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void LeavingBeforeTheListArrivesGoesBackToTheIntro()
+        {
+            Serve("vid-a", 120);
+            using (GameRun game = new GameRun())
+            {
+                // The service answers only once the player has left.
+                lock (GameRun.Server.State)
+                {
+                    game.Dialog<IntroDialog>("Intro").OnVideosClick();
+                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.VIDEOS));
+                    game.Dialog<VideosDialog>("VideosDialog").OnBackClick();
+                    Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO));
+                }
+            }
+        }
+
+        [Fact]
         public void AVideoWatchedPastHalfItsLengthPaysItsCoinsOnce()
         {
             Serve("vid-short", 1);
