@@ -20,14 +20,14 @@ public class BladeUIRenderer : MonoBehaviour
     public void RenderBladeSlot(PlayerSaveDataManager.BladeSlot bladeSlot, bool topOnly)
     {
         this.Clear();
-        GameObject blade1 = BladeManager.Instance.GetBladeTopObj(bladeSlot.mTop);
-        GameObject blade2 = BladeManager.Instance.GetBladeMiddleObj(bladeSlot.mMiddle);
-        GameObject blade3 = BladeManager.Instance.GetBladeBottomObj(bladeSlot.mBottom);
-        this.SetUpBlade(blade1, blade2, blade3);
+        GameObject layer = BladeManager.Instance.GetBladeTopObj(bladeSlot.mTop);
+        GameObject disk = BladeManager.Instance.GetBladeMiddleObj(bladeSlot.mMiddle);
+        GameObject driver = BladeManager.Instance.GetBladeBottomObj(bladeSlot.mBottom);
+        this.SetUpBlade(layer, disk, driver);
         if (topOnly)
         {
-            blade2.SetActive(false);
-            blade3.SetActive(false);
+            disk.SetActive(false);
+            driver.SetActive(false);
         }
         // The render texture is square (256 by 256) with a 24-bit depth buffer so the parts
         // occlude each other correctly.
@@ -38,91 +38,91 @@ public class BladeUIRenderer : MonoBehaviour
         // Render and before the read.
         RenderTexture.active = renderTexture;
         Texture2D texture = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.ARGB32, false);
-        texture.ReadPixels(new Rect(0.0f, 0.0f, (float) renderTexture.width, (float) renderTexture.height), 0, 0, false);
+        texture.ReadPixels(new Rect(0.0f, 0.0f, renderTexture.width, renderTexture.height), 0, 0, false);
         BladeThumbManager.Instance.SaveSlotThumb(texture, bladeSlot, topOnly);
         // Resetting the active texture afterwards stops later ReadPixels calls elsewhere from
         // reading this thumbnail.
-        RenderTexture.active = (RenderTexture) null;
-        this.Cam.targetTexture = (RenderTexture) null;
+        RenderTexture.active = null;
+        this.Cam.targetTexture = null;
         renderTexture.Release();
-        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
+        UnityEngine.Object.Destroy(renderTexture);
     }
 
     public void RenderBladeConfig(BladeConfiguration config)
     {
         this.Clear();
-        BladePartId bladePartId1 = config.Layer.GetBladePartId();
+        BladePartId layerId = config.Layer.GetBladePartId();
         // Each part id takes its variant from the configuration, so one part shape can render in
         // different variants.
-        bladePartId1.VariantId = config.TopVariant;
-        BladePartId bladePartId2 = config.Disk.GetBladePartId();
-        bladePartId2.VariantId = config.MiddleVariant;
-        BladePartId bladePartId3 = config.Driver.GetBladePartId();
-        bladePartId3.VariantId = config.BottomVariant;
-        GameObject local1 = BladeManager.Instance.GetBladeTopObj(bladePartId1);
-        GameObject local2 = BladeManager.Instance.GetBladeMiddleObj(bladePartId2);
-        GameObject local3 = BladeManager.Instance.GetBladeBottomObj(bladePartId3);
-        this.SetUpBlade(local1, local2, local3);
+        layerId.VariantId = config.TopVariant;
+        BladePartId diskId = config.Disk.GetBladePartId();
+        diskId.VariantId = config.MiddleVariant;
+        BladePartId driverId = config.Driver.GetBladePartId();
+        driverId.VariantId = config.BottomVariant;
+        GameObject layer = BladeManager.Instance.GetBladeTopObj(layerId);
+        GameObject disk = BladeManager.Instance.GetBladeMiddleObj(diskId);
+        GameObject driver = BladeManager.Instance.GetBladeBottomObj(driverId);
+        this.SetUpBlade(layer, disk, driver);
         RenderTexture renderTexture = new RenderTexture(256, 256, 24);
         this.Cam.targetTexture = renderTexture;
         this.Cam.Render();
         RenderTexture.active = renderTexture;
         Texture2D texture = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.ARGB32, false);
-        texture.ReadPixels(new Rect(0.0f, 0.0f, (float) renderTexture.width, (float) renderTexture.height), 0, 0, false);
+        texture.ReadPixels(new Rect(0.0f, 0.0f, renderTexture.width, renderTexture.height), 0, 0, false);
         BladeThumbManager.Instance.SaveConfigThumb(texture, config.Id);
-        RenderTexture.active = (RenderTexture) null;
-        this.Cam.targetTexture = (RenderTexture) null;
+        RenderTexture.active = null;
+        this.Cam.targetTexture = null;
         renderTexture.Release();
-        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
+        UnityEngine.Object.Destroy(renderTexture);
     }
 
     public void RenderBladeConfig(BladeConfiguration config, string path, int size)
     {
         this.Clear();
-        BladePartId bladePartId1 = config.Layer.GetBladePartId();
-        bladePartId1.VariantId = config.TopVariant;
-        BladePartId bladePartId2 = config.Disk.GetBladePartId();
-        bladePartId2.VariantId = config.MiddleVariant;
-        BladePartId bladePartId3 = config.Driver.GetBladePartId();
-        bladePartId3.VariantId = config.BottomVariant;
-        GameObject local1 = BladeManager.Instance.GetBladeTopObj(bladePartId1);
-        GameObject local2 = BladeManager.Instance.GetBladeMiddleObj(bladePartId2);
-        GameObject local3 = BladeManager.Instance.GetBladeBottomObj(bladePartId3);
-        this.SetUpBlade(local1, local2, local3);
+        BladePartId layerId = config.Layer.GetBladePartId();
+        layerId.VariantId = config.TopVariant;
+        BladePartId diskId = config.Disk.GetBladePartId();
+        diskId.VariantId = config.MiddleVariant;
+        BladePartId driverId = config.Driver.GetBladePartId();
+        driverId.VariantId = config.BottomVariant;
+        GameObject layer = BladeManager.Instance.GetBladeTopObj(layerId);
+        GameObject disk = BladeManager.Instance.GetBladeMiddleObj(diskId);
+        GameObject driver = BladeManager.Instance.GetBladeBottomObj(driverId);
+        this.SetUpBlade(layer, disk, driver);
         RenderTexture renderTexture = new RenderTexture(size, size, 24);
         this.Cam.targetTexture = renderTexture;
         this.Cam.Render();
         RenderTexture.active = renderTexture;
         Texture2D texture = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.ARGB32, false);
-        texture.ReadPixels(new Rect(0.0f, 0.0f, (float) renderTexture.width, (float) renderTexture.height), 0, 0, false);
+        texture.ReadPixels(new Rect(0.0f, 0.0f, renderTexture.width, renderTexture.height), 0, 0, false);
         // Writes PNG bytes to the given path, overwriting any existing file there.
         File.WriteAllBytes(path, texture.EncodeToPNG());
-        RenderTexture.active = (RenderTexture) null;
-        this.Cam.targetTexture = (RenderTexture) null;
+        RenderTexture.active = null;
+        this.Cam.targetTexture = null;
         renderTexture.Release();
-        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
+        UnityEngine.Object.Destroy(renderTexture);
     }
 
     public Texture2D GetBladeTexture(BladeDescription description)
     {
         this.Clear();
-        GameObject local1 = BladeManager.Instance.GetBladeTopObj(description.Top);
-        GameObject local2 = BladeManager.Instance.GetBladeMiddleObj(description.Middle);
-        GameObject local3 = BladeManager.Instance.GetBladeBottomObj(description.Bottom);
-        this.SetUpBlade(local1, local2, local3);
+        GameObject layer = BladeManager.Instance.GetBladeTopObj(description.Top);
+        GameObject disk = BladeManager.Instance.GetBladeMiddleObj(description.Middle);
+        GameObject driver = BladeManager.Instance.GetBladeBottomObj(description.Bottom);
+        this.SetUpBlade(layer, disk, driver);
         RenderTexture renderTexture = new RenderTexture(512, 512, 24);
         this.Cam.targetTexture = renderTexture;
         this.Cam.Render();
         RenderTexture.active = renderTexture;
         Texture2D texture = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.ARGB32, false);
-        texture.ReadPixels(new Rect(0.0f, 0.0f, (float) renderTexture.width, (float) renderTexture.height), 0, 0, false);
+        texture.ReadPixels(new Rect(0.0f, 0.0f, renderTexture.width, renderTexture.height), 0, 0, false);
         // Apply uploads the read pixels to the GPU so the returned texture can be drawn; the other
         // paths hand the texture over without this call.
         texture.Apply();
-        RenderTexture.active = (RenderTexture) null;
-        this.Cam.targetTexture = (RenderTexture) null;
+        RenderTexture.active = null;
+        this.Cam.targetTexture = null;
         renderTexture.Release();
-        UnityEngine.Object.Destroy((UnityEngine.Object) renderTexture);
+        UnityEngine.Object.Destroy(renderTexture);
         return texture;
     }
 
@@ -149,14 +149,11 @@ public class BladeUIRenderer : MonoBehaviour
         driver.transform.SetParent(this.BladeContainer);
         driver.transform.localScale = Vector3.one;
         driver.transform.localPosition = pos3;
-        float returnValue1 = 180f;
-        float returnValue2 = 180f;
-        float returnValue3 = 180f;
         // All three parts turn 180 degrees about Y so the same side faces the camera in every
         // render.
-        layer.transform.localEulerAngles = new Vector3(0.0f, returnValue1, 0.0f);
-        disk.transform.localEulerAngles = new Vector3(0.0f, returnValue2, 0.0f);
-        driver.transform.localEulerAngles = new Vector3(0.0f, returnValue3, 0.0f);
+        layer.transform.localEulerAngles = new Vector3(0.0f, 180f, 0.0f);
+        disk.transform.localEulerAngles = new Vector3(0.0f, 180f, 0.0f);
+        driver.transform.localEulerAngles = new Vector3(0.0f, 180f, 0.0f);
     }
 
     /// <summary>
@@ -166,6 +163,6 @@ public class BladeUIRenderer : MonoBehaviour
     public void Clear()
     {
         for (int i = this.BladeContainer.childCount - 1; i >= 0; --i)
-            GameObject.DestroyImmediate((UnityEngine.Object) this.BladeContainer.GetChild(i).gameObject);
+            GameObject.DestroyImmediate(this.BladeContainer.GetChild(i).gameObject);
     }
 }
