@@ -104,10 +104,10 @@ public class WeeklyAchievementWinBattleWithPart : BaseAchievement {
 		BladeDescription randomBlade = BladeManager.Instance.GetRandomBlade (1);
 		// Roughly one third each for top, middle and bottom; values of 0.66 or more pick the
 		// bottom.
-		float num = UnityEngine.Random.Range (0f, 1f);
-		if (num < 0.33f) {
+		float partRoll = UnityEngine.Random.Range (0f, 1f);
+		if (partRoll < 0.33f) {
 			requiredEquipPart = randomBlade.Top;
-		} else if (num >= 0.33f && num < 0.66f) {
+		} else if (partRoll >= 0.33f && partRoll < 0.66f) {
 			requiredEquipPart = randomBlade.Middle;
 			// Only middle and bottom parts are checked for RipFire; a top part never sets the
 			// flag.
@@ -250,36 +250,36 @@ public class WeeklyAchievementTimer : MonoBehaviour {
 	/// days 1, hours 27-24=3, minutes 1625-1620=5, seconds 97507-97500=7.
 	/// </summary>
 	private void SetTime (TimeSpan timeSpan){
-		int num = (int)timeSpan.TotalDays;
+		int days = (int)timeSpan.TotalDays;
 		// Days over 99 print in full, with no fixed width.
-		if (num > 9) {
-			daysNumberText.text = num.ToString ();
-		} else if (num > 0) {
-			daysNumberText.text = "0" + num.ToString ();
+		if (days > 9) {
+			daysNumberText.text = days.ToString ();
+		} else if (days > 0) {
+			daysNumberText.text = "0" + days.ToString ();
 		} else {
 			daysNumberText.text = "00";
 		}
-		int num2 = (int)timeSpan.TotalHours - 24 * num;
-		if (num2 > 9) {
-			hoursNumberText.text = num2.ToString ();
-		} else if (num2 > 0) {
-			hoursNumberText.text = "0" + num2.ToString ();
+		int hours = (int)timeSpan.TotalHours - 24 * days;
+		if (hours > 9) {
+			hoursNumberText.text = hours.ToString ();
+		} else if (hours > 0) {
+			hoursNumberText.text = "0" + hours.ToString ();
 		} else {
 			hoursNumberText.text = "00";
 		}
-		int num3 = (int)timeSpan.TotalMinutes - (60 * 24 * num + 60 * num2);
-		if (num3 > 9) {
-			minutesNumberText.text = num3.ToString ();
-		} else if (num3 > 0) {
-			minutesNumberText.text = "0" + num3.ToString ();
+		int minutes = (int)timeSpan.TotalMinutes - (60 * 24 * days + 60 * hours);
+		if (minutes > 9) {
+			minutesNumberText.text = minutes.ToString ();
+		} else if (minutes > 0) {
+			minutesNumberText.text = "0" + minutes.ToString ();
 		} else {
 			minutesNumberText.text = "00";
 		}
-		int num4 = (int)timeSpan.TotalSeconds - (60 * 60 * 24 * num + 60 * 60 * num2 + 60 * num3);
-		if (num4 > 9) {
-			secondsNumberText.text = num4.ToString ();
-		} else if (num4 > 0) {
-			secondsNumberText.text = "0" + num4.ToString ();
+		int seconds = (int)timeSpan.TotalSeconds - (60 * 60 * 24 * days + 60 * 60 * hours + 60 * minutes);
+		if (seconds > 9) {
+			secondsNumberText.text = seconds.ToString ();
+		} else if (seconds > 0) {
+			secondsNumberText.text = "0" + seconds.ToString ();
 		} else {
 			secondsNumberText.text = "00";
 		}
