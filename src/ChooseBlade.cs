@@ -55,8 +55,8 @@ public class ChooseBlade : MonoBehaviour
 						mValue = mTarget;
 						return;
 					}
-					float num = mTime / mDuration;
-					mValue = Mathf.Lerp(mStart, mTarget, num);
+					float progress = mTime / mDuration;
+					mValue = Mathf.Lerp(mStart, mTarget, progress);
 				}
 			}
 		}
@@ -498,21 +498,20 @@ public class ChooseBlade : MonoBehaviour
 	/// </summary>
 	private int GetOffsetSortedSlot(int currentSlotIndex, int offset)
 	{
-		int num = -1;
+		int sortedIndex = -1;
 		for (int i = 0; i < mSortedBlades.Count; i++)
 		{
 			PlayerSaveDataManager.BladeSlot bladeSlot = mSortedBlades[i];
 			if (bladeSlot.mIndex == currentSlotIndex)
 			{
-				num = i;
+				sortedIndex = i;
 				break;
 			}
 		}
-		if (num >= 0)
+		if (sortedIndex >= 0)
 		{
-			num = OffsetIndexWithLooping(num, offset, mSortedBlades.Count);
-			PlayerSaveDataManager.BladeSlot bladeSlot2 = mSortedBlades[num];
-			return bladeSlot2.mIndex;
+			sortedIndex = OffsetIndexWithLooping(sortedIndex, offset, mSortedBlades.Count);
+			return mSortedBlades[sortedIndex].mIndex;
 		}
 		return OffsetIndexWithLooping(currentSlotIndex, offset, mDescriptions.Count);
 	}
@@ -528,14 +527,14 @@ public class ChooseBlade : MonoBehaviour
 		{
 			return index;
 		}
-		int num;
-		for (num = index + offset; num < 0; num += count)
+		int wrapped;
+		for (wrapped = index + offset; wrapped < 0; wrapped += count)
 		{
 		}
-		for (; num > count - 1; num -= count)
+		for (; wrapped > count - 1; wrapped -= count)
 		{
 		}
-		return num;
+		return wrapped;
 	}
 
 	/// <summary>
@@ -893,16 +892,16 @@ public class ChooseBlade : MonoBehaviour
 	{
 		// Scales the blade by aspect ratio, for example 16:9 (1.778) gives 1.33739 - 0.40152 =
 		// 0.936 and 4:3 (1.333) gives 1.036.
-		float num = (float)Screen.width / (float)Screen.height;
-		float f = 1.33739f - num * 0.225853f;
-		bladeTransform.localScale = new Vector3(f, f, f);
+		float aspect = (float)Screen.width / Screen.height;
+		float scale = 1.33739f - aspect * 0.225853f;
+		bladeTransform.localScale = new Vector3(scale, scale, scale);
 		UpdateShaders(Time.deltaTime);
 		// The fused state is captured before the animator update so that a transition into Fused
 		// during this frame can be detected.
-		bool flag = mBladeAnimator.AnimationState == ChooseBladeAnimator.BladeAnimationState.Fused;
+		bool wasFused = mBladeAnimator.AnimationState == ChooseBladeAnimator.BladeAnimationState.Fused;
 		// The second argument swings between 1.0 and 2.5 with the shared glow phase.
 		mBladeAnimator.Update(Time.deltaTime, 1.75f + Mathf.Sin(mGlowAnim) * 0.75f);
-		if (!flag && mBladeAnimator.AnimationState == ChooseBladeAnimator.BladeAnimationState.Fused && FuseEmitter != null)
+		if (!wasFused && mBladeAnimator.AnimationState == ChooseBladeAnimator.BladeAnimationState.Fused && FuseEmitter != null)
 		{
 			// Stop then Play restarts the burst even if the emitter is still playing.
 			FuseEmitter.Stop();
@@ -956,45 +955,45 @@ public class ChooseBlade : MonoBehaviour
 		// blade is split into screen bands that pick which part the drag moves.
 		if (InputManager.Instance.IsTouchActive() && !mBladeAnimator.IsMotionActive())
 		{
-			Vector2 vector = InputManager.Instance.GetPressedLocation();
-			Vector2 vector2 = InputManager.Instance.GetAxisDeltaSincePressed();
-			if (flag)
+			Vector2 pressedAt = InputManager.Instance.GetPressedLocation();
+			Vector2 dragDelta = InputManager.Instance.GetAxisDeltaSincePressed();
+			if (wasFused)
 			{
-				mBladeAnimator.PushBlade(vector2.x);
+				mBladeAnimator.PushBlade(dragDelta.x);
 			}
 			else if (mBladeAnimator.GetAnimStyle() == ChooseBladeAnimator.AnimationStyle.VERTICAL)
 			{
 				// The vertical bands are the top at or above 0.65 of screen height and the bottom
 				// at or below 0.35, for example at or above 650 and at or below 350 on a
 				// 1000-pixel-tall screen. The middle takes the rest.
-				float num2 = (float)Screen.height * 0.5f;
-				float num3 = (float)Screen.height * 0.15f;
-				float num4 = (float)Screen.height * -0.15f;
-				if (vector.y >= num2 + num3)
+				float middleY = Screen.height * 0.5f;
+				float topBandOffset = Screen.height * 0.15f;
+				float bottomBandOffset = Screen.height * -0.15f;
+				if (pressedAt.y >= middleY + topBandOffset)
 				{
-					mBladeAnimator.PushTop(vector2.x);
+					mBladeAnimator.PushTop(dragDelta.x);
 				}
-				else if (vector.y <= num2 + num4)
+				else if (pressedAt.y <= middleY + bottomBandOffset)
 				{
-					mBladeAnimator.PushBottom(vector2.x);
+					mBladeAnimator.PushBottom(dragDelta.x);
 				}
 				else
 				{
-					mBladeAnimator.PushMiddle(vector2.x);
+					mBladeAnimator.PushMiddle(dragDelta.x);
 				}
 			}
 			else
 			{
 				// The horizontal layout has no top band. The right half moves the bottom and the
 				// left half moves the middle.
-				float num5 = (float)Screen.width * 0.5f;
-				if (vector.x >= num5)
+				float middleX = Screen.width * 0.5f;
+				if (pressedAt.x >= middleX)
 				{
-					mBladeAnimator.PushBottom(vector2.x);
+					mBladeAnimator.PushBottom(dragDelta.x);
 				}
 				else
 				{
-					mBladeAnimator.PushMiddle(vector2.x);
+					mBladeAnimator.PushMiddle(dragDelta.x);
 				}
 			}
 		}
@@ -1055,7 +1054,7 @@ public class ChooseBlade : MonoBehaviour
 
 	private void HandleTap(Vector2 pos)
 	{
-		if (pos.y > (float)Screen.height * 0.2f)
+		if (pos.y > Screen.height * 0.2f)
 		{
 		}
 	}
@@ -1068,10 +1067,10 @@ public class ChooseBlade : MonoBehaviour
 	{
 		if (mBladeAnimator.GetAnimStyle() == ChooseBladeAnimator.AnimationStyle.VERTICAL)
 		{
-			float num = (float)Screen.height * 0.5f;
-			float num2 = (float)Screen.height * 0.15f;
-			float num3 = (float)Screen.height * -0.15f;
-			if (y >= num + num2)
+			float middleY = Screen.height * 0.5f;
+			float topBandOffset = Screen.height * 0.15f;
+			float bottomBandOffset = Screen.height * -0.15f;
+			if (y >= middleY + topBandOffset)
 			{
 				if (prev)
 				{
@@ -1082,7 +1081,7 @@ public class ChooseBlade : MonoBehaviour
 					NextTop();
 				}
 			}
-			else if (y <= num + num3)
+			else if (y <= middleY + bottomBandOffset)
 			{
 				if (prev)
 				{
@@ -1104,8 +1103,8 @@ public class ChooseBlade : MonoBehaviour
 		}
 		else
 		{
-			float num4 = (float)Screen.width * 0.5f;
-			if (x >= num4)
+			float middleX = Screen.width * 0.5f;
+			if (x >= middleX)
 			{
 				if (prev)
 				{
@@ -1144,7 +1143,7 @@ public class ChooseBlade : MonoBehaviour
 		{
 			mGlowAnim += TimingManager.Instance.GetUpdateDeltaTime() * 2f;
 			// Brightness ranges from 0.3 to 0.9. The two point lights get a quarter of it.
-			float num = 0.6f + Mathf.Sin(mGlowAnim) * 0.3f;
+			float brightness = 0.6f + Mathf.Sin(mGlowAnim) * 0.3f;
 			Vector4 lightPos = new Vector4(closestTop.transform.position.x, closestTop.transform.position.y, closestTop.transform.position.z, 0f);
 			Color swatchColor = closestTop.GetSwatchColor();
 			Color color = closestTop.GetSwatchColor();
@@ -1154,19 +1153,19 @@ public class ChooseBlade : MonoBehaviour
 			for (int i = 0; i < mMetalLitMaterials.Count; i++)
 			{
 				mMetalLitMaterials[i].SetVector("_LightPos1", lightPos);
-				mMetalLitMaterials[i].SetColor("_LightColor1", swatchColor * num * 0.25f);
+				mMetalLitMaterials[i].SetColor("_LightColor1", swatchColor * brightness * 0.25f);
 				mMetalLitMaterials[i].SetVector("_LightPos2", lightPos2);
-				mMetalLitMaterials[i].SetColor("_LightColor2", mainColor * num * 0.25f);
+				mMetalLitMaterials[i].SetColor("_LightColor2", mainColor * brightness * 0.25f);
 			}
 			for (int j = 0; j < mGlowMaterials.Count; j++)
 			{
-				mGlowMaterials[j].SetFloat("_Brightness", num);
+				mGlowMaterials[j].SetFloat("_Brightness", brightness);
 				mGlowMaterials[j].SetColor("_Color", swatchColor);
 				mGlowMaterials[j].SetColor("_GlowColor", color);
 			}
 			for (int k = 0; k < mSolidGlowMaterials.Count; k++)
 			{
-				mSolidGlowMaterials[k].SetFloat("_Brightness", num);
+				mSolidGlowMaterials[k].SetFloat("_Brightness", brightness);
 				mSolidGlowMaterials[k].SetColor("_Color", swatchColor);
 			}
 		}
@@ -1320,7 +1319,7 @@ public class ChooseBlade : MonoBehaviour
 			BladeConfiguration[] bladeConfigurations = BladeManager.Instance.GetBladeConfigurations();
 			mNumUnlockedBladeSlots = bladeConfigurations.Length;
 			int i = 0;
-			for (int num = bladeConfigurations.Length; i < num; i++)
+			for (int count = bladeConfigurations.Length; i < count; i++)
 			{
 				BladeDescription item = new BladeDescription(bladeConfigurations[i].GetTopPartId(), bladeConfigurations[i].GetMiddlePartId(), bladeConfigurations[i].GetBottomPartId(), 0, 0, 0);
 				item.Id = bladeConfigurations[i].Id;
