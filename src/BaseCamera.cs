@@ -119,14 +119,14 @@ public class BaseCamera
 	protected float GetVectorAngle(Vector3 vec)
 	{
 		// Heading from +Z toward +X in -180..180 degrees, e.g. (1,0,0) gives 90.
-		return Mathf.Atan2(vec.x, vec.z) * 57.29578f;
+		return Mathf.Atan2(vec.x, vec.z) * Mathf.Rad2Deg;
 	}
 
 	protected float GetVectorAngleOld(Vector3 vec)
 	{
 		// Measures from +X, unlike GetVectorAngle, and returns 0..360. vec.x must lie within -1..1
 		// or Acos gives NaN.
-		float num = Mathf.Acos(vec.x) * 57.29578f;
+		float num = Mathf.Acos(vec.x) * Mathf.Rad2Deg;
 		if (vec.z < 0f)
 		{
 			num = 360f - num;

@@ -211,8 +211,8 @@ public class FollowBehindCamera : BaseCamera {
 	/// <param name="vec">The direction.</param>
 	private float GetVectorAngle(Vector3 vec) {
 		// Acos assumes vec.x is within -1..1, so the input must be normalized. A negative z maps
-		// the angle to 180..360; 57.29578 converts radians to degrees.
-		float angle = Mathf.Acos( vec.x ) * 57.29578f;
+		// the angle to 180..360; Rad2Deg converts radians to degrees.
+		float angle = Mathf.Acos( vec.x ) * Mathf.Rad2Deg;
 
 		if ( vec.z < 0 ) {
 			angle = 360 - angle;
@@ -229,7 +229,7 @@ public class FollowBehindCamera : BaseCamera {
 	/// </returns>
 	/// <param name="angle">The angle, in degrees (0.0 is (1, 0, 0))</param>
 	private Vector3 GetRotatedVector(float angle) {
-		return new Vector3( Mathf.Cos( angle * 0.0174532924f ), 0.0f, Mathf.Sin( angle * 0.0174532924f ) );
+		return new Vector3( Mathf.Cos( angle * Mathf.Deg2Rad ), 0.0f, Mathf.Sin( angle * Mathf.Deg2Rad ) );
 	}
 
 	/// <summary>

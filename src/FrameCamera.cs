@@ -183,7 +183,7 @@ public class FrameCamera : BaseCamera {
 	/// </returns>
 	/// <param name="angle">The angle, in degrees (0.0 is (1, 0, 0))</param>
 	private Vector3 GetRotatedVector(float angle) {
-		return new Vector3( Mathf.Cos( angle * 0.0174532924f ), 0.0f, Mathf.Sin( angle * 0.0174532924f ) );
+		return new Vector3( Mathf.Cos( angle * Mathf.Deg2Rad ), 0.0f, Mathf.Sin( angle * Mathf.Deg2Rad ) );
 	}
 
 	/// <summary>
@@ -235,6 +235,6 @@ public class FrameCamera : BaseCamera {
 		float fov = CameraManager.Instance.GetCameraFOV();
 		// Separation divided by tan(fov) sets the distance, with a floor of 3. For example,
 		// separation 4 at fov 45 gives 4 / 1 = 4.
-		return Mathf.Max( 3.0f, separation / Mathf.Tan( fov * 0.0174532924f ) );
+		return Mathf.Max( 3.0f, separation / Mathf.Tan( fov * Mathf.Deg2Rad ) );
 	}
 }

@@ -116,8 +116,8 @@ public class MinoborosAttack : BaseAI
 				}
 				// This rotates mCenter about the X axis, then offsets it by mCenter. For
 				// (0,0,2.5): 0 degrees gives z=5, 90 gives y=2.5 and z=2.5, and 180 gives z=0.
-				float num2 = Mathf.Cos(mAngle * ((float)Math.PI / 180f) * -1f);
-				float num3 = Mathf.Sin(mAngle * ((float)Math.PI / 180f) * -1f);
+				float num2 = Mathf.Cos(mAngle * Mathf.Deg2Rad * -1f);
+				float num3 = Mathf.Sin(mAngle * Mathf.Deg2Rad * -1f);
 				Vector3 position = new Vector3(mCenter.x, mCenter.y * num2 - mCenter.z * num3 + mCenter.y, mCenter.y * num3 + mCenter.z * num2 + mCenter.z);
 				mBlade1.MoveComponent.TeleportOffGround(position, Vector3.zero);
 				// Leftover time carries to the next jump. At most one jump runs per frame.
