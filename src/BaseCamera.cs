@@ -91,15 +91,15 @@ public class BaseCamera
 
 	public void BlendToPositionAndRotation(Vector3 pos0, Quaternion rot0, float roll0, Vector3 pos1, Quaternion rot1, float roll1, float blend, ref Vector3 rPos, ref Quaternion rRot, ref float rRoll)
 	{
-		Quaternion quaternion = new Quaternion();
-		quaternion.eulerAngles = new Vector3(roll0, 0f, 0f);
-		Quaternion quaternion2 = new Quaternion();
-		quaternion2.eulerAngles = new Vector3(roll1, 0f, 0f);
-		Vector3 vector = pos1 - pos0;
+		Quaternion roll0Rotation = new Quaternion();
+		roll0Rotation.eulerAngles = new Vector3(roll0, 0f, 0f);
+		Quaternion roll1Rotation = new Quaternion();
+		roll1Rotation.eulerAngles = new Vector3(roll1, 0f, 0f);
+		Vector3 offset = pos1 - pos0;
 		// Quaternion.Lerp clamps blend to 0..1, but the position line does not, so blend outside
 		// that range moves the position only.
-		rRot = Quaternion.Lerp(quaternion * rot0, quaternion2 * rot1, blend);
-		rPos = pos0 + vector * blend;
+		rRot = Quaternion.Lerp(roll0Rotation * rot0, roll1Rotation * rot1, blend);
+		rPos = pos0 + offset * blend;
 		mCamera.transform.position = rPos;
 		mCamera.transform.rotation = rRot;
 	}
@@ -126,12 +126,12 @@ public class BaseCamera
 	{
 		// Measures from +X, unlike GetVectorAngle, and returns 0..360. vec.x must lie within -1..1
 		// or Acos gives NaN.
-		float num = Mathf.Acos(vec.x) * Mathf.Rad2Deg;
+		float angle = Mathf.Acos(vec.x) * Mathf.Rad2Deg;
 		if (vec.z < 0f)
 		{
-			num = 360f - num;
+			angle = 360f - angle;
 		}
-		return num;
+		return angle;
 	}
 
 	protected Quaternion ConvertAtToQuaternion(Vector3 pos, Vector3 at)
