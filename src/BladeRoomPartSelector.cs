@@ -173,10 +173,10 @@ public class BladeRoomPartSelector : BladeSelectPanelController
 		if (_isMasking)
 		{
 			float value = maskTween.Update();
-			RectTransform component = labelTextContainer.GetComponent<RectTransform>();
-			component.sizeDelta = new Vector2(value, component.sizeDelta.y);
-			float num = shieldTween.Update();
-			levelContainer.transform.localScale = new Vector3(num, num, 1f);
+			RectTransform labelRect = labelTextContainer.GetComponent<RectTransform>();
+			labelRect.sizeDelta = new Vector2(value, labelRect.sizeDelta.y);
+			float shieldScale = shieldTween.Update();
+			levelContainer.transform.localScale = new Vector3(shieldScale, shieldScale, 1f);
 		}
 	}
 
@@ -186,28 +186,28 @@ public class BladeRoomPartSelector : BladeSelectPanelController
 	/// </summary>
 	private void PositionContent()
 	{
-		float x = shieldRect.sizeDelta.x;
-		float num = 10f;
-		float x2 = labelText.GetComponent<RectTransform>().sizeDelta.x;
-		float num2 = x + num + x2;
-		float x3 = (0f - num2) / 2f + x / 2f;
-		float x4 = x3 + x / 2f + num;
-		if (_contentWidth != num2)
+		float shieldWidth = shieldRect.sizeDelta.x;
+		float gap = 10f;
+		float labelWidth = labelText.GetComponent<RectTransform>().sizeDelta.x;
+		float contentWidth = shieldWidth + gap + labelWidth;
+		float levelX = -contentWidth / 2f + shieldWidth / 2f;
+		float labelX = levelX + shieldWidth / 2f + gap;
+		if (_contentWidth != contentWidth)
 		{
-			levelContainer.transform.localPosition = new Vector3(x3, levelContainer.transform.localPosition.y, 0f);
-			labelTextContainer.transform.localPosition = new Vector3(x4, labelTextContainer.transform.localPosition.y, 0f);
+			levelContainer.transform.localPosition = new Vector3(levelX, levelContainer.transform.localPosition.y, 0f);
+			labelTextContainer.transform.localPosition = new Vector3(labelX, labelTextContainer.transform.localPosition.y, 0f);
 			// Detach the old tween before it is replaced.
 			if (maskTween != null)
 			{
 				maskTween.RemoveEventListener("complete", OnMaskComplete);
 			}
-			maskTween = new BasicTween(0f, x2 + 10f, 0.75f, Ease.ExpoEaseOut, 0.1f);
+			maskTween = new BasicTween(0f, labelWidth + 10f, 0.75f, Ease.ExpoEaseOut, 0.1f);
 			maskTween.AddEventListener("complete", OnMaskComplete);
-			RectTransform component = labelTextContainer.GetComponent<RectTransform>();
+			RectTransform labelRect = labelTextContainer.GetComponent<RectTransform>();
 			// Apply the start width now so the full label does not show for a frame.
-			component.sizeDelta = new Vector2(maskTween.value, component.sizeDelta.y);
+			labelRect.sizeDelta = new Vector2(maskTween.value, labelRect.sizeDelta.y);
 			shieldTween = new BasicTween(0.3f, 1f, 0.35f, Ease.ExpoEaseOut, 0f);
-			_contentWidth = num2;
+			_contentWidth = contentWidth;
 			_isMasking = true;
 		}
 	}
