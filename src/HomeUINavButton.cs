@@ -19,14 +19,14 @@ public class HomeUINavButton : MonoBehaviour
     /// </summary>
     public void Update ()
     {
-        var num = this.IconRect.rect.width;
-        var num2 = this.TextRect.rect.width;
-        var num3 = num + num2 + this.spacing;
-        this.IconRect.anchoredPosition = new Vector2(-num3 / 2f + num / 2f, 5f);
-        this.TextRect.anchoredPosition = new Vector2(this.IconRect.anchoredPosition.x + num / 2f + this.spacing + num2 / 2f, 0f);
+        var iconWidth = this.IconRect.rect.width;
+        var textWidth = this.TextRect.rect.width;
+        var groupWidth = iconWidth + textWidth + this.spacing;
+        this.IconRect.anchoredPosition = new Vector2(-groupWidth / 2f + iconWidth / 2f, 5f);
+        this.TextRect.anchoredPosition = new Vector2(this.IconRect.anchoredPosition.x + iconWidth / 2f + this.spacing + textWidth / 2f, 0f);
         // The hit area spans the whole group at a fixed height of 80.
-        this.HitRect.sizeDelta = new Vector2(num3, 80f);
-        this._containerWidth = num3;
+        this.HitRect.sizeDelta = new Vector2(groupWidth, 80f);
+        this._containerWidth = groupWidth;
         return;
     }
 
