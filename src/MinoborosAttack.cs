@@ -99,8 +99,8 @@ public class MinoborosAttack : BaseAI
 			{
 				mJumpCount++;
 				// 180/40 = 4.5 degrees per jump. At 0.04s per jump, the arc takes about 1.6s.
-				float num = 180f / (float)mNumJumps;
-				mAngle += num;
+				float angleStep = 180f / mNumJumps;
+				mAngle += angleStep;
 				// Clamping ends the arc here. The landing spot (0,0,1) replaces the arc end
 				// (0,0,0).
 				if (mAngle >= 180f)
@@ -116,9 +116,9 @@ public class MinoborosAttack : BaseAI
 				}
 				// This rotates mCenter about the X axis, then offsets it by mCenter. For
 				// (0,0,2.5): 0 degrees gives z=5, 90 gives y=2.5 and z=2.5, and 180 gives z=0.
-				float num2 = Mathf.Cos(mAngle * Mathf.Deg2Rad * -1f);
-				float num3 = Mathf.Sin(mAngle * Mathf.Deg2Rad * -1f);
-				Vector3 position = new Vector3(mCenter.x, mCenter.y * num2 - mCenter.z * num3 + mCenter.y, mCenter.y * num3 + mCenter.z * num2 + mCenter.z);
+				float cos = Mathf.Cos(mAngle * Mathf.Deg2Rad * -1f);
+				float sin = Mathf.Sin(mAngle * Mathf.Deg2Rad * -1f);
+				Vector3 position = new Vector3(mCenter.x, mCenter.y * cos - mCenter.z * sin + mCenter.y, mCenter.y * sin + mCenter.z * cos + mCenter.z);
 				mBlade1.MoveComponent.TeleportOffGround(position, Vector3.zero);
 				// Leftover time carries to the next jump. At most one jump runs per frame.
 				mETime -= mJumpTime;
