@@ -91,11 +91,11 @@ public class NeptuneAttack : BaseAI
 			{
 				// 2.5/0.02 = 125 steps. Each step turns 1720/125 = 13.76 degrees and moves 2/125 =
 				// 0.016 inward.
-				float num = mDuration / mJumpTime;
-				float num2 = mHitRotation / num;
-				float num3 = 2f / num;
-				mRotation -= num2;
-				mDist -= num3;
+				float steps = mDuration / mJumpTime;
+				float rotationStep = mHitRotation / steps;
+				float distStep = 2f / steps;
+				mRotation -= rotationStep;
+				mDist -= distStep;
 				Vector3 vector = new Quaternion
 				{
 					eulerAngles = new Vector3(0f, mRotation, 0f)
