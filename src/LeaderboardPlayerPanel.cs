@@ -35,14 +35,14 @@ public class LeaderboardPlayerPanel : MonoBehaviour
     public void Init (Friend friend, int rank)
     {
         this.ContainerRect.anchoredPosition = new Vector2(600f, 0f);
-        var flag = false;
+        var isLocalPlayer = false;
         var readableName = friend.Profile.GetReadableName(true);
-        var text = friend.Nickname.ToUpper();
+        var nickname = friend.Nickname.ToUpper();
         var profile = friend.Profile;
         this.userName = profile.BuildUserName();
         // The local player's panel gets a full-opacity backing and no online status.
         if (this.userName == PlayerSaveDataManager.Instance.NetworkUserName) {
-            flag = true;
+            isLocalPlayer = true;
         }
         this.IconBacking.color = profile.IconColor;
         this.Icon.sprite = PlayerProfileModel.Instance.GetIconById(profile.Icon);
@@ -51,7 +51,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
         this.BeymasterLevelText.text = BeymasterManager.Instance.GetLevel(profile.BeymasterPoints).ToString();
         this.BeymasterLevelText.color = profile.IconColor;
         var color = this.PanelBacking.color;
-        if (flag) {
+        if (isLocalPlayer) {
             color.a = 1f;
         }
         else {
@@ -59,10 +59,9 @@ public class LeaderboardPlayerPanel : MonoBehaviour
         }
         this.PanelBacking.color = color;
         this.UserNameText.text = readableName;
-        this.NicknameText.text = text;
-        var num = friend.Profile.BeymasterPoints;
+        this.NicknameText.text = nickname;
         // Zero points show as "-" rather than "0".
-        if (num == 0) {
+        if (friend.Profile.BeymasterPoints == 0) {
             this.BeymasterPointsText.text = "-";
         }
         else {
@@ -71,23 +70,22 @@ public class LeaderboardPlayerPanel : MonoBehaviour
         }
         // Rank 1 shows the leader icon instead of a number.
         if (rank == 1) {
-            ((Component)this.RankText).gameObject.SetActive(false);
+            this.RankText.gameObject.SetActive(false);
             this.LeaderRankIcon.SetActive(true);
         }
         else {
             this.LeaderRankIcon.SetActive(false);
-            ((Component)this.RankText).gameObject.SetActive(true);
+            this.RankText.gameObject.SetActive(true);
             this.RankText.text = rank.ToString();
         }
-        if (flag) {
+        if (isLocalPlayer) {
             this.NicknameText.color = this.MyPanelColor;
             this.StatusContainer.SetActive(false);
         }
         else {
             this.UpdateStatus(ChatServer.Instance.GetFriendStatus(this.userName), friend.State);
-            ChatServer.Instance.FriendStatusChanged += new EventHandler(this.OnStatusChanged);
+            ChatServer.Instance.FriendStatusChanged += this.OnStatusChanged;
         }
-        return;
     }
 
     /// <summary>
@@ -97,11 +95,11 @@ public class LeaderboardPlayerPanel : MonoBehaviour
     public void Init (ProfileInfo profile, int rank)
     {
         this.ContainerRect.anchoredPosition = new Vector2(600f, 0f);
-        var flag = false;
+        var isLocalPlayer = false;
         var readableName = profile.GetReadableName(true);
         this.userName = profile.BuildUserName();
         if (this.userName == PlayerSaveDataManager.Instance.NetworkUserName) {
-            flag = true;
+            isLocalPlayer = true;
         }
         this.IconBacking.color = profile.IconColor;
         this.Icon.sprite = PlayerProfileModel.Instance.GetIconById(profile.Icon);
@@ -110,37 +108,35 @@ public class LeaderboardPlayerPanel : MonoBehaviour
         this.BeymasterLevelText.text = BeymasterManager.Instance.GetLevel(profile.BeymasterPoints).ToString();
         this.BeymasterLevelText.color = profile.IconColor;
         var color = this.PanelBacking.color;
-        if (flag) {
+        if (isLocalPlayer) {
             color.a = 1f;
             this.NicknameText.text = Translator.Instance.Token("common_you");
         }
         else {
             color.a = 0.1f;
-            ((Component)this.NicknameText).gameObject.SetActive(false);
+            this.NicknameText.gameObject.SetActive(false);
         }
         this.PanelBacking.color = color;
         this.UserNameText.text = readableName;
-        var num = profile.BeymasterPoints;
-        if (num == 0) {
+        if (profile.BeymasterPoints == 0) {
             this.BeymasterPointsText.text = "-";
         }
         else {
             this.BeymasterPointsText.text = profile.BeymasterPoints.ToString("#,##0");
         }
         if (rank == 1) {
-            ((Component)this.RankText).gameObject.SetActive(false);
+            this.RankText.gameObject.SetActive(false);
             this.LeaderRankIcon.SetActive(true);
         }
         else {
             this.LeaderRankIcon.SetActive(false);
-            ((Component)this.RankText).gameObject.SetActive(true);
+            this.RankText.gameObject.SetActive(true);
             this.RankText.text = rank.ToString();
         }
-        if (flag) {
+        if (isLocalPlayer) {
             this.NicknameText.color = this.MyPanelColor;
             this.StatusContainer.SetActive(false);
         }
-        return;
     }
 
     /// <summary>
@@ -149,14 +145,12 @@ public class LeaderboardPlayerPanel : MonoBehaviour
     /// </summary>
     public void Open (float delay)
     {
-        ((Component)this.ContainerRect).gameObject.AnimateUIPositionTo(new Vector2(0f, 0f), 0.75f, EaseMode.Out, EaseType.Exponential, new Vector2(600f, 0f), delay, null);
-        return;
+        this.ContainerRect.gameObject.AnimateUIPositionTo(new Vector2(0f, 0f), 0.75f, EaseMode.Out, EaseType.Exponential, new Vector2(600f, 0f), delay, null);
     }
 
     public void Kill ()
     {
-        ChatServer.Instance.FriendStatusChanged -= new EventHandler(this.OnStatusChanged);
-        return;
+        ChatServer.Instance.FriendStatusChanged -= this.OnStatusChanged;
     }
 
     private void UpdateStatus (FriendStatus status, FriendState state)
@@ -185,13 +179,11 @@ public class LeaderboardPlayerPanel : MonoBehaviour
             this.StatusText.color = this.OfflineStatusColor;
             break;
         }
-        return;
     }
 
     private void OnStatusChanged (object sender, EventArgs e)
     {
         // Keeps the stored friend state and only refreshes the online status.
         this.UpdateStatus(ChatServer.Instance.GetFriendStatus(this.userName), this.friendState);
-        return;
     }
 }
