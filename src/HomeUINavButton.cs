@@ -27,7 +27,6 @@ public class HomeUINavButton : MonoBehaviour
         // The hit area spans the whole group at a fixed height of 80.
         this.HitRect.sizeDelta = new Vector2(groupWidth, 80f);
         this._containerWidth = groupWidth;
-        return;
     }
 
     public virtual float Width { get {

@@ -57,7 +57,6 @@ public class HomeUINavigation : MonoBehaviour
         // Captured after setup so Update can re-centre from a fixed base each frame instead of
         // drifting.
         this.originalLocalPos = this.transform.localPosition;
-        return;
     }
 
     public void Kill ()
@@ -72,12 +71,12 @@ public class HomeUINavigation : MonoBehaviour
     /// </summary>
     public void Update ()
     {
-        var num = 0f;
+        var totalWidth = 0f;
         var i = 0;
         while (i < this.Buttons.Length) {
-            num += this.Buttons[i].Width;
+            totalWidth += this.Buttons[i].Width;
             if (i < this.Buttons.Length - 1) {
-                num += this.spacing;
+                totalWidth += this.spacing;
             }
             i++;
         }
@@ -96,7 +95,7 @@ public class HomeUINavigation : MonoBehaviour
             else {
                 // The first button's left edge starts at -total/2, making the row centred on this
                 // transform.
-                this.Buttons[j].ContainerRect.anchoredPosition = new Vector2(-num / 2f + this.Buttons[j].Width / 2f, 0f);
+                this.Buttons[j].ContainerRect.anchoredPosition = new Vector2(-totalWidth / 2f + this.Buttons[j].Width / 2f, 0f);
                 homeUINavButton = this.Buttons[j];
             }
             j++;
@@ -109,39 +108,36 @@ public class HomeUINavigation : MonoBehaviour
             vector.z = 0f;
             this.transform.localPosition = this.originalLocalPos + vector;
         }
-        return;
     }
 
     private void OnFriendStatusChange (object sender, EventArgs args)
     {
         this.onlineFriendCount = Enumerable.Count(from friend in PlayerSaveDataManager.Instance.Friends where ChatServer.Instance.GetFriendStatus(friend.UserName) == FriendStatus.Online select friend);
         this.SetFriendCount();
-        return;
     }
 
     private void OnConnectionStateChange (object sender, EventArgs args)
     {
         this.connectionState = ChatServer.Instance.CurrentState;
         this.SetConnectionState();
-        return;
     }
 
     private void SetFriendCount ()
     {
         this.FriendsBadge.SetActive(false);
-        var str = string.Empty;
+        var countText = string.Empty;
         // Counts above 9 show as "9+" to fit the badge.
         if (this.onlineFriendCount > 9) {
-            str = "9+";
+            countText = "9+";
         }
         else {
-            str = this.onlineFriendCount.ToString();
+            countText = this.onlineFriendCount.ToString();
         }
-        this.FriendCountText.text = str;
+        this.FriendCountText.text = countText;
         this.FriendsBadge.SetActive(true);
-        var num = Enumerable.Count(from friend in PlayerSaveDataManager.Instance.Friends where friend.State == FriendState.IncomingRequest select friend);
+        var incomingRequests = Enumerable.Count(from friend in PlayerSaveDataManager.Instance.Friends where friend.State == FriendState.IncomingRequest select friend);
         // A pending incoming request replaces the online count badge with the invite badge.
-        if (num > 0) {
+        if (incomingRequests > 0) {
             this.FriendsBadge.SetActive(false);
             this.FriendInviteBadge.SetActive(true);
         }
@@ -149,7 +145,6 @@ public class HomeUINavigation : MonoBehaviour
             this.FriendInviteBadge.SetActive(false);
             this.FriendsBadge.SetActive(true);
         }
-        return;
     }
 
     /// <summary>
@@ -167,6 +162,5 @@ public class HomeUINavigation : MonoBehaviour
             this.OfflineBadge.SetActive(true);
             this.FriendsBadge.SetActive(false);
         }
-        return;
     }
 }
