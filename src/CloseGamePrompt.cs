@@ -12,6 +12,5 @@ public class CloseGamePrompt : MonoBehaviour
     public void CloseGame ()
     {
         Application.Quit();
-        return;
     }
 }

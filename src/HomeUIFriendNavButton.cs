@@ -13,6 +13,5 @@ public class HomeUIFriendNavButton : HomeUINavButton
     public void Update ()
     {
         this._containerWidth = this.ContainerRect.rect.width;
-        return;
     }
 }

@@ -17,7 +17,6 @@ public class LeaderboardFilterNav : MonoBehaviour
     {
         this.FriendsButton.Init();
         this.GlobalButton.Init();
-        return;
     }
 
     /// <summary>
@@ -44,6 +43,5 @@ public class LeaderboardFilterNav : MonoBehaviour
             this.FriendsButton.Enable();
             this.GlobalButton.Disable(false);
         }
-        return;
     }
 }
