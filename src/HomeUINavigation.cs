@@ -41,7 +41,7 @@ public class HomeUINavigation : MonoBehaviour
         // for it.
         if (!VideoManager.Instance.VideosEnabled)
         {
-            ((Component)this.VideosButton).gameObject.SetActive(false);
+            this.VideosButton.gameObject.SetActive(false);
             var buttonList = Enumerable.ToList<HomeUINavButton>(this.Buttons);
             buttonList.Remove(this.VideosButton);
             this.Buttons = buttonList.ToArray();
@@ -103,7 +103,7 @@ public class HomeUINavigation : MonoBehaviour
         if (this.CenteredButton != null) {
             // Shifts the whole row horizontally so CenteredButton lands at this transform's
             // origin; y and z are zeroed to keep vertical placement.
-            var vector = -this.transform.InverseTransformPoint(((Component)this.CenteredButton.ContainerRect).transform.position);
+            var vector = -this.transform.InverseTransformPoint(this.CenteredButton.ContainerRect.transform.position);
             vector.y = 0f;
             vector.z = 0f;
             this.transform.localPosition = this.originalLocalPos + vector;
