@@ -44,10 +44,9 @@ public class PlayerPanel : MonoBehaviour
         fillTween = new BasicTween(0, currLevelProgress, 0.5f, Ease.ExpoEaseOut, 0);
 
         initialized = true;
-        BeymasterManager.Instance.OnBeymasterLevelUp += OnLevelUp;
-        BeymasterManager.Instance.OnCollectBeymasterPoints += OnCollectBeymasterPoints;
     }
 
+    // Awake runs first, so a panel that set itself up subscribes on every enable, matching OnDisable.
     public void OnEnable()
     {
         if (!initialized)
@@ -55,8 +54,6 @@ public class PlayerPanel : MonoBehaviour
             return;
         }
 
-        BeymasterManager.Instance.OnBeymasterLevelUp -= OnLevelUp;
-        BeymasterManager.Instance.OnCollectBeymasterPoints -= OnCollectBeymasterPoints;
         BeymasterManager.Instance.OnBeymasterLevelUp += OnLevelUp;
         BeymasterManager.Instance.OnCollectBeymasterPoints += OnCollectBeymasterPoints;
     }
