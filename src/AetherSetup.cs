@@ -38,13 +38,12 @@ public class AetherSetup : BaseAI
 
     public override void Stop(bool earlyStop)
     {
-        base.Stop(earlyStop);
-
         // Spirit effects are removed only when the sequence is cut short.
         if (earlyStop)
         {
             this.KillSpiritEffects(false);
         }
+        base.Stop(earlyStop);
     }
 
     /// <summary>

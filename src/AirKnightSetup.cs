@@ -37,14 +37,13 @@ public class AirKnightSetup : BaseAI
 
 	public override void Stop (bool earlyStop)
 	{
-		base.Stop (earlyStop);
-
 		// Aura effects are left running on a normal stop for the attack step to clean up; they are
 		// killed only if the sequence is cut short.
 		if (earlyStop)
 		{
 			KillSpiritEffects(false);
 		}
+		base.Stop (earlyStop);
 	}
 
 	/// <summary>

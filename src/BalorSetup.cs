@@ -33,12 +33,11 @@ public class BalorSetup : BaseAI
 
   public override void Stop(bool earlyStop) 
   {
-    base.Stop(earlyStop);
-
     if (earlyStop == true)
     {
       KillSpiritEffects(false);
     }
+    base.Stop(earlyStop);
   }
 
   public override bool Update(float dTime)

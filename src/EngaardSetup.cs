@@ -36,12 +36,12 @@ public class EngaardSetup : BaseAI
 
 	public override void Stop(bool earlyStop)
 	{
-		base.Stop(earlyStop);
 		// Spirit effects are removed only on an early stop.
 		if (earlyStop)
 		{
 			KillSpiritEffects(false);
 		}
+		base.Stop(earlyStop);
 	}
 
 	public override bool Update(float dTime)

@@ -167,12 +167,12 @@ public class GargoyleSetup : BaseAI {
 	
 	public override void Stop(bool earlyStop)
 	{
-		// Base Stop runs first, then the spirit effects are killed only on an early stop.
-		base.Stop(earlyStop);
+		// The spirit effects are killed only on an early stop, before the base stop clears the blades.
 		if (earlyStop)
 		{
 			KillSpiritEffects(false);
 		}
+		base.Stop(earlyStop);
 	}
 	
     public override bool Update( float dTime ) {

@@ -37,14 +37,12 @@ public class HadesSetup : BaseAI
 	}
 	
 	public override void Stop(bool earlyStop){
-		base.Stop(earlyStop);
-		
-		
 		// Spirit effects are removed only when the sequence is cut short; otherwise the attack
 		// script removes them in its own Stop.
 		if(earlyStop){
 			KillSpiritEffects(false);
 		}
+		base.Stop(earlyStop);
 	}
 	
 	public override bool Update(float dTime){

@@ -42,7 +42,7 @@ public class HorusoodSetup : BaseAI
     public override bool Update(float dTime)
     {
         // The setup is finished once no projectile targets the defender any more.
-        return (ProjectileManager.Instance.DoesProjectileWithTargetExist(mBlade2.Id) == false);
+        return ProjectileManager.Instance.DoesProjectileWithTargetExist(mBlade2.Id);
     }
 
 	public override void Stop(bool earlyStop)

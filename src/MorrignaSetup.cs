@@ -34,12 +34,11 @@ public class MorrignaSetup : BaseAI
 
     public override void Stop(bool earlyStop)
     {
-        base.Stop(earlyStop);
-
         if (earlyStop)
         {
             KillSpiritEffects(false);
         }
+        base.Stop(earlyStop);
 
     }
 

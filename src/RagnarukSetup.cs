@@ -55,7 +55,7 @@ public class RagnarukSetup : BaseAI
 	public override bool Update(float dTime)
 	{
 		// When the projectile is gone, we're done!
-		return !ProjectileManager.Instance.DoesProjectileWithTargetExist(mBlade2.Id);
+		return ProjectileManager.Instance.DoesProjectileWithTargetExist(mBlade2.Id);
 	}
 
 	public override void Stop(bool earlyStop)

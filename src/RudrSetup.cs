@@ -37,12 +37,11 @@ public class RudrSetup : BaseAI {
 
     public override void Stop(bool earlyStop)
     {
-        // The base stop runs first, then the spirit effects are killed, and only on an early stop.
-        base.Stop(earlyStop);
-
+        // The spirit effects are killed only on an early stop, before the base stop clears the blades.
         if (earlyStop) {
             KillSpiritEffects();
         }
+        base.Stop(earlyStop);
     }
     public override bool Update(float dTime) {
         // Returning false right away ends this setup after one frame.

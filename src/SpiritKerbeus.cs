@@ -51,7 +51,7 @@ public class KerbeusSetup : BaseAI {
 
 	public override bool Update(float dTime) {
 		// Setup lasts until no projectile aimed at the defender remains.
-		return !ProjectileManager.Instance.DoesProjectileWithTargetExist(mBlade2.Id);
+		return ProjectileManager.Instance.DoesProjectileWithTargetExist(mBlade2.Id);
 	}
 
 	public override void Stop(bool earlyStop) {

@@ -75,6 +75,14 @@ namespace Game.Tests
             {
                 return;
             }
+            TimingBar bar = PlaySpiritBar(game);
+            Assert.True(game.RunUntil(() => !BladeManager.Instance.GetLocalBlade().IsSpiritActive() || game.StateType != BaseState.StateType.BATTLE, 1000));
+            Assert.Equal(1f, bar.GetScore());
+        }
+
+        /// <summary>The spirit button, then the bar tapped once the sweep lights the max cell.</summary>
+        public static TimingBar PlaySpiritBar(GameRun game)
+        {
             game.Dialog<BattleDialog>("BattleDialog").ActivateSpirit();
             TimingBar bar = null;
             Assert.True(game.RunUntil(() => (bar = Object.FindObjectOfType<TimingBar>()) != null, 300));
@@ -82,8 +90,7 @@ namespace Game.Tests
             Assert.True(game.RunUntil(() => max.color.a < 1f, 300));
             Assert.True(game.RunUntil(() => max.color.a == 1f, 300));
             bar.Click();
-            Assert.True(game.RunUntil(() => !BladeManager.Instance.GetLocalBlade().IsSpiritActive() || game.StateType != BaseState.StateType.BATTLE, 1000));
-            Assert.Equal(1f, bar.GetScore());
+            return bar;
         }
 
         static bool IndicatorOnActiveCell(RipMiniGame rip)

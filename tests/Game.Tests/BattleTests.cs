@@ -115,6 +115,48 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMoveStartedWhileAnotherIsInItsSetupStopsThatOneCleanly()
+        {
+            using (GameRun game = new GameRun())
+            {
+                UseTheSpiritInAnInstantBattle(game);
+                // Each special starts while the one before it is still in its setup, which stops that one early.
+                for (AIScenario.AIScenarioType type = AIScenario.AIScenarioType.KERBEUS; type < AIScenario.AIScenarioType.NUMSCENARIOS; type++)
+                {
+                    AIBrain.Instance.RunAIScenario(type, BladeManager.Instance.GetLocalBlade(), BladeManager.Instance.GetRemoteBlade());
+                }
+                AIBrain.Instance.StopMatch();
+            }
+        }
+
+        [Theory]
+        [InlineData(AIScenario.AIScenarioType.KERBEUS)]
+        [InlineData(AIScenario.AIScenarioType.RAGNARUK)]
+        [InlineData(AIScenario.AIScenarioType.HORUSOOD)]
+        public void ASpecialThatFiresAtTheDefenderKeepsItsSetupWhileTheShotFlies(AIScenario.AIScenarioType type)
+        {
+            using (GameRun game = new GameRun())
+            {
+                UseTheSpiritInAnInstantBattle(game);
+                AIBrain.Instance.RunAIScenario(type, BladeManager.Instance.GetLocalBlade(), BladeManager.Instance.GetRemoteBlade());
+                game.Frames(2);
+                Assert.True(ProjectileManager.Instance.DoesProjectileWithTargetExist(BladeManager.Instance.GetRemoteBlade().Id));
+                AIScenario scenario = (AIScenario)typeof(AIBrain).GetField("mCurrentScenario", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AIBrain.Instance);
+                Assert.False(scenario.IsSetupDone());
+            }
+        }
+
+        // The player's spirit attack in an instant battle, up to the start of its move.
+        static void UseTheSpiritInAnInstantBattle(GameRun game)
+        {
+            game.Dialog<IntroDialog>("Intro").OnInstantBattleClick();
+            Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE, 300));
+            Assert.True(game.RunUntil(() => AIBrain.Instance.IsSpiritAbiltyUsable(), 3000));
+            BattleDriver.PlaySpiritBar(game);
+            Assert.True(game.RunUntil(() => AIBrain.Instance.GetCurrentScenarioType() == AIScenario.AIScenarioType.NEPTUNE, 1000));
+        }
+
+        [Fact]
         public void AMatchEndsWhenABladeHasTheWinningRounds()
         {
             MatchManager match = new MatchManager();
