@@ -300,8 +300,7 @@ public class ChooseBlade : MonoBehaviour
 		}
 		mBladeAnimator.SetAnimStyle(animStyle);
 		mBladeAnimator.ShowBlade(mDescriptions[mCurrentSlot].Top, mDescriptions[mCurrentSlot].Middle, mDescriptions[mCurrentSlot].Bottom, ChooseBladeAnimator.RotationDir.NONE, mCurrentBladeStats, mIsPlayerBlade);
-		// DisableInput removes these three handlers. The variant listeners below are not removed
-		// there.
+		// DisableInput removes these handlers and the variant listeners below.
 		InputManager.Instance.AddEventHandler(InputManager.InputEventType.SWIPEDLEFT, HandleLeftSwipe);
 		InputManager.Instance.AddEventHandler(InputManager.InputEventType.SWIPEDRIGHT, HandleRightSwipe);
 		InputManager.Instance.AddEventHandler(InputManager.InputEventType.TAPPED, HandleTap);
@@ -315,6 +314,9 @@ public class ChooseBlade : MonoBehaviour
 		InputManager.Instance.RemoveEventHandler(HandleLeftSwipe);
 		InputManager.Instance.RemoveEventHandler(HandleRightSwipe);
 		InputManager.Instance.RemoveEventHandler(HandleTap);
+		BladeRoomModel.Instance.RemoveEventListener("bladeTopVariantChange", OnTopVariantChange);
+		BladeRoomModel.Instance.RemoveEventListener("bladeMiddleVariantChange", OnMiddleVariantChange);
+		BladeRoomModel.Instance.RemoveEventListener("bladeBottomVariantChange", OnBottomVariantChange);
 	}
 
 	public void Destroy()

@@ -8,13 +8,13 @@ namespace Game.Tests
     public class BladeRoomTests
     {
         // From the title screen's blade locker into the blade room, editing the blade in slot 0.
-        static ChooseBladeDialog OpenBladeRoom(GameRun game)
+        static ChooseBladeDialog OpenBladeRoom(GameRun game, int slot = 0)
         {
             game.Dialog<IntroDialog>("Intro").OnBeyLockerClick();
             Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEBLADE));
             game.Frames(2);
             BladeSelectDialog grid = game.Dialog<BladeSelectDialog>("BladeSelectDialog");
-            grid.GetComponentsInChildren<BladeSelectPanel>(true).First(p => p.BladeSlot.mIndex == 0).OnEditClick();
+            grid.GetComponentsInChildren<BladeSelectPanel>(true).First(p => p.BladeSlot.mIndex == slot).OnEditClick();
             game.Frames(2);
             return game.Dialog<ChooseBladeDialog>("ChooseBladeDialog");
         }
@@ -170,6 +170,48 @@ namespace Game.Tests
                 room.Save();
                 game.Frames(40);
                 Assert.Equal(BladeRoomModel.STATE_CHOOSE_BLADE, model.State);
+            }
+        }
+
+        [Fact]
+        public void AColourChosenForABladeAfterPickingACustomOpponentChangesNoOtherBlade()
+        {
+            using (GameRun game = new GameRun())
+            {
+                PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+                OwnSecondBlade();
+                int second = save.GetBladeSlotIndex(2);
+                BladePartId layer = save.GetBladeSlot(second).mTop;
+                save.GetBladeDatabase().AddVariant(new BladePartId(layer.ObjectName, 1, BladeManager.BladePartType.TOP));
+                BladePartId starter = save.GetBladeSlot(0).mTop;
+
+                game.Dialog<IntroDialog>("Intro").OnBattleClick();
+                game.Frames(2);
+                game.Dialog<BattleTypeSelectDialog>("BattleTypeSelectDialog").OnQuickBattleClicked();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
+                BattleMenuDialog menu = game.Dialog<BattleMenuDialog>("BattleMenuDialog");
+                ((QuickBattleMenu)menu.QuickBattle).OfflineExhibitionClicked();
+                ((ExhibitionMenu)menu.Exhibition).CustomOpponentClick();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEOPPONENT, 100));
+                game.Dialog<ChooseOpponentDialog>("ChooseOpponentDialog").NextTop();
+                game.Dialog<ChooseOpponentDialog>("ChooseOpponentDialog").Back();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
+                game.State.NextState(BaseState.StateType.INTRO, -1);
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO, 100));
+                game.Frames(2);
+
+                ChooseBladeDialog room = OpenBladeRoom(game, second);
+                game.Frames(40);
+                room.ModifyBlade();
+                game.Frames(40);
+                room.LayerSwatchButton.OnClick();
+                game.Frames(2);
+                VariantSelectionDialog variants = game.Dialog<VariantSelectionDialog>("VariantSelectionDialog");
+                variants.GetComponentsInChildren<VariantSwatchPanel>(true).First(s => s.Variant.Id == 1).OnClick();
+                variants.OnSelectVariantClick();
+                game.Frames(2);
+                Assert.Equal(1, BladeRoomModel.Instance.CurrentBlade.top.GetCurrentVariant());
+                Assert.Equal(starter, save.GetBladeSlot(0).mTop);
             }
         }
 
