@@ -16,8 +16,7 @@ public class AttackVulnerableAI : BaseAI
     mBlade2 = blade2;
     mBlade2.ActiveActionState = SelroTor.ActionState.VULNERABLE;
     mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(mBlade2.MoveComponent.Position());
-    // This vulnerable movement holds only until the first update, which switches both blades to
-    // charging a shared attack location.
+    // Blade2 keeps this vulnerable movement while the charge, retargeted each update, runs.
     mBlade2.MoveComponent.SetMovmement(BaseMovement.MovementType.VULNERABLE);
     mETime = 0;
   }
@@ -36,9 +35,7 @@ public class AttackVulnerableAI : BaseAI
 
     if (mAttackExecuted == false)
     {
-      var attackLocation = AIBrain.Instance.GetAttackLocationBetweenBlades();
-      mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(attackLocation);
-      mBlade2.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(attackLocation);
+      mBlade1.MoveComponent.SetMovmement(BaseMovement.MovementType.CHARGE).SetTargetPos(mBlade2.MoveComponent.Position());
     }
 
     // True while no collision has happened, so the action keeps running.

@@ -141,9 +141,29 @@ namespace Game.Tests
                 AIBrain.Instance.RunAIScenario(type, BladeManager.Instance.GetLocalBlade(), BladeManager.Instance.GetRemoteBlade());
                 game.Frames(2);
                 Assert.True(ProjectileManager.Instance.DoesProjectileWithTargetExist(BladeManager.Instance.GetRemoteBlade().Id));
-                AIScenario scenario = (AIScenario)typeof(AIBrain).GetField("mCurrentScenario", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AIBrain.Instance);
-                Assert.False(scenario.IsSetupDone());
+                Assert.False(CurrentScenario().IsSetupDone());
             }
+        }
+
+        [Fact]
+        public void AnExposedBladeStaysExposedWhileItIsCharged()
+        {
+            using (GameRun game = new GameRun())
+            {
+                game.Dialog<IntroDialog>("Intro").OnInstantBattleClick();
+                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE, 300));
+                SelroTor remote = BladeManager.Instance.GetRemoteBlade();
+                AIBrain.Instance.RunAIScenario(AIScenario.AIScenarioType.ATTACKVULNERABLE, BladeManager.Instance.GetLocalBlade(), remote);
+                AIScenario scenario = CurrentScenario();
+                Assert.True(game.RunUntil(() => scenario.IsSetupDone(), 300));
+                game.Frames(2);
+                Assert.Equal(BaseMovement.MovementType.VULNERABLE, remote.MoveComponent.GetMovementType());
+            }
+        }
+
+        static AIScenario CurrentScenario()
+        {
+            return (AIScenario)typeof(AIBrain).GetField("mCurrentScenario", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AIBrain.Instance);
         }
 
         // The player's spirit attack in an instant battle, up to the start of its move.
