@@ -190,8 +190,8 @@ public class VFXMesh {
 		// parent the mesh child object
 		mGameObject.transform.localPosition = Vector3.zero;
 		mGameObject.transform.localRotation = Quaternion.identity;
-		// Local position and rotation are set before parenting, so they apply relative to the old
-		// parent, not the new one.
-		mGameObject.transform.parent = transform;
+		// The local position and rotation are kept through the parenting, so the mesh sits at the
+		// new parent's origin.
+		mGameObject.transform.SetParent(transform, false);
 	}
 }
