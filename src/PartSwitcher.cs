@@ -175,11 +175,11 @@ public class PartSwitcher : MonoBehaviour {
                 break;
             case BladePartSwitch.SwitchType.SpinLeft:
                 SpinLeftIcon.SetActive(true);
-                BonusText.text = Translator.Instance.Token("sst_spin_right").ToUpper();
+                BonusText.text = Translator.Instance.Token("sst_spin_left").ToUpper();
                 break;
             case BladePartSwitch.SwitchType.SpinRight:
                 SpinRightIcon.SetActive(true);
-                BonusText.text = Translator.Instance.Token("sst_spin_left").ToUpper();
+                BonusText.text = Translator.Instance.Token("sst_spin_right").ToUpper();
                 break;
         }
     }
