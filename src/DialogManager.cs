@@ -269,7 +269,8 @@ public class DialogManager
 		// Do it this way so there's no list modification when exiting
 		foreach( KeyValuePair<string, DialogController> kvp in mActiveDialogs)
 		{
-			// Unlike Hide, this leaves mModalCount and ExitCompleteAction unchanged.
+			// Unlike Hide, this leaves ExitCompleteAction unchanged.
+			mModalCount -= kvp.Value.Modal ? 1 : 0;
 			kvp.Value.Exit( false);
 		}
 	}
@@ -280,6 +281,7 @@ public class DialogManager
 		// Do it this way so there's no list modification when exiting
 		foreach( KeyValuePair<string, DialogController> kvp in mActiveDialogs)
 		{
+			mModalCount -= kvp.Value.Modal ? 1 : 0;
 			kvp.Value.Exit( true);
 		}
 
