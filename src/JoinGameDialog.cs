@@ -81,6 +81,7 @@ public class JoinGameDialog : DialogController
     public override void Enter()
     {
         base.Enter();
+        NetworkConnectionManager.Instance.ListenForGames();
         Entered();
     }
 
@@ -107,7 +108,7 @@ public class JoinGameDialog : DialogController
         }
         else
         {
-            List<NetworkGameDesc> hostList = new List<NetworkGameDesc>();
+            List<NetworkGameDesc> hostList = NetworkConnectionManager.Instance.GetHostList();
 
             if (hostList == null || hostList.Count == 0)
             {
@@ -224,6 +225,7 @@ public class JoinGameDialog : DialogController
         {
             if (mGameDescs[i].mSelected)
             {
+                NetworkConnectionManager.Instance.JoinGame(mGameDescs[i].mHost.mAddress);
             }
         }
     }

@@ -287,6 +287,24 @@ public class NetworkConnectionManager
     }
 
     /// <summary>
+    /// Listens for the games hosts advertise, joining none; GetHostList lists them.
+    /// </summary>
+    public void ListenForGames()
+    {
+        StartSession();
+        mRole = Role.SEARCHING;
+        StartDiscoveryListener();
+    }
+
+    /// <summary>
+    /// The games heard advertised lately, the same instance for a host while it keeps advertising.
+    /// </summary>
+    public List<NetworkGameDesc> GetHostList()
+    {
+        return new List<NetworkGameDesc>(mGames.Values);
+    }
+
+    /// <summary>
     /// Joins the host at "a.b.c.d" or "a.b.c.d:port" (see NetworkUtility for short game ids). If
     /// the host cannot be reached or turns the client away, the session ends and the connection
     /// lost delegate is called.

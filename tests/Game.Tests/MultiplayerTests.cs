@@ -213,6 +213,25 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ASecondPlayerJoinsAGameListedOnTheJoinScreen()
+        {
+            using (GameRun game = new GameRun())
+            using (SecondInstance host = new SecondInstance("host"))
+            {
+                Assert.True(Wait(() => host.Line("CODE") != null, 60));
+                string code = host.Line("CODE").Substring(5);
+                DialogManager.Instance.Show("JoinGameDialog");
+                JoinGameDialog join = DialogManager.Instance.GetDialog<JoinGameDialog>("JoinGameDialog");
+                UnityEngine.UI.Button listed = null;
+                Assert.True(Wait(() => (listed = Array.Find(join.GameList.GetComponentsInChildren<UnityEngine.UI.Button>(), b => b.GetComponentInChildren<UnityEngine.UI.Text>().text.EndsWith(":" + code))) != null));
+                listed.onClick.Invoke();
+                join.JoinGameButtonPressed();
+                Assert.True(Wait(() => NetworkConnectionManager.Instance.IsClient() && host.Line("JOINED") != null));
+                Assert.Equal("JOINED True 1", host.Line("JOINED"));
+            }
+        }
+
         [Theory]
         [InlineData("EAAAAAA")] // the first character carries two bits only: A to D
         [InlineData("AB0CDEF")] // 0, 1, I and O are not in the code alphabet
