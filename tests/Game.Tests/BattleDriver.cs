@@ -51,6 +51,20 @@ namespace Game.Tests
             }, 6000));
         }
 
+        /// <summary>From the title screen to the custom opponent screen of an offline exhibition.</summary>
+        public static ChooseOpponentDialog OpenCustomOpponent(GameRun game)
+        {
+            game.Dialog<IntroDialog>("Intro").OnBattleClick();
+            game.Frames(2);
+            game.Dialog<BattleTypeSelectDialog>("BattleTypeSelectDialog").OnQuickBattleClicked();
+            Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
+            BattleMenuDialog menu = game.Dialog<BattleMenuDialog>("BattleMenuDialog");
+            ((QuickBattleMenu)menu.QuickBattle).OfflineExhibitionClicked();
+            ((ExhibitionMenu)menu.Exhibition).CustomOpponentClick();
+            Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEOPPONENT, 100));
+            return game.Dialog<ChooseOpponentDialog>("ChooseOpponentDialog");
+        }
+
         // The rip: ready once the launch button shows, then a tap whenever the sweeping indicator
         // lights an active cell, until the blades are launched.
         static void Rip(GameRun game)

@@ -19,15 +19,7 @@ namespace Game.Tests
                 }
                 int coins = PlayerSaveDataManager.Instance.GetNumPoints();
 
-                game.Dialog<IntroDialog>("Intro").OnBattleClick();
-                game.Frames(2);
-                game.Dialog<BattleTypeSelectDialog>("BattleTypeSelectDialog").OnQuickBattleClicked();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
-                BattleMenuDialog menu = game.Dialog<BattleMenuDialog>("BattleMenuDialog");
-                ((QuickBattleMenu)menu.QuickBattle).OfflineExhibitionClicked();
-                ((ExhibitionMenu)menu.Exhibition).CustomOpponentClick();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEOPPONENT, 100));
-                ChooseOpponentDialog opponent = game.Dialog<ChooseOpponentDialog>("ChooseOpponentDialog");
+                ChooseOpponentDialog opponent = BattleDriver.OpenCustomOpponent(game);
                 opponent.NextTop();
                 opponent.NextBottom();
                 opponent.Play();
@@ -102,8 +94,7 @@ namespace Game.Tests
         {
             using (GameRun game = new GameRun())
             {
-                game.Dialog<IntroDialog>("Intro").OnInstantBattleClick();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE, 300));
+                StartInstantBattle(game);
                 game.Frames(10);
                 Assert.False(MatchManager.Instance.HasRoundResult());
 
@@ -150,8 +141,7 @@ namespace Game.Tests
         {
             using (GameRun game = new GameRun())
             {
-                game.Dialog<IntroDialog>("Intro").OnInstantBattleClick();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE, 300));
+                StartInstantBattle(game);
                 SelroTor remote = BladeManager.Instance.GetRemoteBlade();
                 AIBrain.Instance.RunAIScenario(AIScenario.AIScenarioType.ATTACKVULNERABLE, BladeManager.Instance.GetLocalBlade(), remote);
                 AIScenario scenario = CurrentScenario();
@@ -166,11 +156,16 @@ namespace Game.Tests
             return (AIScenario)typeof(AIBrain).GetField("mCurrentScenario", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AIBrain.Instance);
         }
 
-        // The player's spirit attack in an instant battle, up to the start of its move.
-        static void UseTheSpiritInAnInstantBattle(GameRun game)
+        static void StartInstantBattle(GameRun game)
         {
             game.Dialog<IntroDialog>("Intro").OnInstantBattleClick();
             Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE, 300));
+        }
+
+        // The player's spirit attack in an instant battle, up to the start of its move.
+        static void UseTheSpiritInAnInstantBattle(GameRun game)
+        {
+            StartInstantBattle(game);
             Assert.True(game.RunUntil(() => AIBrain.Instance.IsSpiritAbiltyUsable(), 3000));
             BattleDriver.PlaySpiritBar(game);
             Assert.True(game.RunUntil(() => AIBrain.Instance.GetCurrentScenarioType() == AIScenario.AIScenarioType.NEPTUNE, 1000));

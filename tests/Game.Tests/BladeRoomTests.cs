@@ -7,7 +7,7 @@ namespace Game.Tests
 {
     public class BladeRoomTests
     {
-        // From the title screen's blade locker into the blade room, editing the blade in slot 0.
+        // From the title screen's blade locker into the blade room, editing the blade in the given slot.
         static ChooseBladeDialog OpenBladeRoom(GameRun game, int slot = 0)
         {
             game.Dialog<IntroDialog>("Intro").OnBeyLockerClick();
@@ -17,6 +17,17 @@ namespace Game.Tests
             grid.GetComponentsInChildren<BladeSelectPanel>(true).First(p => p.BladeSlot.mIndex == slot).OnEditClick();
             game.Frames(2);
             return game.Dialog<ChooseBladeDialog>("ChooseBladeDialog");
+        }
+
+        // In the part editor: the layer's swatch, the colour with the given variant id, then Select.
+        static void ChooseLayerColour(GameRun game, ChooseBladeDialog room, int variant)
+        {
+            room.LayerSwatchButton.OnClick();
+            game.Frames(2);
+            VariantSelectionDialog variants = game.Dialog<VariantSelectionDialog>("VariantSelectionDialog");
+            variants.GetComponentsInChildren<VariantSwatchPanel>(true).First(s => s.Variant.Id == variant).OnClick();
+            variants.OnSelectVariantClick();
+            game.Frames(2);
         }
 
         // The parts of a second blade, as bought in the store.
@@ -54,12 +65,7 @@ namespace Game.Tests
                 Assert.NotEqual(driver, model.CurrentBlade.bottom.name);
                 Assert.NotEqual(attack, model.CurrentBlade.stats.Attack);
 
-                room.LayerSwatchButton.OnClick();
-                game.Frames(2);
-                VariantSelectionDialog variants = game.Dialog<VariantSelectionDialog>("VariantSelectionDialog");
-                variants.GetComponentsInChildren<VariantSwatchPanel>(true).First(s => s.Variant.Id == 1).OnClick();
-                variants.OnSelectVariantClick();
-                game.Frames(2);
+                ChooseLayerColour(game, room, 1);
                 Assert.Equal(1, model.CurrentBlade.top.GetCurrentVariant());
 
                 room.Save();
@@ -185,16 +191,9 @@ namespace Game.Tests
                 save.GetBladeDatabase().AddVariant(new BladePartId(layer.ObjectName, 1, BladeManager.BladePartType.TOP));
                 BladePartId starter = save.GetBladeSlot(0).mTop;
 
-                game.Dialog<IntroDialog>("Intro").OnBattleClick();
-                game.Frames(2);
-                game.Dialog<BattleTypeSelectDialog>("BattleTypeSelectDialog").OnQuickBattleClicked();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
-                BattleMenuDialog menu = game.Dialog<BattleMenuDialog>("BattleMenuDialog");
-                ((QuickBattleMenu)menu.QuickBattle).OfflineExhibitionClicked();
-                ((ExhibitionMenu)menu.Exhibition).CustomOpponentClick();
-                Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.CHOOSEOPPONENT, 100));
-                game.Dialog<ChooseOpponentDialog>("ChooseOpponentDialog").NextTop();
-                game.Dialog<ChooseOpponentDialog>("ChooseOpponentDialog").Back();
+                ChooseOpponentDialog opponent = BattleDriver.OpenCustomOpponent(game);
+                opponent.NextTop();
+                opponent.Back();
                 Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.BATTLE_MENU, 100));
                 game.State.NextState(BaseState.StateType.INTRO, -1);
                 Assert.True(game.RunUntil(() => game.StateType == BaseState.StateType.INTRO, 100));
@@ -204,12 +203,7 @@ namespace Game.Tests
                 game.Frames(40);
                 room.ModifyBlade();
                 game.Frames(40);
-                room.LayerSwatchButton.OnClick();
-                game.Frames(2);
-                VariantSelectionDialog variants = game.Dialog<VariantSelectionDialog>("VariantSelectionDialog");
-                variants.GetComponentsInChildren<VariantSwatchPanel>(true).First(s => s.Variant.Id == 1).OnClick();
-                variants.OnSelectVariantClick();
-                game.Frames(2);
+                ChooseLayerColour(game, room, 1);
                 Assert.Equal(1, BladeRoomModel.Instance.CurrentBlade.top.GetCurrentVariant());
                 Assert.Equal(starter, save.GetBladeSlot(0).mTop);
             }
